@@ -1,0 +1,6 @@
+namespace NativeUsbLib {
+    using System.Management;
+    using System.Runtime.CompilerServices;
+
+
+}

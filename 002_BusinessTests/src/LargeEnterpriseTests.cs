@@ -1,0 +1,64 @@
+using Business;
+using Entity;
+using NUnit.Framework;
+using System;
+using System.Management;
+
+namespace BusinessTests
+{
+    [TestFixture]
+    public class LargeEnterpriseTests
+    {
+        LargeEnterpriseBusiness business;
+
+        [SetUp]
+        public void Setup()
+        {
+            business = new LargeEnterpriseBusiness();
+        }
+
+        /// <summary>
+        /// Uses the real custom menu settings of the machine; tabs and items are checked only if
+        /// present.
+        /// </summary>
+        [Test]
+        public void GetInformation_ReturnsValidInfo()
+        {
+            var info = business.GetInformation();
+            Assert.NotNull(info);
+            Assert.NotNull(info.customMenu);
+            foreach (var tab in info.customMenu.Tabs)
+            {
+                Assert.IsNotNullOrEmpty(tab.Id);
+                foreach (var menu in tab.MenuItems)
+                {
+                    Assert.NotNull(menu);
+                    // Items flagged with HasError are allowed to lack Id, Command or Type.
+                    if (!menu.HasError)
+                    {
+                        Assert.IsNotNullOrEmpty(menu.Id);
+                        Assert.IsNotNullOrEmpty(menu.Command);
+                        Assert.IsNotNullOrEmpty(menu.Type);
+                    }
+                }
+            }
+        }
+
+        [Test]
+        public void IsFlagEnabled_ReturnsValidInfo()
+        {
+            // Flags form a bit mask tested one enum value at a time; 12884901888 is 3 × 2^32, so
+            // only bits 32 and 33 are set.
+            long wgetInfoFlags = 12884901888;
+            Assert.True(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.SKYPE_STATUS));
+            Assert.True(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.HARD_DRIVE_INFORMATION));
+
+            // 9216 is 8192 + 1024, so only bits 10 and 13 are set; any flag outside these must
+            // report false.
+            wgetInfoFlags = 9216;
+            Assert.True(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.EVENT_VIEWER));
+            Assert.True(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.SERVICE_MANAGER));
+            Assert.False(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.SYSTEM_INFORMATION));
+        }
+    }
+}

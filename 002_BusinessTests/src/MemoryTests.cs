@@ -1,0 +1,157 @@
+using NUnit.Framework;
+using Business;
+using System.Collections.Generic;
+using Business.DataAccess.Interfaces;
+using System;
+using Entity;
+using Moq;
+using System.Linq;
+
+namespace BusinessTests
+{
+    [TestFixture]
+    public class MemoryTests
+    {
+        /// <summary>
+        /// Replaced in some tests by an instance built on a mock, so Setup creates a fresh real one
+        /// before each test.
+        /// </summary>
+        MemoryBusiness business;
+
+        [SetUp]
+        protected void Setup()
+        {
+            business = new MemoryBusiness();
+        }
+
+        [Test]
+        public void GetInformation_ReturnsAtLeastOneSlot()
+        {
+            var result = business.GetInformation();
+            Assert.IsNotNull(result);
+            Assert.IsNotNull(result.lstPhysicalMemories);
+            Assert.GreaterOrEqual(result.lstPhysicalMemories.Count, 1);
+        }
+
+        [Test]
+        public void GetInformation_ReturnsConsistentData()
+        {
+            var result = business.GetInformation();
+            Assert.IsNotNull(result);
+            Assert.Greater(result.maxSlotMemory, 0);
+            Assert.Greater(result.totalMachineMemory, 0);
+            Assert.Greater(result.maxMemory, 0);
+            // Total installed memory can never be less than the largest single slot's memory.
+            Assert.GreaterOrEqual(result.totalMachineMemory, result.maxSlotMemory);
+
+            foreach (PhysicalMemoryInfo item in result.lstPhysicalMemories)
+            {
+                Assert.IsNotNull(item);
+                Assert.Greater(item.Capacity, 0);
+                // Each module's capacity must fit within the reported maximum memory.
+                Assert.GreaterOrEqual(result.maxMemory, item.Capacity);
+            }
+        }
+
+        [Test]
+        public void GetInformation_ReturnsNotNullInformation()
+        {
+            var result = business.GetInformation();
+            Assert.IsNotNull(result);
+        }
+
+        [Test]
+        public void GetInformation_NoEvents_ReturnsNoAlert()
+        {
+            // An empty event list must give no alert at all, not an empty one.
+            var data = new List<string>();
+            var mock = new Mock<IMemoryData>();
+            mock.Setup(d => d.GetEventAlertsMemory()).Returns(data);
+
+            var business = new MemoryBusiness(mock.Object);
+            var result = business.GetInformation();
+            Assert.IsNotNull(result);
+            Assert.IsNull(result.Alert);
+        }
+
+        [Test]
+        public void GetInformation_FiveMemoryEventsLogged_ReturnsYellowAlertWithDescription()
+        {
+            // Five events with the same timestamp make the count trigger without any spread in
+            // time.
+            var currentValue = DateTime.Now.ToString();
+            var data = new List<string>();
+            data.Add(currentValue);
+            data.Add(currentValue);
+            data.Add(currentValue);
+            data.Add(currentValue);
+            data.Add(currentValue);
+
+            var mock = new Mock<IMemoryData>();
+            mock.Setup(d => d.GetEventAlertsMemory()).Returns(data);
+
+            business = new MemoryBusiness(mock.Object);
+            var result = business.GetInformation();
+            Assert.IsNotNull(result);
+            Assert.IsNotNull(result.Alert);
+            Assert.AreEqual(result.Alert.Type, "NonCritical");
+            Assert.IsNotNullOrEmpty(result.Alert.Description);
+            Assert.AreEqual(result.Alert.Description, "AlertMemory5x");
+        }
+
+        [Test]
+        public void GetInformation_OneMemoryEventDuringALongTime_ReturnsYellowAlertWithDescription()
+        {
+            var data = new List<string>();
+            var currentValue = DateTime.Now;
+            // Twelve events 15 seconds apart span 3 minutes (15 to 180 seconds after now), which
+            // drives the interval alert instead of the count one.
+            for (int i = 1; i <= 12; i++)
+                data.Add(currentValue.AddSeconds(15 * i).ToString());
+
+            var mock = new Mock<IMemoryData>();
+            mock.Setup(d => d.GetEventAlertsMemory()).Returns(data);
+
+            var business = new MemoryBusiness(mock.Object);
+            var result = business.GetInformation();
+            Assert.IsNotNull(result);
+            Assert.IsNotNull(result.Alert);
+            Assert.AreEqual(result.Alert.Type, "NonCritical");
+            Assert.IsNotNull(result.Alert.Description);
+            Assert.IsNotEmpty(result.Alert.Description);
+            // Contains is used because the description may hold other alert codes joined by
+            // commas.
+            Assert.True(result.Alert.Description.Contains("AlertMemoryInterval"), "Value: " + result.Alert.Description);
+        }
+
+        [Test]
+        public void GetInformation_FiveMemoryEventsOneMemoryEventDuringALongTime_ReturnsYellowAlertWithDescription()
+        {
+            var currentValue = DateTime.Now;
+            var firstList = new List<string>();
+            var data = new List<string>();
+            firstList.Add(currentValue.ToString());
+            firstList.Add(currentValue.ToString());
+            firstList.Add(currentValue.ToString());
+            firstList.Add(currentValue.ToString());
+            firstList.Add(currentValue.ToString());
+
+            for (int i = 1; i <= 12; i++)
+                data.Add(currentValue.AddSeconds(15 * i).ToString());
+
+            var mock = new Mock<IMemoryData>();
+            mock.Setup(d => d.GetEventAlertsMemory()).Returns(firstList);
+            // A second Setup on the same call replaces the first, so only this twelve-event list
+            // is returned; it still has to yield both codes in this order.
+            mock.Setup(d => d.GetEventAlertsMemory()).Returns(data);
+
+            business = new MemoryBusiness(mock.Object);
+            var result = business.GetInformation();
+            Assert.IsNotNull(result);
+            Assert.IsNotNull(result.Alert);
+            Assert.AreEqual(result.Alert.Type, "NonCritical");
+            Assert.IsNotNullOrEmpty(result.Alert.Description);
+            Assert.AreEqual(result.Alert.Description, "AlertMemory5x,AlertMemoryInterval");
+        }
+    }
+}
