@@ -3,6 +3,8 @@ using Business;
 
 namespace Business
 {
+    using Util;
+
     /// <summary>
     /// Class with methods to access online resources
     /// </summary>

@@ -11,7 +11,7 @@ namespace Business {
     /// </summary>
     public class AntiVirusBusiness : Business<List<Entity.AntiVirus>, IAntivirusData> {
         public AntiVirusBusiness() {
-            this.helper = new AntivirusData();
+            this.bk = new AntivirusData();
         }
 
         public AntiVirusBusiness(IAntivirusData avData) : base(avData) { ; }
@@ -21,7 +21,7 @@ namespace Business {
         /// </summary>
         /// <returns></returns>
         public override CustomFlagsEnum GetFlag() {
-            return CustomFlagsEnum.VirusScreen_SA_MENU;
+            return CustomFlagsEnum.Security_ShowVirusProtectionAlert_SA;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Business {
         public override List<AntiVirus> GetInformation() {
             List<AntiVirus> retorno = new List<AntiVirus>();
 
-            List<AntiVirus> antivirusData = helper.GetAntivirusData(); // A partir de uma camada de acesso a dados que busca a informação em algum local
+            List<AntiVirus> antivirusData = bk.GetAntivirusData(); // A partir de uma camada de acesso a dados que busca a informação em algum local
 
             AntiVirus att = null;
 

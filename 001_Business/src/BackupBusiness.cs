@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using Microsoft.Win32;
 using WindowsRegistry;
-using TaskSchdlr = TaskScheduler;
 using Business.DataAccess;
 using Business.DataAccess.Interfaces;
 using Entity;
@@ -30,7 +29,7 @@ namespace Business
 
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.BACKUP; ;
+            return CustomFlagsEnum.System_ShowBackupAlert_SA; ;
         }
 
         /// <summary>

@@ -10,6 +10,8 @@ using System.Linq;
 
 namespace Business
 {
+    using Util;
+
     public class ConfHistoryCriticalEvents
     {
         private const int PAGING_LENGH = 50;

@@ -11,10 +11,9 @@ namespace Business
     /// </summary>
     public class DeviceManagerBusiness : Business<List<DeviceManagerInfo>, DataAccess.Interfaces.IDeviceManagerData>
     {
-        private DeviceManagerData data;
         public DeviceManagerBusiness()
         {
-            data = new DeviceManagerData();
+            bk = new DeviceManagerData();
         }
         public DeviceManagerBusiness(DataAccess.Interfaces.IDeviceManagerData dmData) : base(dmData)
         {
@@ -22,16 +21,16 @@ namespace Business
         }
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.DEVICE_MANAGER;
+            return CustomFlagsEnum.Checkup_ShowDeviceManagerAlert_SA;
         }
 
         /// <summary>
         /// Get main alert based on a list of existing alerts
         /// </summary>
         /// <param name="alerts">List of alert objects</param>
-        public override Alert GetMainAlert(List<Alert> alerts)
+        public override Entity.Alert GetMainAlert(List<Entity.Alert> alerts)
         {
-            Alert mainAlert;
+            Entity.Alert mainAlert;
             var deviceManagerInfoList = GetInformation();
             mainAlert = null;
 
@@ -54,7 +53,7 @@ namespace Business
         public override List<DeviceManagerInfo> GetInformation()
         {
             // Alerts are rebuilt on every call, so each entry gets a fresh Alert object.
-            List<DeviceManagerInfo> deviceManagers = data.GetDeviceManager();
+            List<DeviceManagerInfo> deviceManagers = bk.GetDeviceManager();
 
             foreach (DeviceManagerInfo deviceManager in deviceManagers)
             {
@@ -72,9 +71,9 @@ namespace Business
         {
             // Every device entry gets the same alert content; identity comes from the fixed Id
             // "DeviceManager", which is the value GetMainAlert matches against.
-            Alert alert = new Alert();
+            Entity.Alert alert = new Entity.Alert();
 
-            alert = new Alert()
+            alert = new Entity.Alert()
             {
                 Id = "DeviceManager",
                 Title = "DeviceManagerAlert",

@@ -43,7 +43,7 @@ namespace Business
             return null;
         }
 
-        public override Alert GetMainAlert(List<Alert> alerts)
+        public override Entity.Alert GetMainAlert(List<Entity.Alert> alerts)
         {
             return null;
         }

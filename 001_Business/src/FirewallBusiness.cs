@@ -5,10 +5,11 @@ using System.Management;
 using Business.DataAccess;
 using Business.DataAccess.Interfaces;
 using Entity;
-using Entity.Factory;
 
 namespace Business
 {
+    using Util;
+
     /// <summary>
     /// Supplies the firewall state to the app as a list of FirewallInfo, which holds at most the
     /// one entry that should be reported unless nothing reports as installed.
@@ -17,25 +18,25 @@ namespace Business
     {
         public FirewallBusiness() 
         {
-            BusinessStore = new FirewallData();
+            bk = new FirewallData();
         }
         public FirewallBusiness(IFirewallData data) : base(data) 
         {
         }
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.FirewallEnabled;
+            return CustomFlagsEnum.Security_ShowFirewallAlert_SA;
         }
         /// <summary>
         /// Returns the alert for the first reported firewall, or null when the list is empty, that
         /// entry has no alert, or the caller's list already holds an alert with the same Id and a
         /// RemindMeType of 0 or more.
         /// </summary>
-        public override Alert GetMainAlert(List<Alert> alerts)
+        public override Entity.Alert GetMainAlert(List<Entity.Alert> alerts)
         {
             var firewallInfoList = GetInformation();
 
-            Alert ret = null;
+            Entity.Alert ret = null;
 
             // The count and null checks keep an empty or alert-less result from reaching the
             // lookup below.
@@ -122,7 +123,7 @@ namespace Business
             // the query succeeds.
             try
             {
-                bool fireWallEnabled = BusinessStore.FireWallEnabled();
+                bool fireWallEnabled = bk.FireWallEnabled();
 
                 FirewallInfo firewallWindows = new FirewallInfo();
 
@@ -186,15 +187,15 @@ namespace Business
         /// </summary>
         /// <param name="firewall"></param>
         /// <returns></returns>
-        public Alert GetAlert(FirewallInfo firewall)
+        public Entity.Alert GetAlert(FirewallInfo firewall)
         {
             // Only an Enabled value of exactly "false" produces an alert. Any other value returns
             // null.
-            Alert a = null;
+            Entity.Alert a = null;
 
             if (firewall.Enabled.Equals("false"))
             {
-                a = new Alert();
+                a = new Entity.Alert();
                 // These are key strings, such as resource and screen names, rather than display
                 // text. Id is the value that GetMainAlert checks against existing alerts.
                 a.Id = "FirewallPerformance";

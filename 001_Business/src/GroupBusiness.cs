@@ -2,6 +2,8 @@ using System.Management;
 
 namespace Business
 {
+    using Util;
+
     public static class GroupBusiness
     {
         /// <summary>

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Management;
 using Util;
 using Entity;
-using PostSharp.Extensibility;
-using PostSharp.Laos;
 
 namespace Business
 {

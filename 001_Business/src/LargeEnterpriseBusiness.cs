@@ -15,8 +15,6 @@ namespace Business
     {
         #region Attributes
 
-        private ILargeEnterpriseData data;
-
         private static LargeEnterpriseInfo leInfo = null;
 
         private bool hasLERegistry = false;
@@ -26,7 +24,7 @@ namespace Business
         #region Constructors
         public LargeEnterpriseBusiness()
         {
-            this.data = new LargeEnterpriseData();
+            this.bk = new LargeEnterpriseData();
         }
 
         public LargeEnterpriseBusiness(ILargeEnterpriseData data)
@@ -101,18 +99,18 @@ namespace Business
         /// </summary>
         public override LargeEnterpriseInfo GetInformation()
         {
-            string largeEnterpriseFolder = data.GetCustomFolder();
+            string largeEnterpriseFolder = bk.GetCustomFolder();
 
             // Create an LE object.
             LargeEnterpriseInfo largeEnterprise = new LargeEnterpriseInfo();
 
             // 1. Pega as informações de Custom Flags
-            largeEnterprise.customFlags = data.GetCustomFlags(largeEnterprise, ref this.hasLERegistry);
+            largeEnterprise.customFlags = bk.GetCustomFlags(largeEnterprise, ref this.hasLERegistry);
 
             // Verifica se o custom menu está habilitado.
             if (!string.IsNullOrEmpty(largeEnterpriseFolder))
             {
-                largeEnterprise.customMenu = data.GetCustomMenuInfo(largeEnterpriseFolder);
+                largeEnterprise.customMenu = bk.GetCustomMenuInfo(largeEnterpriseFolder);
             }
 
             return largeEnterprise;
@@ -189,7 +187,7 @@ namespace Business
                 }
 
                 // Status data is deleted when the status view is disabled.
-                if (!IsFlagEnabled(flags, CustomFlagsEnum.ShowStatus))
+                if (!IsFlagEnabled(flags, CustomFlagsEnum.Settings_ShowStatus))
                 {
                     StatusBusiness statusBusiness = new StatusBusiness();
                     statusBusiness.Delete();
@@ -216,59 +214,59 @@ namespace Business
                 new Dictionary<CustomFlagsEnum, List<CustomFlagsEnum>>();
 
             List<CustomFlagsEnum> listSystem = new List<CustomFlagsEnum>();
-            listSystem.Add(CustomFlagsEnum.AlertHDSpace);
-            listSystem.Add(CustomFlagsEnum.ScreenAlertHDSpace);
-            listSystem.Add(CustomFlagsEnum.AlertMemory);
-            listSystem.Add(CustomFlagsEnum.ScreenAlertMemory);
-            listSystem.Add(CustomFlagsEnum.AlertBackup);
-            listSystem.Add(CustomFlagsEnum.ScreenAlertBackup);
-            listSystem.Add(CustomFlagsEnum.AlertRecovery);
-            listSystem.Add(CustomFlagsEnum.ScreenAlertRecovery);
-            listSystem.Add(CustomFlagsEnum.AlertSoftwareUpdates);
-            listSystem.Add(CustomFlagsEnum.ScreenAlertSoftwareUpdates);
-            listSystem.Add(CustomFlagsEnum.AlertBattery);
-            listSystem.Add(CustomFlagsEnum.ScreenAlertBattery);
-            listSystem.Add(CustomFlagsEnum.HardwareScan);
-            listSystem.Add(CustomFlagsEnum.AlertHddHealth);
+            listSystem.Add(CustomFlagsEnum.System_ShowStorageDevices);
+            listSystem.Add(CustomFlagsEnum.System_ShowStorageDeviceAlert_SA);
+            listSystem.Add(CustomFlagsEnum.System_ShowMemory);
+            listSystem.Add(CustomFlagsEnum.System_ShowMemoryAlert_SA);
+            listSystem.Add(CustomFlagsEnum.System_ShowBackup);
+            listSystem.Add(CustomFlagsEnum.System_ShowBackupAlert_SA);
+            listSystem.Add(CustomFlagsEnum.System_ShowRecoveryMedia);
+            listSystem.Add(CustomFlagsEnum.System_ShowRecoveryMediaAlert_SA);
+            listSystem.Add(CustomFlagsEnum.System_ShowSoftwareUpdates);
+            listSystem.Add(CustomFlagsEnum.System_ShowSoftwareUpdateAlert_SA);
+            listSystem.Add(CustomFlagsEnum.System_ShowBattery);
+            listSystem.Add(CustomFlagsEnum.System_ShowBatteryAlert_SA);
+            listSystem.Add(CustomFlagsEnum.System_ShowHardwareScan);
+            listSystem.Add(CustomFlagsEnum.System_ShowHddHealthAlert);
 
-            hierarchyDict.Add(CustomFlagsEnum.TabSystem, listSystem);
+            hierarchyDict.Add(CustomFlagsEnum.System_ShowSystem, listSystem);
 
             List<CustomFlagsEnum> listSecurity
                         = new List<CustomFlagsEnum>();
 
-            listSecurity.Add(CustomFlagsEnum.AlertVirusProtection);
-            listSecurity.Add(CustomFlagsEnum.ScreenAlertVirusProtection);
-            listSecurity.Add(CustomFlagsEnum.ISecurityNotification);
-            listSecurity.Add(CustomFlagsEnum.AlertFirewall);
-            listSecurity.Add(CustomFlagsEnum.ScreenAlertFirewall);
-            listSecurity.Add(CustomFlagsEnum.ISecurityInstallUpgradeLinks);
-            listSecurity.Add(CustomFlagsEnum.ISecurityPortalLink);
+            listSecurity.Add(CustomFlagsEnum.Security_ShowVirusProtection);
+            listSecurity.Add(CustomFlagsEnum.Security_ShowVirusProtectionAlert_SA);
+            listSecurity.Add(CustomFlagsEnum.Security_ShowNotification);
+            listSecurity.Add(CustomFlagsEnum.Security_ShowFirewall);
+            listSecurity.Add(CustomFlagsEnum.Security_ShowFirewallAlert_SA);
+            listSecurity.Add(CustomFlagsEnum.Security_ShowInstallUpgradeLinks);
+            listSecurity.Add(CustomFlagsEnum.Security_ShowPortalLink);
 
 
-            hierarchyDict.Add(CustomFlagsEnum.TabSecurity, listSecurity);
+            hierarchyDict.Add(CustomFlagsEnum.Security_ShowSecurity, listSecurity);
 
             List<CustomFlagsEnum> listHelp
                         = new List<CustomFlagsEnum>();
 
-            listHelp.Add(CustomFlagsEnum.AlertHelpDiagnostics);
-            listHelp.Add(CustomFlagsEnum.ScreenAlertHelpDiagnostics);
-            listHelp.Add(CustomFlagsEnum.AlertDeviceManager);
-            listHelp.Add(CustomFlagsEnum.ScreenAlertDeviceManager);
+            listHelp.Add(CustomFlagsEnum.Checkup_ShowHardwareScan);
+            listHelp.Add(CustomFlagsEnum.Checkup_ShowHardwareScanAlert_SA);
+            listHelp.Add(CustomFlagsEnum.Checkup_ShowDeviceManager);
+            listHelp.Add(CustomFlagsEnum.Checkup_ShowDeviceManagerAlert_SA);
 
 
-            hierarchyDict.Add(CustomFlagsEnum.TabHelp, listHelp);
+            hierarchyDict.Add(CustomFlagsEnum.Checkup_ShowCheckup, listHelp);
 
             List<CustomFlagsEnum> listWarranty
                         = new List<CustomFlagsEnum>();
 
-            listWarranty.Add(CustomFlagsEnum.ExtendedWarrantyAvailability);
-            listWarranty.Add(CustomFlagsEnum.AlertWarranty);
-            listWarranty.Add(CustomFlagsEnum.ScreenAlertWarranty);
-            listWarranty.Add(CustomFlagsEnum.ExtendedWarrantyPortalLink);
-            listWarranty.Add(CustomFlagsEnum.AlertProductRegistration);
-            listWarranty.Add(CustomFlagsEnum.ScreenAlertProductRegistration);
+            listWarranty.Add(CustomFlagsEnum.Support_ShowExtendedWarranty);
+            listWarranty.Add(CustomFlagsEnum.Support_ShowWarranty);
+            listWarranty.Add(CustomFlagsEnum.Support_ShowWarrantyAlert_SA);
+            listWarranty.Add(CustomFlagsEnum.Support_ShowExtendedWarrantyPortalLink);
+            listWarranty.Add(CustomFlagsEnum.Support_ShowProductRegistration);
+            listWarranty.Add(CustomFlagsEnum.Support_ShowProductRegistrationAlert_SA);
 
-            hierarchyDict.Add(CustomFlagsEnum.TabWarranty, listWarranty);
+            hierarchyDict.Add(CustomFlagsEnum.Support_ShowSupport, listWarranty);
 
 
             return hierarchyDict;
@@ -282,38 +280,38 @@ namespace Business
             Dictionary<CustomFlagsEnum, CustomFlagsEnum> hierarchyDict =
                 new Dictionary<CustomFlagsEnum, CustomFlagsEnum>
                 {
-                    { CustomFlagsEnum.AlertHDSpace, CustomFlagsEnum.ScreenAlertHDSpace },
-                    { CustomFlagsEnum.AlertMemory, CustomFlagsEnum.ScreenAlertMemory },
-                    { CustomFlagsEnum.AlertBackup, CustomFlagsEnum.ScreenAlertBackup },
-                    { CustomFlagsEnum.AlertRecovery, CustomFlagsEnum.ScreenAlertRecovery },
-                    { CustomFlagsEnum.AlertSoftwareUpdates, CustomFlagsEnum.ScreenAlertSoftwareUpdates },
-                    { CustomFlagsEnum.AlertBattery, CustomFlagsEnum.ScreenAlertBattery },
-                    { CustomFlagsEnum.AlertVirusProtection, CustomFlagsEnum.ScreenAlertVirusProtection },
-                    { CustomFlagsEnum.AlertFirewall, CustomFlagsEnum.ScreenAlertFirewall },
-                    { CustomFlagsEnum.AlertHelpDiagnostics, CustomFlagsEnum.ScreenAlertHelpDiagnostics },
-                    { CustomFlagsEnum.AlertDeviceManager, CustomFlagsEnum.ScreenAlertDeviceManager },
-                    { CustomFlagsEnum.AlertWarranty, CustomFlagsEnum.ScreenAlertWarranty },
-                    { CustomFlagsEnum.AlertProductRegistration, CustomFlagsEnum.ScreenAlertProductRegistration }
+                    { CustomFlagsEnum.System_ShowStorageDevices, CustomFlagsEnum.System_ShowStorageDeviceAlert_SA },
+                    { CustomFlagsEnum.System_ShowMemory, CustomFlagsEnum.System_ShowMemoryAlert_SA },
+                    { CustomFlagsEnum.System_ShowBackup, CustomFlagsEnum.System_ShowBackupAlert_SA },
+                    { CustomFlagsEnum.System_ShowRecoveryMedia, CustomFlagsEnum.System_ShowRecoveryMediaAlert_SA },
+                    { CustomFlagsEnum.System_ShowSoftwareUpdates, CustomFlagsEnum.System_ShowSoftwareUpdateAlert_SA },
+                    { CustomFlagsEnum.System_ShowBattery, CustomFlagsEnum.System_ShowBatteryAlert_SA },
+                    { CustomFlagsEnum.Security_ShowVirusProtection, CustomFlagsEnum.Security_ShowVirusProtectionAlert_SA },
+                    { CustomFlagsEnum.Security_ShowFirewall, CustomFlagsEnum.Security_ShowFirewallAlert_SA },
+                    { CustomFlagsEnum.Checkup_ShowHardwareScan, CustomFlagsEnum.Checkup_ShowHardwareScanAlert_SA },
+                    { CustomFlagsEnum.Checkup_ShowDeviceManager, CustomFlagsEnum.Checkup_ShowDeviceManagerAlert_SA },
+                    { CustomFlagsEnum.Support_ShowWarranty, CustomFlagsEnum.Support_ShowWarrantyAlert_SA },
+                    { CustomFlagsEnum.Support_ShowProductRegistration, CustomFlagsEnum.Support_ShowProductRegistrationAlert_SA }
                 };
 
             return hierarchyDict;
         }
 
         /// <summary>
-        /// StatisticsEvritra and ShowWelcome are included when a full update is requested or when
-        /// policy enforces that flag.
+        /// Settings_CollectAnonymousStatistics and Settings_ShowWelcomeScreen are included when a
+        /// full update is requested or when policy enforces that flag.
         /// </summary>
         public List<CustomFlagsEnum> CreateSettingsFlags(bool updatePreferences, long policies)
         {
             List<CustomFlagsEnum> listReturn = new List<CustomFlagsEnum>();
 
             if (updatePreferences ||
-                IsFlagEnabled(policies, CustomFlagsEnum.StatisticsEvritra))
-                listReturn.Add(CustomFlagsEnum.StatisticsEvritra);
+                IsFlagEnabled(policies, CustomFlagsEnum.Settings_CollectAnonymousStatistics))
+                listReturn.Add(CustomFlagsEnum.Settings_CollectAnonymousStatistics);
 
             if (updatePreferences ||
-                IsFlagEnabled(policies, CustomFlagsEnum.ShowWelcome))
-                listReturn.Add(CustomFlagsEnum.ShowWelcome);
+                IsFlagEnabled(policies, CustomFlagsEnum.Settings_ShowWelcomeScreen))
+                listReturn.Add(CustomFlagsEnum.Settings_ShowWelcomeScreen);
 
             return listReturn;
         }
@@ -380,46 +378,46 @@ namespace Business
 
             switch (flag)
             {
-                case CustomFlagsEnum.ScreenAlertHDSpace:
+                case CustomFlagsEnum.System_ShowStorageDeviceAlert_SA:
                     profileKey = "AlertHDFreeSpace";
                     break;
-                case CustomFlagsEnum.ScreenAlertMemory:
+                case CustomFlagsEnum.System_ShowMemoryAlert_SA:
                     profileKey = "AlertMemoryPerformance";
                     break;
-                case CustomFlagsEnum.ScreenAlertBackup:
+                case CustomFlagsEnum.System_ShowBackupAlert_SA:
                     profileKey = "AlertBackupPerformance";
                     break;
-                case CustomFlagsEnum.ScreenAlertRecovery:
+                case CustomFlagsEnum.System_ShowRecoveryMediaAlert_SA:
                     profileKey = "AlertRecoveryMediaPerformance";
                     break;
-                case CustomFlagsEnum.ScreenAlertSoftwareUpdates:
+                case CustomFlagsEnum.System_ShowSoftwareUpdateAlert_SA:
                     profileKey = "AlertSoftwareUpdatePerformance_WU|AlertSoftwareUpdatePerformance_TVSU";
                     break;
-                case CustomFlagsEnum.ScreenAlertBattery:
+                case CustomFlagsEnum.System_ShowBatteryAlert_SA:
                     profileKey = "AlertBatteryPerformance";
                     break;
-                case CustomFlagsEnum.ScreenAlertVirusProtection:
+                case CustomFlagsEnum.Security_ShowVirusProtectionAlert_SA:
                     profileKey = "AlertVirusProtectionPerformance";
                     break;
-                case CustomFlagsEnum.ScreenAlertFirewall:
+                case CustomFlagsEnum.Security_ShowFirewallAlert_SA:
                     profileKey = "AlertFirewallPerformance";
                     break;
-                case CustomFlagsEnum.ScreenAlertHelpDiagnostics:
+                case CustomFlagsEnum.Checkup_ShowHardwareScanAlert_SA:
                     profileKey = "AlertDiagnosticPerformance";
                     break;
-                case CustomFlagsEnum.ScreenAlertDeviceManager:
+                case CustomFlagsEnum.Checkup_ShowDeviceManagerAlert_SA:
                     profileKey = "AlertDeviceManager";
                     break;
-                case CustomFlagsEnum.ScreenAlertWarranty:
+                case CustomFlagsEnum.Support_ShowWarrantyAlert_SA:
                     profileKey = "AlertWarrantyPerformance";
                     break;
-                case CustomFlagsEnum.ScreenAlertProductRegistration:
+                case CustomFlagsEnum.Support_ShowProductRegistrationAlert_SA:
                     profileKey = "AlertProductRegistrationPerformance";
                     break;
-                case CustomFlagsEnum.StatisticsEvritra:
+                case CustomFlagsEnum.Settings_CollectAnonymousStatistics:
                     profileKey = "AlertStatisticsEvritra";
                     break;
-                case CustomFlagsEnum.ShowWelcome:
+                case CustomFlagsEnum.Settings_ShowWelcomeScreen:
                     profileKey = "ShowWelcome";
                     break;
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Entity;
 using Business.DataAccess;
-using System.Management.Automation;
 using System.Management;
 
 namespace Business
@@ -47,7 +46,7 @@ namespace Business
         #region Interface Methods
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.Memory;
+            return CustomFlagsEnum.System_ShowMemoryAlert_SA;
         }
 
         public override MemoryInfo GetInformation()
@@ -55,7 +54,7 @@ namespace Business
             MemoryInfo memoryInfo = new MemoryInfo();
             List<PhysicalMemoryArrayInfo> lstPhysicalMemoryArray = bk.GetPhysicalMemoryArrays().ToList();
             // On 32-bit the WMI maximum can exceed what is addressable, so both limits are capped.
-            if (GetCPUArchitecture() == CPUArchitectureEnum.x86)
+            if (GetCPUArchitecture() == CPUArchitectureEnum.OS_32_Bits)
             {
                 memoryInfo.maxMemory = MAXIMUM_MEMORY_VALUE_32_BITS;
                 memoryInfo.maxSlotMemory = MAXIMUM_MEMORY_VALUE_32_BITS;
@@ -78,10 +77,10 @@ namespace Business
         /// Returns the memory alert only if no existing alert with the same Id has a reminder set
         /// (RemindMeType &gt; -1). This runs a full GetInformation each time.
         /// </summary>
-        public override Alert GetMainAlert(List<Alert> alerts)
+        public override Entity.Alert GetMainAlert(List<Entity.Alert> alerts)
         {
             MemoryInfo mi = GetInformation();
-            Alert a = null;
+            Entity.Alert a = null;
             if (mi != null && mi.Alert != null && !alerts.Any(x => x.RemindMeType > -1 && x.Id == mi.Alert.Id))
             {
                 a = mi.Alert;
@@ -182,9 +181,9 @@ namespace Business
         /// Method to get the Alerts List
         /// </summary>
         /// <returns>Alert List</returns>
-        private Alert GetAlerts()
+        private Entity.Alert GetAlerts()
         {
-            Alert alert = null;
+            Entity.Alert alert = null;
             List<string> lstResult = bk.GetEventAlertsMemory().ToList();
             DateTime lastAlertEventDate = DateTime.Now;
             TimeSpan deltaSeconds;
@@ -206,7 +205,7 @@ namespace Business
             // The count threshold uses every event; j only changes the description.
             if (lstResult.Count >= 5)
             {
-                alert = new Alert();
+                alert = new Entity.Alert();
                 alert.Id = "MemoryPerfomance";
                 alert.Title = "AlertMemoryTitle";
                 alert.Description = "";

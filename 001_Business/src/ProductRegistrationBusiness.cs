@@ -5,23 +5,19 @@ using System.Reflection;
 using System.Management;
 using System.Diagnostics;
 using System.IO;
-using LenovoModernCore.Diagnostic.IR;
 using System.Globalization;
 using System.Net;
-using LenovoModernCore.OriginalInstalledApps;
-using LenovoModernCore;
 using WindowsRegistry;
 using ManageItem = Lenovo.TVT.CustomerFeedback.Manager.ManageItem;
-using Lenovo.TVT.Device.Model.Common;
 using Lenovo.TVT.CustomerFeedback.Manager;
-using LenovoModernCore.OtherApps;
-using Lenovo.TVT.Device.Model;
 using Entity;
 using Business.DataAccess.Interfaces;
 using Business.DataAccess;
 
 namespace Business
 {
+    using Util;
+
     /// <summary>
     /// Holds the registration date, cached in settings, for this machine's serial number and turns
     /// a missing date into one non-critical alert.
@@ -36,7 +32,7 @@ namespace Business
         
         public ProductRegistrationBusiness() : base()
         {
-            this.data = new ProductRegistrationData();
+            this.bk = new ProductRegistrationData();
             this.forced = false;
         }
 
@@ -46,7 +42,7 @@ namespace Business
 
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.Registration;
+            return CustomFlagsEnum.Support_ShowProductRegistrationAlert_SA;
         }
 
         /// <summary>
@@ -68,9 +64,9 @@ namespace Business
             return !isValidOnThisCulture && base.IsValid();
         }
 
-        public override Alert GetMainAlert(List<Alert> alerts)
+        public override Entity.Alert GetMainAlert(List<Entity.Alert> alerts)
         {
-            Alert mainAlert;
+            Entity.Alert mainAlert;
             var productRegistrationInfo = this.GetInformation();
             mainAlert = null;
             //if alerts contains any registration alert... we don't need send this possible one
@@ -95,7 +91,7 @@ namespace Business
                                                         !cachedDate.HasValue))
             {
                 information.RegistrationDate =
-                    data.GetMachineRegistrationDate(InitialValuesBusiness.GetSerialNumber());
+                    bk.GetMachineRegistrationDate(InitialValuesBusiness.GetSerialNumber());
                 // An empty server answer leaves the cached setting untouched, so a failed lookup
                 // does not erase a date saved earlier.
                 if (!String.IsNullOrEmpty(information.RegistrationDate))
@@ -123,9 +119,9 @@ namespace Business
         /// Returns null when a registration date is present. Otherwise it checks, in order, the
         /// server-registered flag, the connection, then the server status.
         /// </summary>
-        protected Alert GetAlert(ProductRegistrationInfo info)
+        protected Entity.Alert GetAlert(ProductRegistrationInfo info)
         {
-            Alert alert = null;
+            Entity.Alert alert = null;
             if (String.IsNullOrEmpty(info.RegistrationDate))
             {
                 string imeiAlreadyRegServerStr = (new SettingsBusiness()).GetSettingsValue("ProductRegistrationAlreadyRegistered");
@@ -141,13 +137,13 @@ namespace Business
                 }
                 else
                 {
-                    if (!data.IsConnectedToInternet())
+                    if (!bk.IsConnectedToInternet())
                     {
                         alert = CreateNonCritalAlert("ProductRegistrationNotConnectedAlert");
                     }
                     else
                     {
-                        var status = data.GetOnlineRegisterResponseStatus(InitialValuesBusiness.GetSerialNumber());
+                        var status = bk.GetOnlineRegisterResponseStatus(InitialValuesBusiness.GetSerialNumber());
                         // Only a 503 status is reported as a server outage; every other status is
                         // reported as not registered.
                         if (status == HttpStatusCode.ServiceUnavailable)
@@ -165,9 +161,9 @@ namespace Business
         /// Every variant shares one Id, so GetMainAlert matches them as the same alert whichever
         /// description they carry.
         /// </summary>
-        private Alert CreateNonCritalAlert(string  description)
+        private Entity.Alert CreateNonCritalAlert(string  description)
         {
-            return new Alert()
+            return new Entity.Alert()
             {
                 Id = "ProductRegistrationPerformance", 
                 Title = "ProductRegistrationAlertTitle",
@@ -193,7 +189,7 @@ namespace Business
             string REGISTRATION_WEB_PAGE_URI = "http://www.registration.example/registration/index.html";
             if (IsWindows8())
             {
-                if (this.data.MetroAppInstaled())
+                if (this.bk.MetroAppInstaled())
                 {
                     Process process = new Process
                     {
@@ -205,7 +201,7 @@ namespace Business
             }
             string PROGRAMFILES_KEY;
             // On 64-bit machines the tool is looked up under the 32-bit Program Files folder.
-            if (GetCPUArchitecture() == CPUArchitectureEnum.arch64)
+            if (GetCPUArchitecture() == CPUArchitectureEnum.OS_64_Bits)
                 PROGRAMFILES_KEY = "PROGRAMFILES(X86)";
             else
                 PROGRAMFILES_KEY = "PROGRAMFILES";

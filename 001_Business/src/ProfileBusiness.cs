@@ -15,7 +15,7 @@ namespace Business
         /// </summary>
         public ProfileBusiness() : base()
         {
-            this.data = new ProfileData();
+            this.bk = new ProfileData();
         }
         
         public ProfileBusiness(IProfileData data) : base(data) { }
@@ -24,23 +24,23 @@ namespace Business
         {
             // The new ProfileInfo is always replaced by the data layer's result.
             ProfileInfo information = new ProfileInfo();
-            information = data.GetInformation();
+            information = bk.GetInformation();
             return information;
         }
 
         public string GetProfileValue(string key)
         {
-            return data.GetProfileValue(key);
+            return bk.GetProfileValue(key);
         }
 
         public void SetProfileValue(string key, string value)
         {
-            data.SetProfileValue(key, value);
+            bk.SetProfileValue(key, value);
         }
 
         public void SaveProfileInfo(ProfileInfo profile)
         {
-            data.SaveProfileInfo(profile);
+            bk.SaveProfileInfo(profile);
         }
     }
 }

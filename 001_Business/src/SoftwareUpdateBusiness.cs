@@ -5,6 +5,8 @@ using System.Management;
 
 namespace Business
 {
+    using Util;
+
     /// <summary>
     /// Responsavel por regras de negócio ligadas ao componente de atualização de software
     /// </summary>
@@ -32,7 +34,7 @@ namespace Business
         /// <returns>A flag do componente</returns>
         public override Entity.CustomFlagsEnum GetFlag()
         {
-            return Entity.CustomFlagsEnum.Windows_Update;
+            return Entity.CustomFlagsEnum.System_ShowSoftwareUpdateAlert_SA;
         }
 
         /// <summary>

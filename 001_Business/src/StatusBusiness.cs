@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 
 using Business.Alert;
-using System.Windows;
 using Business.DataAccess.Interfaces;
 using Business.DataAccess;
 

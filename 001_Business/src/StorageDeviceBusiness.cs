@@ -25,7 +25,7 @@ namespace Business
         /// </summary>
         public StorageDeviceBusiness()
         {
-            this.dataBase = new StorageDeviceData();
+            this.bk = new StorageDeviceData();
         }
 
         public StorageDeviceBusiness(IStorageDeviceData data)
@@ -35,7 +35,7 @@ namespace Business
 
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.CustomFlag11;
+            return CustomFlagsEnum.System_ShowStorageDevices;
         }
 
         public override List<StorageDeviceInfo> GetInformation()
@@ -51,7 +51,7 @@ namespace Business
         /// </summary>
         public List<StorageDeviceInfo> CheckForVisibles(List<StorageDeviceInfo> list)
         {
-            Alert alertToShow = null;
+            Entity.Alert alertToShow = null;
 
             if (list != null && list.Count > 0)
             {
@@ -93,10 +93,10 @@ namespace Business
         /// Re-queries WMI on every call. Returns the first critical alert not already covered by a
         /// reminder (RemindMeType &gt; -1), or else the first such non-critical alert, or null.
         /// </summary>
-        public override Alert GetMainAlert(List<Alert> alerts)
+        public override Entity.Alert GetMainAlert(List<Entity.Alert> alerts)
         {
             List<StorageDeviceInfo> storageDevices = this.GetInformation();
-            Alert hdCriticalAlert = null;
+            Entity.Alert hdCriticalAlert = null;
             Boolean breakLoop = false;
 
             if (storageDevices != null && storageDevices.Count > 0)
@@ -140,7 +140,7 @@ namespace Business
             {
                 // A ManagementException anywhere in the loop drops every device, including any
                 // already collected.
-                List<StorageDeviceInfo> lstDeviceList = dataBase.GetStorageDevice();
+                List<StorageDeviceInfo> lstDeviceList = bk.GetStorageDevice();
 
                 foreach (StorageDeviceInfo item in lstDeviceList)
                 {
@@ -167,7 +167,7 @@ namespace Business
             bool bIsC = false;
             try
             {
-                List<LogicalDiskInfo> lstVolumes = dataBase.GetLogicalDisk(diskDrive);
+                List<LogicalDiskInfo> lstVolumes = bk.GetLogicalDisk(diskDrive);
                 foreach (LogicalDiskInfo item in lstVolumes)
                 {
                     // Volumes without a file system are skipped and count toward neither the total
@@ -212,7 +212,7 @@ namespace Business
             List<SystemVolumeInfo> lstVolumes = new List<SystemVolumeInfo>();
             try
             {
-                foreach (SystemVolumeInfo item in dataBase.GetVolumes())
+                foreach (SystemVolumeInfo item in bk.GetVolumes())
                 {
                     SystemVolumeInfo volume = item;
                     lstVolumes.Add(volume);
@@ -239,9 +239,9 @@ namespace Business
             return result;
         }
 
-        public Alert GetAlert(LogicalDiskInfo logicalDisk)
+        public Entity.Alert GetAlert(LogicalDiskInfo logicalDisk)
         {
-            Alert objAlert = null;
+            Entity.Alert objAlert = null;
             if (logicalDisk != null && logicalDisk.VolumeName != null && !logicalDisk.VolumeName.Equals("EVRITRA_RECOVERY"))
             {
                 // A Size of 0 with FreeSpace above 0 gives Infinity, which raises no alert. 0/0

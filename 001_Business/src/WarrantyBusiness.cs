@@ -20,7 +20,7 @@ namespace Business
         /// </summary>
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.WarrantyAlert;
+            return CustomFlagsEnum.Support_ShowWarrantyAlert_SA;
         }
 
         /// <summary>

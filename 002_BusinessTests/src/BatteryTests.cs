@@ -250,7 +250,7 @@ namespace BusinessTests
                 BatterySoftwareInstaled = "true",
                 ID = "",
                 BatteryNo = "main",
-                Condition = BatteryStatusEnum.BatteryPoor,
+                Condition = BatteryStatusEnum.Poor,
                 DeviceName = "",
                 DesignCapacity = "-",
                 FullChargeCapacity = "-",
@@ -279,7 +279,7 @@ namespace BusinessTests
                 Assert.NotNull(info.Condition);
                 // Condition values are passed through unchanged; the alert type and its
                 // description key are derived from them.
-                Assert.AreEqual(info.Condition, BatteryStatusEnum.BatteryPoor);//0
+                Assert.AreEqual(info.Condition, BatteryStatusEnum.Poor);//0
                 Assert.NotNull(info.Alert);
                 Assert.AreEqual(info.Alert.Type, "Critical");
                 // The description is a key rather than display text, and must match exactly.
@@ -296,7 +296,7 @@ namespace BusinessTests
                 BatterySoftwareInstaled = "true",
                 ID = "",
                 BatteryNo = "main",
-                Condition = BatteryStatusEnum.BatteryFair,
+                Condition = BatteryStatusEnum.Fair,
                 DeviceName = "",
                 DesignCapacity = "-",
                 FullChargeCapacity = "-",
@@ -323,7 +323,7 @@ namespace BusinessTests
             {
                 Assert.NotNull(info);
                 Assert.NotNull(info.Condition);
-                Assert.AreEqual(info.Condition, BatteryStatusEnum.BatteryFair);//1
+                Assert.AreEqual(info.Condition, BatteryStatusEnum.Fair);//1
                 Assert.NotNull(info.Alert);
                 Assert.AreEqual(info.Alert.Type, "NonCritical");
                 Assert.AreEqual(info.Alert.Description, "BatteryConditionValueFair");
@@ -339,7 +339,7 @@ namespace BusinessTests
                 BatterySoftwareInstaled = "true",
                 ID = "",
                 BatteryNo = "main",
-                Condition = BatteryStatusEnum.BatteryGood,
+                Condition = BatteryStatusEnum.Good,
                 DeviceName = "",
                 DesignCapacity = "-",
                 FullChargeCapacity = "-",
@@ -376,7 +376,7 @@ namespace BusinessTests
             {
                 Assert.NotNull(info);
                 Assert.NotNull(info.Condition);
-                Assert.AreEqual(info.Condition, BatteryStatusEnum.BatteryGood);//2
+                Assert.AreEqual(info.Condition, BatteryStatusEnum.Good);//2
                 // A good condition with software installed and an original battery must produce no
                 // alert object at all, not an empty one.
                 Assert.Null(info.Alert);
@@ -393,7 +393,7 @@ namespace BusinessTests
                 BatterySoftwareInstaled = "true",
                 ID = "",
                 BatteryNo = "main",
-                Condition = BatteryStatusEnum.BatteryNotDetermined,
+                Condition = BatteryStatusEnum.Not_Determined,
                 DeviceName = "",
                 DesignCapacity = "-",
                 FullChargeCapacity = "-",
@@ -423,7 +423,7 @@ namespace BusinessTests
             {
                 Assert.NotNull(info);
                 Assert.NotNull(info.Condition);
-                Assert.AreEqual(info.Condition, BatteryStatusEnum.BatteryNotDetermined);//9
+                Assert.AreEqual(info.Condition, BatteryStatusEnum.Not_Determined);//9
                 Assert.NotNull(info.Alert);
                 Assert.AreEqual(info.Alert.Type, "NonCritical");
                 Assert.AreEqual(info.Alert.Description, "BatteryNotDetermined");
@@ -469,7 +469,7 @@ namespace BusinessTests
 
             Assert.NotNull(baseInfoBattery);
             CollectionAssert.IsNotEmpty(baseInfoBattery);
-            Assert.IsTrue(baseInfoBattery[0].Condition == BatteryStatusEnum.PrimaryDamaged);
+            Assert.IsTrue(baseInfoBattery[0].Condition == BatteryStatusEnum.Damage);
             Assert.IsNotNull(baseInfoBattery[0].Alert);
             Assert.IsTrue(baseInfoBattery[0].Alert.Type.Equals("Critical"));
         }
@@ -496,7 +496,7 @@ namespace BusinessTests
 
             Assert.NotNull(baseInfoBattery);
             CollectionAssert.IsNotEmpty(baseInfoBattery);
-            Assert.IsTrue(baseInfoBattery[0].Condition == BatteryStatusEnum.PrimaryWeak);
+            Assert.IsTrue(baseInfoBattery[0].Condition == BatteryStatusEnum.Weak);
             Assert.IsNotNull(baseInfoBattery[0].Alert);
             Assert.IsTrue(baseInfoBattery[0].Alert.Type.Equals("NonCritical"));
         }
@@ -523,7 +523,7 @@ namespace BusinessTests
 
             Assert.NotNull(baseInfoBattery);
             CollectionAssert.IsNotEmpty(baseInfoBattery);
-            Assert.IsTrue(baseInfoBattery[0].Condition == BatteryStatusEnum.PrimaryUnAuthorized);
+            Assert.IsTrue(baseInfoBattery[0].Condition == BatteryStatusEnum.Unauthorized);
             Assert.IsNotNull(baseInfoBattery[0].Alert);
             Assert.IsTrue(baseInfoBattery[0].Alert.Type.Equals("Critical"));
         }
@@ -551,7 +551,7 @@ namespace BusinessTests
 
             Assert.NotNull(baseInfoBattery);
             CollectionAssert.IsNotEmpty(baseInfoBattery);
-            Assert.IsTrue(baseInfoBattery[0].Condition == BatteryStatusEnum.PrimaryGood);
+            Assert.IsTrue(baseInfoBattery[0].Condition == BatteryStatusEnum.Normal);
             Assert.IsNull(baseInfoBattery[0].Alert);
         }
 
@@ -588,7 +588,7 @@ namespace BusinessTests
             // Index 1 is the second battery; the test relies on GetInformation returning at least
             // two entries whenever DUAL_BATTERY_SUPPORT is set, otherwise this indexing throws
             // rather than failing an assertion.
-            Assert.IsTrue(baseInfoBattery[1].Condition == BatteryStatusEnum.PrimaryGood);
+            Assert.IsTrue(baseInfoBattery[1].Condition == BatteryStatusEnum.Normal);
             Assert.IsNull(baseInfoBattery[1].Alert);
         }
 
@@ -620,9 +620,9 @@ namespace BusinessTests
 
             Assert.NotNull(baseInfoBattery);
             CollectionAssert.IsNotEmpty(baseInfoBattery);
-            // The second battery is still reported with the PrimaryDamaged condition value, so
+            // The second battery is still reported with the Damage condition value, so
             // these tests pin down that one enum value is shared by both battery slots.
-            Assert.IsTrue(baseInfoBattery[1].Condition == BatteryStatusEnum.PrimaryDamaged);
+            Assert.IsTrue(baseInfoBattery[1].Condition == BatteryStatusEnum.Damage);
             Assert.IsNotNull(baseInfoBattery[1].Alert);
             Assert.IsTrue(baseInfoBattery[1].Alert.Type.Equals("Critical"));
         }
@@ -651,9 +651,9 @@ namespace BusinessTests
 
             Assert.NotNull(baseInfoBattery);
             CollectionAssert.IsNotEmpty(baseInfoBattery);
-            // A weak second battery maps to PrimaryWeak with a NonCritical alert, the same as the
+            // A weak second battery maps to Weak with a NonCritical alert, the same as the
             // single-battery weak case.
-            Assert.IsTrue(baseInfoBattery[1].Condition == BatteryStatusEnum.PrimaryWeak);
+            Assert.IsTrue(baseInfoBattery[1].Condition == BatteryStatusEnum.Weak);
             Assert.IsNotNull(baseInfoBattery[1].Alert);
             Assert.IsTrue(baseInfoBattery[1].Alert.Type.Equals("NonCritical"));
         }
@@ -683,7 +683,7 @@ namespace BusinessTests
 
             Assert.NotNull(baseInfoBattery);
             CollectionAssert.IsNotEmpty(baseInfoBattery);
-            Assert.IsTrue(baseInfoBattery[1].Condition == BatteryStatusEnum.PrimaryUnAuthorized);
+            Assert.IsTrue(baseInfoBattery[1].Condition == BatteryStatusEnum.Unauthorized);
             Assert.IsNotNull(baseInfoBattery[1].Alert);
             Assert.IsTrue(baseInfoBattery[1].Alert.Type.Equals("Critical"));
         }

@@ -28,7 +28,7 @@ namespace BusinessTests
             // getter. Any other getter returns null from the loose mock.
             dataMoq.Setup(d => d.IsThinkPad()).Returns(true);
             dataMoq.Setup(d => d.IsEdge()).Returns(false);
-            dataMoq.Setup(d => d.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintValidityThink);
+            dataMoq.Setup(d => d.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
             var fingerprintInfo = new FingerprintInfo { HasFingerprint = true, PathSoftware = "executable" };
             dataMoq.Setup(d => d.GetFingerPrintSoftwarePathForThinkValidity()).Returns(fingerprintInfo);
             // The business object is rebuilt on the mock so that no real hardware or registry
@@ -57,7 +57,7 @@ namespace BusinessTests
             // Edge with the Authentec sensor must use the Edge-Authentec getter.
             dataMoq.Setup(d => d.IsThinkPad()).Returns(false);
             dataMoq.Setup(d => d.IsEdge()).Returns(true);
-            dataMoq.Setup(d => d.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintAuthentecEdge);
+            dataMoq.Setup(d => d.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
             var fingerprintInfo = new FingerprintInfo { HasFingerprint = true, PathSoftware = "executable" };
             dataMoq.Setup(d => d.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(fingerprintInfo);
             this.business = new FingerPrintBusiness(dataMoq.Object);
@@ -76,7 +76,7 @@ namespace BusinessTests
         #region NoSensor
 
         /// <summary>
-        /// Neither model check is set up, so both default to false. NotPresent must give an empty
+        /// Neither model check is set up, so both default to false. No_Sensor must give an empty
         /// result rather than null, with no path or link.
         /// </summary>
         [Test]
@@ -84,7 +84,7 @@ namespace BusinessTests
         {
             //arrange
             var dataMoq = new Mock<IFingerPrintData>();
-            dataMoq.Setup(d => d.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintNotPresent);
+            dataMoq.Setup(d => d.GetSensor()).Returns(FingerPrintSensorEnum.No_Sensor);
             this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
@@ -103,14 +103,14 @@ namespace BusinessTests
 
         /// <summary>
         /// IsEdge is not set up and defaults to false, so with IsThinkPad true this goes down the
-        /// ThinkPad-Authentec path even though the sensor value names Edge.
+        /// ThinkPad-Authentec path.
         /// </summary>
         [Test]
         public void GetInformation_SoftwareNotInstalled_StatusDisabled()
         {
             //arrange
             var dataMoq = new Mock<IFingerPrintData>();
-            dataMoq.Setup(d => d.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintAuthentecEdge);
+            dataMoq.Setup(d => d.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
             dataMoq.Setup(d => d.IsThinkPad()).Returns(true);
             // An empty path with a link set describes a reader that exists but whose software is
             // missing. The result must keep the link and report the reader as present.
@@ -133,9 +133,9 @@ namespace BusinessTests
         #region ValidityEdgeMultipleSensors
 
         /// <summary>
-        /// The sensor is ValidityThink but IsEdge is true, and IsThinkPad is left unset, so a loose
+        /// The sensor is Validity and IsEdge is true, and IsThinkPad is left unset, so a loose
         /// Moq mock returns false for it. Only the edge-validity getter returns data, so the test
-        /// passes only if the model line, not the sensor name, picks the getter.
+        /// passes only if the model line picks the getter.
         /// </summary>
         [Test]
         public void GetInformation_ValidityEdge_ValidInformation()
@@ -151,7 +151,7 @@ namespace BusinessTests
             finE.HasFingerprint = true;
             finE.PathSoftware = "software";
             valEdge.Setup(m => m.IsEdge()).Returns(true);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintValidityThink);
+            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
             valEdge.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(fing);
             valEdge.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(finV);
             valEdge.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(finG);
@@ -172,7 +172,7 @@ namespace BusinessTests
         #region AuthentecThink
 
         /// <summary>
-        /// This mirrors the test above. The sensor value reads AuthentecEdge, yet IsThinkPad is
+        /// This mirrors the test above. The sensor value is Authentec, and IsThinkPad is
         /// true and IsEdge false, so only the ThinkPad-Authentec getter is expected to supply the
         /// result.
         /// </summary>
@@ -189,7 +189,7 @@ namespace BusinessTests
             finE.PathSoftware = "software";
             valEdge.Setup(m => m.IsEdge()).Returns(false);
             valEdge.Setup(m => m.IsThinkPad()).Returns(true);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintAuthentecEdge);
+            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
             valEdge.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(finE);
             valEdge.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(finG);
             valEdge.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(fing);
@@ -210,7 +210,7 @@ namespace BusinessTests
         #region PreconditionsIdeaPad
 
         /// <summary>
-        /// Here the model flags are set explicitly as well as NotPresent, so this case passes even
+        /// Here the model flags are set explicitly as well as No_Sensor, so this case passes even
         /// if the sensor check comes after the model check.
         /// </summary>
         [Test]
@@ -220,7 +220,7 @@ namespace BusinessTests
             var valEdge = new Mock<IFingerPrintData>();
             valEdge.Setup(m => m.IsThinkPad()).Returns(false);
             valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintNotPresent);
+            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.No_Sensor);
             this.business = new FingerPrintBusiness(valEdge.Object);
 
             //act
@@ -245,7 +245,7 @@ namespace BusinessTests
             var valEdge = new Mock<IFingerPrintData>();
             valEdge.Setup(m => m.IsThinkPad()).Returns(false);
             valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintAuthentecEdge);
+            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
             this.business = new FingerPrintBusiness(valEdge.Object);
 
             //act
@@ -269,7 +269,7 @@ namespace BusinessTests
             var valEdge = new Mock<IFingerPrintData>();
             valEdge.Setup(m => m.IsThinkPad()).Returns(false);
             valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.FingerPrintValidityThink);
+            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
             this.business = new FingerPrintBusiness(valEdge.Object);
 
             //act

@@ -32,5 +32,14 @@ namespace Entity
         Not_Installed,
         Not_Determined,
         None,
+        Unknown,
+        NotInstalledOrUnRecognized,
+        RecommendedToReplace,
+        Red,
+        Green,
+        NotEvritraEquipment,
+        ConnectedACAdapter,
+        BatteryCharging,
+        GetInformationTimeOut,
     }
 }

@@ -48,5 +48,13 @@ namespace Entity {
 		Settings_ShowAlertsOnWindowsTaskbar = 137438953472L,
 		Settings_ShowSettings = 274877906944L,
 		Settings_ShowWelcomeScreen = 549755813888L,
+		System_ShowHardwareScan = 1099511627776L,
+		System_ShowHddHealthAlert = 2199023255552L,
+		Security_ShowNotification = 4398046511104L,
+		Security_ShowInstallUpgradeLinks = 8796093022208L,
+		Security_ShowPortalLink = 17592186044416L,
+		Support_ShowExtendedWarranty = 35184372088832L,
+		Support_ShowExtendedWarrantyPortalLink = 70368744177664L,
+		Settings_ShowStatus = 140737488355328L,
 	}
 }

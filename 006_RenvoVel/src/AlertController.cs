@@ -6,6 +6,7 @@ using Business;
 
 namespace RenvoVel
 {
+    using Util;
     /// <summary>
     /// Maps an alert category name to its business class and returns that class's alerts as a list
     /// of string dictionaries.

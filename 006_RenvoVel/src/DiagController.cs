@@ -5,6 +5,7 @@ using Entity;
 
 namespace RenvoVel
 {
+    using Util;
     /// <summary>
     /// Each call makes its own DiagBusiness, so nothing is shared between calls at this layer.
     /// </summary>

@@ -13,6 +13,8 @@ using System.Windows.Forms;
 
 namespace RenvoVel
 {
+    using Util;
+    using WindowWrapper;
     public static class WMIController
     {
         private static Dictionary<string, string> properties = new Dictionary<string, string>();

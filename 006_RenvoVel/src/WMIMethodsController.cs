@@ -4,6 +4,7 @@ using System.Management;
 
 namespace RenvoVel
 {
+    using Util;
     public static class WMIMethodsController
     {
         /// <summary>

@@ -13,6 +13,7 @@ using Microsoft.Win32;
 
 namespace LORRILIAServiceDiag
 {
+    using Util;
     public class Program
     {
         /// <summary>

@@ -116,7 +116,7 @@ namespace LORRILIAWinService
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.ServiceName = "Service1";
+            this.ServiceName = "LORRILIAWinService";
         }
 
     }

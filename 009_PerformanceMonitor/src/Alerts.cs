@@ -113,8 +113,7 @@ namespace PerformanceMonitor {
 
                // Runs after start(true) so that the start event for this set already exists in the
                // PLA operational log when queried.
-               SaveEventId(NameAlert);
-               Item.Add("ProcessId save in EventViewer", "true");
+               Item.Add("ProcessId save in EventViewer", SaveEventId(NameAlert) ? "true" : "false");
             }
             retorno.Add(Item);
 
@@ -137,9 +136,9 @@ namespace PerformanceMonitor {
 
             var Item = EventAlert.GetEventAlert(@"Microsoft-Windows-Diagnosis-Pla/Operational", @"*[System/EventID=1003 and UserData/DataCollectorSetStart/Name='"+NameAlert+"']");
 
-            // The second entry of the newest event's dictionary is the "Process ID" added by
-            // GetEventAlert; an empty result makes Last throw and returns false.
-            _processId = Item.Last<Dictionary<string, string>>().ElementAt<KeyValuePair<string, string>>(1).Value; 
+            // The newest event's "Process ID"; an empty result or an ERRO row throws and returns
+            // false.
+            _processId = Item.Last<Dictionary<string, string>>()["Process ID"]; 
             eventoString.Add("Properties[1]: {0}", _processId);
 
             // Description lines are key=value pairs closed by a "DIV" marker line.

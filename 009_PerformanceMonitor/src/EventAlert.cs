@@ -70,16 +70,14 @@ namespace PerformanceMonitor
                    null != eventInstance; 
                      eventInstance = logReader.ReadEvent())
             {
-               // Key order matters to callers: SaveEventId reads the value at position 1, which is
-               // "Process ID".
+               // Key order matters to callers that read by position: position 1 is "Process ID".
                Item.Add(@"Event ID", eventInstance.Id.ToString());
                Item.Add("Process ID", eventInstance.ProcessId.ToString());
                Item.Add("ThreadId", eventInstance.ThreadId.ToString());
                Item.Add("Time Created", eventInstance.TimeCreated.ToString());
 
-               // The loop stops at Count - 1, so the last property is never added; with zero or
-               // one property, none are added.
-               for (int i = 1; i < eventInstance.Properties.Count; i++)
+               // Every property is added, as Properties[0] to Properties[Count - 1].
+               for (int i = 1; i <= eventInstance.Properties.Count; i++)
                   Item.Add("Properties[" + (i-1).ToString()+"]", eventInstance.Properties[i-1].Value.ToString().ToString());
 
                Item.Add("Publisher", eventInstance.ProviderName.ToString());

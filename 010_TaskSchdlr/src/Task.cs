@@ -13,6 +13,7 @@ using WindowWrapper;
 
 namespace TaskSchdlr
 {
+    using Util;
 
     public static partial class Task
     {       
@@ -169,7 +170,7 @@ namespace TaskSchdlr
             daysOfTheWeek <<= (int)dt.DayOfWeek;
             // Same day-of-month bit mask as the hardware schedule: day n sets bit n-1.
             indexMonthDays <<= dt.Day - 1;
-            string executable = "\"" + Path.Combine(Keypath, "LORRILIA.exe") + "\"";
+            string executable = "\"" + Path.Combine(Keypath, "tvsu.exe") + "\"";
             AddTask("TVSUSoftwareUpdate", executable, "/CM -search C -action LIST", trigger,
                 "triggerTVSUSchedule", dt, _TASK_ACTION_TYPE.TASK_ACTION_EXEC, daysInterval, daysOfTheWeek, 
                 indexMonthDays, "actionTVSUSchedule", PATH_FOLDER, ScheduleType.UPDATES, frequency);            
@@ -611,11 +612,14 @@ namespace TaskSchdlr
                         strDayIndex = "HardwareCheckScheduleDayIndex";
                         strDayOfWeekIndex = "HardwareCheckScheduleDayOfWeekIndex";
                         break;
-                    // UPDATES sets only the next-run and enabled keys; the other key strings stay
-                    // empty.
+                    // UPDATES has no last-run key.
                     case ScheduleType.UPDATES:
                         strNextRunTime = "UpdateScheduleNextRun";
                         strEnabled = "UpdateScheduleEnabled";
+                        strFrequencyIndex = "UpdateScheduleFrequencyIndex";
+                        strTimeIndex = "UpdateScheduleTimeIndex";
+                        strDayIndex = "UpdateScheduleDayIndex";
+                        strDayOfWeekIndex = "UpdateScheduleDayOfWeekIndex";
                         break;
                 }
 

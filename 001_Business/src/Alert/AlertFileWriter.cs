@@ -7,6 +7,8 @@ using System.Reflection;
 
 namespace Business.Alert
 {
+    using Util;
+
     /// <summary>
     /// Static helper that writes, reads and removes alerts in a single XML file under the
     /// application data folder. The shared xmlDocument is replaced by every public call, so calls

@@ -1,7 +1,6 @@
 namespace Business.Alert {
     using System;
     using System.Collections.Generic;
-    using System.Windows;
     using Util;
 
     public sealed class FirewallAlertBusiness : AlertBusiness {

@@ -9,7 +9,7 @@ namespace Business.Alert
 {
     public sealed class HardwareScanAlertBusiness : AlertBusiness, IBusiness
     {     
-        public CustomFlagsEnum GetFlag() { return CustomFlagsEnum.Hardware_Scan_Alert; }
+        public CustomFlagsEnum GetFlag() { return CustomFlagsEnum.Checkup_ShowHardwareScanAlert_SA; }
 
         /// <summary>
         /// Produces at most one alert, with Id "DiagnosticPerformance". Returns null when the last

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Entity;
-using Business.Interfaces;
 
 namespace Business.Alert
 {
@@ -45,7 +44,7 @@ namespace Business.Alert
 
         public CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.RECOVERY;
+            return CustomFlagsEnum.System_ShowRecoveryMediaAlert_SA;
         }
 
         public bool IsValid()

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Management;
 using System.IO;
-using Util = Util.Util;
 using Business.DataAccess.Interfaces;
 using Entity;
 
 namespace Business.DataAccess
 {
+    using Util = Util.Util;
+
     /// <summary>
     /// Reports each antivirus product registered in SecurityCenter2. When none is registered, it
     /// reports one placeholder entry instead.

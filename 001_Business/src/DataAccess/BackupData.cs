@@ -1,5 +1,4 @@
 using Business.DataAccess.Interfaces;
-using Business.Diagnostic;
 using Entity;
 using Microsoft.Win32;
 using System;
@@ -15,6 +14,8 @@ using WindowsRegistry;
 
 namespace Business.DataAccess
 {
+    using Util;
+
     ///<summary>
     ///Manage Backup Data
     ///</summary>
@@ -75,16 +76,16 @@ namespace Business.DataAccess
         /// <summary>
         /// Gets the backup information from RnR.
         /// </summary>
-        /// <returns>Return LenovoBackupInfo with RnR backup information.</returns>
-        public LenovoBackupInfo GetRnRInformation()
+        /// <returns>Return EvritraBackupInfo with RnR backup information.</returns>
+        public EvritraBackupInfo GetRnRInformation()
         {
             var listTablesIni = new List<Dictionary<string, string>>();
             int i = 0;
             var newCultureInfo = new CultureInfo("en-US"); //Create a CultureInfo class for using correct date format
-            LenovoBackupInfo windowsInfo = new LenovoBackupInfo();
+            EvritraBackupInfo windowsInfo = new EvritraBackupInfo();
             Dictionary<string, string> TaskInformation;
 
-            #region Get Rescue and Recovery Informations and put in a LenovoBackupInfo object
+            #region Get Rescue and Recovery Informations and put in a EvritraBackupInfo object
 
             //1 - Looking for Rescue and Recovery in Registry key
             string regKeyBackup = @"SOFTWARE\Wow6432Node\Lenovo\Rescue and Recovery\";
@@ -186,7 +187,7 @@ namespace Business.DataAccess
             // returns at once.
             if (dirInfo.Exists == false)
             {
-                windowsInfo = new LenovoBackupInfo();
+                windowsInfo = new EvritraBackupInfo();
                 this.SetEmptyLenovoBackupInfo(windowsInfo);
 
                 return windowsInfo;
@@ -432,11 +433,11 @@ namespace Business.DataAccess
         }
 
         /// <summary>
-        /// Set values from the OneKey Recovery status file for LenovoBackupInfo
+        /// Set values from the OneKey Recovery status file for EvritraBackupInfo
         /// </summary>
         /// <param name="ci">CultureInfo used to read the date</param>
         /// <param name="backupInfo">Save data</param>
-        private void SetLenovoBackupInfoFromRegistry(CultureInfo ci, LenovoBackupInfo backupInfo)
+        private void SetLenovoBackupInfoFromRegistry(CultureInfo ci, EvritraBackupInfo backupInfo)
         {
             if (backupInfo != null)
             {
@@ -465,10 +466,10 @@ namespace Business.DataAccess
         }
 
         /// <summary>
-        /// : Set empty values for LenovoBackupInfo
+        /// : Set empty values for EvritraBackupInfo
         /// </summary>
         /// <param name="backupInfo">object to be filled.</param>
-        private void SetEmptyLenovoBackupInfo(LenovoBackupInfo backupInfo)
+        private void SetEmptyLenovoBackupInfo(EvritraBackupInfo backupInfo)
         {
             if (backupInfo != null)
             {
@@ -488,7 +489,7 @@ namespace Business.DataAccess
         /// </summary>
         /// <param name="backupInfo">Save data</param>
         /// <param name="keyWindowsRegistry">Key in Windows registry</param>
-        private void SetRnRBackupLocation(LenovoBackupInfo backupInfo, string keyWindowsRegistry)
+        private void SetRnRBackupLocation(EvritraBackupInfo backupInfo, string keyWindowsRegistry)
         {
             if (keyWindowsRegistry != string.Empty && backupInfo != null)
             {

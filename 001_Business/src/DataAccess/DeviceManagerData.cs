@@ -8,6 +8,8 @@ using Microsoft.Win32;
 
 namespace Business.DataAccess
 {
+    using Util;
+
     public class DeviceManagerData : Data, IDeviceManagerData
     {
         public List<DeviceManagerInfo> GetDeviceManager()

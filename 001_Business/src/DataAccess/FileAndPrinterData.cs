@@ -3,6 +3,7 @@ using Business.DataAccess.Interfaces;
 namespace Business.DataAccess
 {
     using System.Collections.Generic;
+    using Util;
     using System.Management;
     using Entity;
 

@@ -56,16 +56,16 @@ namespace Business.DataAccess
 
         public FingerPrintSensorEnum GetSensor()
         {
-            FingerPrintSensorEnum type = FingerPrintSensorEnum.NONE;
+            FingerPrintSensorEnum type = FingerPrintSensorEnum.No_Sensor;
             string[] array = this.GetSubKeyNames();
             // Validity is checked first, so Validity wins if both sensor kinds are present.
             if (VALIDITY_SENSOR_PID_ARRAY.Intersect(array.ToList()).Any())
             {
-                type = FingerPrintSensorEnum.VALIDITY;
+                type = FingerPrintSensorEnum.Validity;
             }
             else if (AUTHENTEC_SENSORS_PID_ARRAY.Intersect(array.ToList()).Any())
             {
-                type = FingerPrintSensorEnum.AUTHENTEC;
+                type = FingerPrintSensorEnum.Authentec;
             }
             return type;
         }

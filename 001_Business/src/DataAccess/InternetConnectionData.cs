@@ -11,6 +11,8 @@ using Microsoft.Win32;
 using System.Runtime.InteropServices;  
 namespace Business.DataAccess
 {
+    using Util;
+
     class InternetConnectionData : Data ,IInternetConnectionData
     {
         static string KeyWindowsRegistry = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Access Connections.exe";

@@ -9,6 +9,8 @@ using System.Management;
 
 namespace Business.DataAccess
 {
+    using Util;
+
     public class MemoryData : Data, IMemoryData
     {
         /// <summary>

@@ -5,10 +5,11 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
 using Business.DataAccess.Interfaces;
-using Entity.Factory;
 
 namespace Business.DataAccess
 {
+    using Util;
+
     public class ProductRegistrationData : Data, IProductRegistrationData
     {
         [DllImport("wininet.dll")]

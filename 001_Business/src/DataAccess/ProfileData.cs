@@ -5,6 +5,8 @@ using Entity;
 
 namespace Business.DataAccess
 {
+    using Util;
+
     /// <summary>
     /// profile.xml is loaded once in the constructor. Reads use that copy, and every set writes the
     /// whole file back.

@@ -5,6 +5,8 @@ using Business.DataAccess.Interfaces;
 
 namespace Business.DataAccess
 {
+    using Util;
+
     public class SettingsData: Data, ISettingsData
     {       
         public SettingsInfo GetInformation()

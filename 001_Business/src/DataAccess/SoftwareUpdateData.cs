@@ -9,6 +9,8 @@ using Microsoft.Win32;
 using WindowsRegistry;
 namespace Business.DataAccess
 {
+    using Util;
+
     public class SoftwareUpdateData : Data, ISoftwareUpdateData
     {
         public Entity.SoftwareUpdatesInfo GetWindowsUpdateInformation()

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using System.Management;
 using Entity;
-using Util=Util.Util;
 using Business.DataAccess.Interfaces;
 using System;
 
 namespace Business.DataAccess
 {
+    using Util=Util.Util;
+
     public class StorageDeviceData : Data, IStorageDeviceData
     {
         public List<StorageDeviceInfo> GetStorageDevice()

@@ -11,6 +11,8 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace Business.DataAccess
 {
+    using Util;
+
     /// <summary>
     /// The warranty cache lives in settings.xml under the keys WarrantyWED, WarrantysdfDesc and
     /// WarrantyWEDLastServerAcessDate.
@@ -147,7 +149,7 @@ namespace Business.DataAccess
         /// Returns statusCode "NotConnected" when offline, "RequestTimeout" on a timeout, and the
         /// HTTP status otherwise. Returns null when no response was obtained.
         /// </summary>
-        public WarrantyInfo GetWarrantyFromLenovoServer()
+        public WarrantyInfo GetWarrantyFromEvritraServer()
         {
             InternetConnectionData InternetConnectionData = new InternetConnectionData();
             InitialValuesBusiness busyIni = new InitialValuesBusiness();

@@ -6,6 +6,8 @@ using WindowsRegistry;
 
 namespace Business.SystemInfo
 {
+    using Util;
+
     /// <summary>
     /// Lists connected USB devices with their driver details by walking every controller and hub.
     /// </summary>

@@ -5,6 +5,8 @@ using System.Management;
 
 namespace Business.SystemInfo
 {
+    using Util;
+
     /// <summary>
     /// Builds one row per CPU cache entry reported by WMI, with the processor details copied into
     /// each row.

@@ -1,13 +1,9 @@
-using System;
-
 namespace Entity
 {
     /// <summary>
-    /// Marked obsolete, so every reference to this class builds with a warning. Removing the
-    /// attribute or the class affects all callers that still use it.
+    /// One logical disk with the disk and partition it lies on; values are text as read.
     /// </summary>
-    [Obsolete]
-    public class LogicalDisk
+    public class LogicalDiskInfo
     {
         private string _Caption;
 
@@ -138,6 +134,22 @@ namespace Entity
         {
             get { return _Dsk_IndexFake; }
             set { _Dsk_IndexFake = value; }
+        }
+
+        private string _BootVolume;
+
+        public string BootVolume
+        {
+            get { return _BootVolume; }
+            set { _BootVolume = value; }
+        }
+
+        private Alert _Alert;
+
+        public Alert Alert
+        {
+            get { return _Alert; }
+            set { _Alert = value; }
         }
     }
 }

@@ -1,0 +1,21 @@
+namespace Business.Helpers
+{
+    /// <summary>
+    /// The alert image tokens; ToString() gives the texts of Entity.AlertImage.
+    /// </summary>
+    public enum AlertImgToken : int
+    {
+        hardDriveAlert,
+        memoryAlert,
+        backupAlert,
+        softwareUpdateAlert,
+        batteryAlert,
+        virusProtectionAlert,
+        warrantyAlert,
+        firewallAlert,
+        diagAlert,
+        deviceManagerAlert,
+        recoveryMediaAlert,
+        productRegistrationAlert
+    }
+}

@@ -1,0 +1,12 @@
+namespace Business.Helpers
+{
+    /// <summary>
+    /// The alert types; ToString() gives the texts of Entity.AlertType.
+    /// </summary>
+    public enum LORRILIAAlertType : int
+    {
+        None,
+        Critical,
+        NonCritical
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using WindowsRegistry;
+
+namespace Util
+{
+    /// <summary>
+    /// Shared helpers: value conversion, dates, folders and starting programs.
+    /// </summary>
+    public static class Util
+    {
+        private const string DATE_FORMAT = "MM/dd/yyyy HH:mm:ss";
+        private const string LORRILIA_REG_KEY_PATH = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\LORRILIA.exe";
+
+        /// <summary>
+        /// The calling user's application data folder for this thread; the service sets it per request.
+        /// </summary>
+        [ThreadStatic]
+        public static string AppDataFolder;
+
+        public static string GetValue(object value)
+        {
+            return value == null ? "" : value.ToString();
+        }
+
+        public static int GetValueInt(object value)
+        {
+            return value == null || GetValue(value) == "" ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+        }
+
+        public static long GetValueFloat(object value)
+        {
+            return value == null || GetValue(value) == "" ? 0 : Convert.ToInt64(Convert.ToDouble(value, CultureInfo.InvariantCulture));
+        }
+
+        public static string GetFormattedDate(DateTime date)
+        {
+            return date == DateTime.MinValue ? "" : date.ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
+        }
+
+        public static string GetFormattedDate(string date)
+        {
+            DateTime? value = ConvertToDateDefaultCulture(date);
+            return value.HasValue ? GetFormattedDate(value.Value) : "";
+        }
+
+        public static DateTime? ConvertToDateDefaultCulture(string date)
+        {
+            DateTime value;
+            if (string.IsNullOrEmpty(date))
+                return null;
+            if (DateTime.TryParseExact(date.Trim(), DATE_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out value)
+                || DateTime.TryParse(date.Trim(), CultureInfo.InvariantCulture, DateTimeStyles.None, out value))
+                return value;
+            return null;
+        }
+
+        public static string GetAppDataFolder()
+        {
+            return string.IsNullOrEmpty(AppDataFolder) ? Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) : AppDataFolder;
+        }
+
+        /// <summary>
+        /// The install folder from App Paths (64-bit view, then 32-bit); the running program's folder when absent.
+        /// </summary>
+        public static string GetLORRILIAPath()
+        {
+            string path = RegistryClass64.GetRegKey64(RegistryClass64.HKEY_LOCAL_MACHINE, LORRILIA_REG_KEY_PATH, "Path");
+            if (path == "")
+                path = RegistryClass64.GetRegKey32(RegistryClass64.HKEY_LOCAL_MACHINE, LORRILIA_REG_KEY_PATH, "Path");
+            if (path == "")
+                path = AppDomain.CurrentDomain.BaseDirectory;
+            return path.TrimEnd('\\', '/');
+        }
+
+        public static void RemoveLORRILIAAppDataFolder()
+        {
+            string folder = GetAppDataFolder() + "\\LORRILIA";
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+
+        private static Process StartApplication(string fileName, string arguments, bool redirect)
+        {
+            ProcessStartInfo info = new ProcessStartInfo(fileName, arguments ?? "");
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = redirect;
+            return Process.Start(info);
+        }
+
+        public static void RunApplication(string fileName, string arguments, bool wait)
+        {
+            using (Process process = StartApplication(fileName, arguments, false))
+            {
+                if (wait)
+                    process.WaitForExit();
+            }
+        }
+
+        public static int RunApplicationReturnCode(string fileName, string arguments, bool wait)
+        {
+            using (Process process = StartApplication(fileName, arguments, false))
+            {
+                if (!wait)
+                    return 0;
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        public static string RunApplicationAndGetOutput(string fileName, string arguments)
+        {
+            using (Process process = StartApplication(fileName, arguments, true))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// One dictionary per item: each public property's name and its value as a string.
+        /// </summary>
+        public static List<Dictionary<string, string>> ConvertToListDictionary<T>(IEnumerable<T> items)
+        {
+            List<Dictionary<string, string>> result = new List<Dictionary<string, string>>();
+            if (items == null)
+                return result;
+            foreach (T item in items)
+            {
+                Dictionary<string, string> properties = new Dictionary<string, string>();
+                if (item != null)
+                    foreach (PropertyInfo property in item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+                        if (property.GetIndexParameters().Length == 0)
+                            properties[property.Name] = GetValue(property.GetValue(item, null));
+                result.Add(properties);
+            }
+            return result;
+        }
+
+        public static double ConvertBytesToMegabytes(long bytes)
+        {
+            return bytes / 1024f / 1024f;
+        }
+
+        public static decimal ConvertBytesToGigabytes(decimal value)
+        {
+            return value / 1024;
+        }
+
+        public static byte[] GetStringEncode(string value)
+        {
+            return Encoding.UTF8.GetBytes(value ?? "");
+        }
+
+        public static string ConvertToBase64(byte[] value)
+        {
+            return Convert.ToBase64String(value);
+        }
+    }
+}
