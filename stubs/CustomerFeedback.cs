@@ -40,10 +40,7 @@ namespace Lenovo.TVT.CustomerFeedback.Manager
 
         static string DataFile(string name)
         {
-            string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-            if (string.IsNullOrEmpty(dir))
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-            return Path.Combine(dir, name);
+            return StubsData.PathOf(name);
         }
     }
 }

@@ -31,8 +31,7 @@ namespace System.Diagnostics.Eventing.Reader
 
         internal static string DataDir()
         {
-            string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-            return string.IsNullOrEmpty(dir) ? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs") : dir;
+            return StubsData.PathOf("");
         }
 
         internal static string FileOf(string log) { return System.IO.Path.Combine(DataDir(), "eventlog", log.Replace("/", "%4") + ".xml"); }

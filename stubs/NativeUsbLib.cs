@@ -98,10 +98,7 @@ namespace NativeUsbLib
         /// <summary>Reads the controller/hub/device tree from usb.xml; none when the file is absent.</summary>
         public void Refresh()
         {
-            string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-            if (string.IsNullOrEmpty(dir))
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-            string file = Path.Combine(dir, "usb.xml");
+            string file = StubsData.PathOf("usb.xml");
             controllers = new List<UsbController>();
             if (!File.Exists(file)) return;
             foreach (XElement c in XDocument.Load(file).Root.Elements("controller"))

@@ -65,10 +65,7 @@ namespace PowerManagerInterface
 
         static XElement Load()
         {
-            string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-            if (string.IsNullOrEmpty(dir))
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-            string file = Path.Combine(dir, "battery.xml");
+            string file = StubsData.PathOf("battery.xml");
             return File.Exists(file) ? XDocument.Load(file).Root : null;
         }
     }

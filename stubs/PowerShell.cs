@@ -89,10 +89,7 @@ namespace System.Management.Automation
         /// <summary>The update history, newest first (as Windows Update keeps it); each entry's attributes become its properties.</summary>
         static IEnumerable<PSObject> History()
         {
-            string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-            if (string.IsNullOrEmpty(dir))
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-            string file = Path.Combine(dir, "windowsupdate.xml");
+            string file = StubsData.PathOf("windowsupdate.xml");
             if (!File.Exists(file)) return Enumerable.Empty<PSObject>();
             return XDocument.Load(file).Root.Elements("entry")
                 .Select(e =>

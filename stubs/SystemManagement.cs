@@ -182,15 +182,7 @@ namespace System.Management
             { "uint64", typeof(ulong) }, { "sint64", typeof(long) }, { "real32", typeof(float) }, { "real64", typeof(double) },
         };
 
-        static string FilePath
-        {
-            get
-            {
-                string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-                if (string.IsNullOrEmpty(dir)) dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-                return Path.Combine(dir, "wmi.xml");
-            }
-        }
+        static string FilePath { get { return StubsData.PathOf("wmi.xml"); } }
 
         internal static XDocument Load()
         {

@@ -177,10 +177,7 @@ namespace TaskScheduler
 
         internal ITaskFolder(string path)
         {
-            string root = Environment.GetEnvironmentVariable("STUBS_DATA");
-            if (string.IsNullOrEmpty(root))
-                root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-            root = Path.Combine(root, "tasks");
+            string root = StubsData.PathOf("tasks");
             Directory.CreateDirectory(root);
             this.path = path.TrimEnd('\\');
             dir = path.Split('\\').Where(p => p != "").Aggregate(root, Path.Combine);

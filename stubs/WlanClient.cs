@@ -48,10 +48,7 @@ namespace Business.DataAccess
         {
             get
             {
-                string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-                if (string.IsNullOrEmpty(dir))
-                    dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-                string file = Path.Combine(dir, "wlan.xml");
+                string file = StubsData.PathOf("wlan.xml");
                 if (!File.Exists(file)) return new WlanInterface[0];
                 return XDocument.Load(file).Root.Elements("interface").Select(e => new WlanInterface(e)).ToArray();
             }

@@ -90,13 +90,9 @@ namespace Business
         {
             List<Dictionary<string, string>> ConfHistoryCriticalGeneralInfolist = GetCriticalEventsData(dataParamI, dataParamF);
 
-            // A page is cut only when the list holds at least (paging + 1) * 50 entries; for
-            // example with 120 entries, page 1 returns entries 50 to 99, but page 2 gets all 120
-            // back unpaged.
-            if (ConfHistoryCriticalGeneralInfolist.Count >= ((paging + 1) * PAGING_LENGH))
-                ConfHistoryCriticalGeneralInfolist = ConfHistoryCriticalGeneralInfolist.GetRange(paging * PAGING_LENGH, PAGING_LENGH);
-
-            return ConfHistoryCriticalGeneralInfolist;
+            // Page n holds entries n * 50 to n * 50 + 49: with 120 entries, page 2 holds the last
+            // 20 and page 3 is empty.
+            return ConfHistoryCriticalGeneralInfolist.Skip(paging * PAGING_LENGH).Take(PAGING_LENGH).ToList();
         }
 
         private static List<Dictionary<string, string>> CompareListCriticalEvents(ManagementObjectCollection managementObjectCollection, DateTime dataParamI, DateTime dataParamF, bool forcedData)

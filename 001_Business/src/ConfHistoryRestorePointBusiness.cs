@@ -1,23 +1,33 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Xml;
-using System.Xml.Serialization;
+using System.Linq;
 
 namespace Business
 {
+    using Util;
+
     /// <summary>
-    /// History of the system restore points, kept as ConfHistoryCriticalEvents keeps the critical
-    /// events: the newest file of the log folder holds the serialized list.
+    /// History of the system restore points (root\default SystemRestore), kept as ConfHistoryCriticalEvents keeps
+    /// the critical events: each new point is logged once, with its creation time.
     /// </summary>
     public static class ConfHistoryRestorePointBusiness
     {
+        internal static readonly ConfHistory<RestorePoint, RestorePointLOG> History = new ConfHistory<RestorePoint, RestorePointLOG>("RestorePoint")
+        {
+            Read = () => ConfHistory.Wmi(@"root\default", "SELECT * FROM SystemRestore").Select(o => new RestorePoint
+            {
+                Description = Util.GetValue(o["Description"]),
+                DateEvent = ConfHistory.Date(o["CreationTime"])
+            }),
+            Key = r => r.DateEvent.Ticks + "|" + r.Description,
+            Since = r => r.DateEvent,
+            Change = (last, current, command, date) => current == null ? null : new RestorePointLOG { Description = current.Description, DateEvent = date },
+            DateOf = l => l.DateEvent,
+            Describe = l => new[] { l.Description, ConfHistory.ADDED }
+        };
+
         public static string PathSaveFileLog
         {
-            get
-            {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"LORRILIA/RestorePoint/log");
-            }
+            get { return History.PathSaveFileLog; }
         }
 
         /// <summary>
@@ -25,22 +35,17 @@ namespace Business
         /// </summary>
         public static List<RestorePointLOG> GetListStartLastLOG()
         {
-            List<RestorePointLOG> listlog = new List<RestorePointLOG>();
+            return History.Log();
+        }
 
-            if (!Directory.Exists(PathSaveFileLog))
-                Directory.CreateDirectory(PathSaveFileLog);
+        public static List<Dictionary<string, string>> GetRestorePointDataByDay(string day, string month, string year)
+        {
+            return History.ByDay(day, month, year);
+        }
 
-            FileInfo dirNewest = ConfHistoryCriticalEvents.GetNewestFile(new DirectoryInfo(PathSaveFileLog));
-
-            if (dirNewest == null)
-                return listlog;
-
-            XmlDocument doc = new XmlDocument();
-            doc.XmlResolver = null;
-            doc.Load(dirNewest.FullName);
-
-            XmlSerializer ser = new XmlSerializer(listlog.GetType());
-            return (List<RestorePointLOG>)ser.Deserialize(new XmlNodeReader(doc.DocumentElement));
+        public static List<Dictionary<string, string>> GetRestorePointDataByMonth(string month, string year)
+        {
+            return History.ByMonth(month, year);
         }
     }
 }

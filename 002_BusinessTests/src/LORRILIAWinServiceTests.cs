@@ -3,10 +3,12 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Net;
+using System.Diagnostics;
 
 
 namespace BusinessTests
 {
+    using Util;
 
     [TestFixture]
     public class LORRILIAWinServiceTests
@@ -16,6 +18,34 @@ namespace BusinessTests
         /// zero.
         /// </summary>
         private int lorriliaPort;
+        private Machine machine;
+        private Process service;
+
+        /// <summary>
+        /// Starts the service as the README does and waits for the port it writes.
+        /// </summary>
+        [OneTimeSetUp]
+        public void StartService()
+        {
+            machine = new Machine();
+            string portFile = Path.Combine(TestContext.CurrentContext.TestDirectory, "servicePort.xml");
+            File.WriteAllText(portFile, "<PortSettings><ServicePort></ServicePort></PortSettings>");
+            ProcessStartInfo info = new ProcessStartInfo("mono-service", "--no-daemon -l:" + Path.Combine(machine.Folder, "service.lock") + " LORRILIAWinService.exe");
+            info.WorkingDirectory = TestContext.CurrentContext.TestDirectory;
+            info.UseShellExecute = false;
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            info.EnvironmentVariables["STUBS_DATA"] = machine.StubsData;
+            service = Process.Start(info);
+            for (int i = 0; i < 100 && File.ReadAllText(portFile).Contains("<ServicePort></ServicePort>"); i++)
+                System.Threading.Thread.Sleep(100);
+        }
+
+        [OneTimeTearDown]
+        public void StopService()
+        {
+            service.Kill();
+            machine.Dispose();
+        }
 
         [SetUp]
         public void Setup()
@@ -28,9 +58,8 @@ namespace BusinessTests
                     string filePath= Path.Combine(lorriliaPath, "servicePort.xml"); 
                     XmlDocument xml = new XmlDocument();
                     xml.Load(filePath);
-                    // Throws if the file has no ServicePort root; the empty catch then leaves the
-                    // port at zero.
-                    string xmlPath= xml["ServicePort"].InnerText;             
+                    // The service writes its port into PortSettings/ServicePort.
+                    string xmlPath= xml["PortSettings"]["ServicePort"].InnerText;             
                     if (!string.IsNullOrEmpty(xmlPath))
                     {
                         // Throws on non-numeric text, which the catch also swallows, leaving port
@@ -67,6 +96,14 @@ namespace BusinessTests
             Assert.IsNotNullOrEmpty(response);
         }
         
+        [Test]
+        public void HttpListener_UnknownMethod_ReturnsError()
+        {
+            var response = MakeHttpRequest("args=SystemController|NoSuchMethod", string.Format("appdata={0}", Util.GetAppDataFolder()));
+            StringAssert.StartsWith("ERRO:::", response);
+            StringAssert.EndsWith("RETURN" + Environment.NewLine, response);
+        }
+
         private string MakeHttpRequest(params string[] arguments)
         {
             // Port zero means the port file could not be read, and the request then fails with a

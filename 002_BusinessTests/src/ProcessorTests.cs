@@ -6,17 +6,24 @@ using Entity;
 namespace BusinessTests
 {
     /// <summary>
-    /// Reads the real processor data of the machine running the tests, so results depend on that
-    /// hardware.
+    /// Reads the processor data of the machine that the WMI stand-in describes.
     /// </summary>
     class ProcessorTests
     {
         private ProcessorBusiness business;
+        private Machine machine;
 
         [SetUp]
         protected void Setup()
         { 
+            machine = new Machine().Wmi("Win32_Processor", "<instance><p name=\"DeviceID\">CPU0</p><p name=\"NumberOfLogicalProcessors\" type=\"uint32\">8</p></instance>");
         	business = new ProcessorBusiness();
+        }
+
+        [TearDown]
+        protected void TearDown()
+        {
+            machine.Dispose();
         }
 
         [Test]

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using WindowsRegistry;
 
 namespace Util
@@ -124,7 +126,34 @@ namespace Util
         }
 
         /// <summary>
-        /// One dictionary per item: each public property's name and its value as a string.
+        /// Runs "command method" in a separate LORRILIAServiceDiag client, as the 32-bit program would
+        /// (there is no 32-bit runtime here), and returns its answer as key:value lines.
+        /// </summary>
+        public static string RunCmd32(string command, string method)
+        {
+            StringBuilder output = new StringBuilder();
+            using (SocketProxy proxy = SocketProxy.getInstance(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (ManualResetEvent connected = new ManualResetEvent(false))
+            {
+                proxy.ServerConnected += delegate { connected.Set(); };
+                proxy.ServerStart();
+                RunApplication(Path.Combine(GetLORRILIAPath(), "LORRILIAServiceDiag.exe"), "client " + proxy.GetCurrentPort(), false);
+                connected.WaitOne();
+                proxy.WriteLine(command + method);
+                string line;
+                while ((line = proxy.ReadLine()) != null && line != "RETURN")
+                {
+                    int separator = line.IndexOf(":::");
+                    if (separator > 0)
+                        output.AppendLine(line.Substring(0, separator) + ":" + Encoding.UTF8.GetString(Convert.FromBase64String(line.Substring(separator + 3))));
+                }
+                proxy.WriteLine("EXIT");
+            }
+            return output.ToString();
+        }
+
+        /// <summary>
+        /// One dictionary per item: each public field's and property's name and its value as a string.
         /// </summary>
         public static List<Dictionary<string, string>> ConvertToListDictionary<T>(IEnumerable<T> items)
         {
@@ -135,9 +164,13 @@ namespace Util
             {
                 Dictionary<string, string> properties = new Dictionary<string, string>();
                 if (item != null)
+                {
+                    foreach (FieldInfo field in item.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+                        properties[field.Name] = GetValue(field.GetValue(item));
                     foreach (PropertyInfo property in item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
                         if (property.GetIndexParameters().Length == 0)
                             properties[property.Name] = GetValue(property.GetValue(item, null));
+                }
                 result.Add(properties);
             }
             return result;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using PostSharp.Aspects;
 
 namespace RenvoVel
 {
@@ -30,15 +31,28 @@ namespace RenvoVel
                 throw new ArgumentException("Method not found: " + className + "." + methodName + " with " + args.Length + " arguments");
 
             object target = method.IsStatic ? null : Activator.CreateInstance(type);
+            // Nothing weaves the aspects on the method, so their hooks run around the call here.
+            OnMethodBoundaryAspect[] aspects = (OnMethodBoundaryAspect[])method.GetCustomAttributes(typeof(OnMethodBoundaryAspect), true);
+            MethodExecutionArgs aspectArgs = new MethodExecutionArgs { Method = method };
             object result;
             try
             {
+                foreach (OnMethodBoundaryAspect aspect in aspects)
+                    aspect.OnEntry(aspectArgs);
                 result = method.Invoke(target, args);
             }
             catch (TargetInvocationException ex)
             {
+                aspectArgs.Exception = ex.InnerException;
+                foreach (OnMethodBoundaryAspect aspect in aspects)
+                    aspect.OnException(aspectArgs);
                 ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
                 throw;
+            }
+            finally
+            {
+                foreach (OnMethodBoundaryAspect aspect in aspects)
+                    aspect.OnExit(aspectArgs);
             }
             return ToListDictionary(result);
         }

@@ -194,7 +194,7 @@ namespace Business.DataAccess
                 path = GetBatterySoftwarePath(path);
                 path = FixPath(path);
 
-                battery.BatterySoftwareInstaled = true.ToString();
+                battery.BatterySoftwareInstaled = "true";
                 battery.SoftwarePath = path;
 
                 string regDllPath = GetBaterrySoftwareDLLPath();
@@ -447,7 +447,7 @@ namespace Business.DataAccess
                     battery.Capacity = batteryCapacity.ToString("0");
                     battery.DesignCapacity = designCapacity.ToString();
                     battery.FullChargeCapacity = fullChargeCapacity.ToString();
-                    battery.IsEvritraBattery = isEvritraBattery.ToString();
+                    battery.IsEvritraBattery = isEvritraBattery.ToString().ToLower();
                     PopulateBatteryWarrantyFromCache(battery);
 
                     if (!isEvritraBattery)
@@ -498,7 +498,7 @@ namespace Business.DataAccess
         /// "C\Program Files\x.exe" becomes "C:\Program Files\x.exe", and "C\:\dir" is left as it
         /// is.
         /// </summary>
-        private string FixPath(string path)
+        internal static string FixPath(string path)
         {
             // Fix to 64-bit machines (sometimes in the registry the path it 
             // missing the ':'

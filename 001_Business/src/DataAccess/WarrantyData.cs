@@ -110,6 +110,16 @@ namespace Business.DataAccess
             xmlDocument.Save(settingsFilePath);
         }
 
+        /// <summary>
+        /// The warranty server from settings.xml (WarrantyServerAdress, with {0} for the request XML);
+        /// the HTTPS address above when the setting is empty or missing.
+        /// </summary>
+        private static string GetServerAdress()
+        {
+            string url = new SettingsBusiness().GetSettingsValue("WarrantyServerAdress");
+            return String.IsNullOrEmpty(url) ? WEB_SERVICE_HTTPS : url;
+        }
+
         private WebResponse DoRequest(string URL, string Parameter)
         {
             WebResponse objReturn = null;
@@ -172,7 +182,7 @@ namespace Business.DataAccess
             {
                 if (InternetConnectionData.IsConnectedToInternet())
                 {
-                    objWebResponse = DoRequest(WEB_SERVICE_HTTPS, XMLIN);
+                    objWebResponse = DoRequest(GetServerAdress(), XMLIN);
 
                     // A null response is marked BadGateway, but no body is read, so the method
                     // returns null.
