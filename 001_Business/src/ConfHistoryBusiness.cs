@@ -10,7 +10,7 @@ namespace Business
     {
         /// <summary>
         /// One record per day of the month that has entries: its Date, the number of entries of each Type on
-        /// that day (the Type is the key), and DIV.
+        /// that day (the Type is the key), and DIV; in date order, as the MM/dd/yyyy dates of one month sort as text.
         /// </summary>
         public static List<Dictionary<string, string>> GetConfHistoryData(string month, string year)
         {

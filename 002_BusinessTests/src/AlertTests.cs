@@ -36,16 +36,17 @@ namespace BusinessTests
         }
 
         /// <summary>
-        /// The power manager is found in the registry (Mono's machine store), so the key is removed
-        /// again afterwards.
+        /// The power manager is found in the registry (Mono's machine store); the key is removed
+        /// again afterwards unless it was there before.
         /// </summary>
         [Test]
         public void Battery_PowerManagerReportsRed_CriticalPoorAlert()
         {
             machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>")
                 .Write("battery.xml", "<batteries installPath=\"C:\\PWRMGRV\"><battery index=\"1\" health=\"Red\" name=\"Main\" genuine=\"true\"/></batteries>");
-            bool hadVendorKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra") != null;
-            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Evritra\PWRMGRV\Path").SetValue("", @"C:\PWRMGRV");
+            const string PM_KEY = @"SOFTWARE\Evritra\PWRMGRV\Path";
+            bool hadKey = Registry.LocalMachine.OpenSubKey(PM_KEY) != null;
+            Registry.LocalMachine.CreateSubKey(PM_KEY).SetValue("", @"C:\PWRMGRV");
             try
             {
                 Dictionary<string, string> alert = GetOnlyAlert("BatteryPerformance");
@@ -54,7 +55,8 @@ namespace BusinessTests
             }
             finally
             {
-                Registry.LocalMachine.DeleteSubKeyTree(hadVendorKey ? @"SOFTWARE\Evritra\PWRMGRV" : @"SOFTWARE\Evritra");
+                if (!hadKey)
+                    Registry.LocalMachine.DeleteSubKeyTree(PM_KEY, false);
             }
         }
 

@@ -7,18 +7,23 @@ using System.Management;
 namespace BusinessTests
 {
     /// <summary>
-    /// Reads the real antivirus status of the machine, so it passes only where at least one
-    /// antivirus product is reported.
+    /// Reads the antivirus status of the machine, here one product reported by SecurityCenter2.
     /// </summary>
     public class AntivirusTests
     {
         AntiVirusBusiness business;
+        Machine machine;
 
         [SetUp]
         public void Setup()
         {
+            machine = new Machine().Write("wmi.xml", "<wmi><namespace name=\"root\\SecurityCenter2\"><class name=\"AntivirusProduct\"><instance>" +
+                "<p name=\"displayName\">Antivirus</p><p name=\"productState\" type=\"uint32\">397312</p></instance></class></namespace></wmi>");
             business = new AntiVirusBusiness();
         }
+
+        [TearDown]
+        public void TearDown() { machine.Dispose(); }
         
         [Test]
         public void GetInformation_ReturnNotNullNotEmptyInfo()

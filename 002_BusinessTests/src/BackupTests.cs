@@ -9,6 +9,8 @@ using System.Globalization;
 
 namespace BusinessTests
 {
+    using Util;
+
     /// <summary>
     /// Each test builds its own mock of IBackupData and its own BackupBusiness, so no state carries
     /// from one test to the next.
@@ -17,10 +19,29 @@ namespace BusinessTests
     public class BackupTests
     {
         private BackupBusiness business;
+        private Machine machine;
+        private const string WinBackupStatus = @"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status";
+
+        /// <summary>
+        /// The real business on a machine whose Windows backup last ran two days ago and runs again
+        /// in 2099; the mock tests replace it with their own.
+        /// </summary>
         [SetUp]
         protected void Setup()
         {
+            machine = new Machine()
+                .Write(@"tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.xml", "<Task><Triggers><TimeTrigger>" +
+                    "<StartBoundary>2099-01-01T10:00:00</StartBoundary></TimeTrigger></Triggers></Task>")
+                .Write(@"tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.lastrun", DateTime.Now.AddDays(-3).ToString("s"));
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(WinBackupStatus).SetValue("LastSuccess", DateTime.UtcNow.AddDays(-2).ToFileTimeUtc());
+            business = new BackupBusiness();
+        }
 
+        [TearDown]
+        protected void TearDown()
+        {
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(WinBackupStatus);
+            machine.Dispose();
         }
 
         [Test()]
@@ -295,11 +316,8 @@ namespace BusinessTests
             BackupBusiness business = new BackupBusiness(backupDataMock.Object);
             BackupInfo info = business.GetInformation();
 
-            // When there is no alert condition, Alert is still an object, just with empty Type and
-            // Description. This differs from the other-tool case, where Alert itself is null.
-            Assert.NotNull(info.Alert);
-            Assert.IsNullOrEmpty(info.Alert.Type);
-            Assert.IsNullOrEmpty(info.Alert.Description);
+            // With no alert condition there is no alert object at all, as in the other-tool case.
+            Assert.Null(info.Alert);
         }
 
         /// <summary>
@@ -329,9 +347,7 @@ namespace BusinessTests
             BackupBusiness business = new BackupBusiness(backupDataMock.Object);
             BackupInfo info = business.GetInformation();
 
-            Assert.NotNull(info.Alert);
-            Assert.IsNullOrEmpty(info.Alert.Type);
-            Assert.IsNullOrEmpty(info.Alert.Description);
+            Assert.Null(info.Alert);
         }
 
         [Test()]

@@ -23,11 +23,20 @@ namespace BusinessTests
         private IntPtr ParenthWnd = new IntPtr(0);
         private string SYSTEM_PATH = Environment.SystemDirectory;
 
+        private Machine machine;
+
+        /// <summary>
+        /// A machine that shares nothing yet.
+        /// </summary>
         [SetUp]
         protected void Setup()
         {
+            machine = new Machine();
             business = new FileAndPrintersBusiness();
         }
+
+        [TearDown]
+        protected void TearDown() { machine.Dispose(); }
 
         [Test]
         public void GetFoldersShared_ReturnsNotNullList()

@@ -1,16 +1,33 @@
 using System.Collections.Generic;
 using Business;
 using Entity;
+using Microsoft.Win32;
 using NUnit.Framework;
 
 namespace BusinessTests {
     [TestFixture]
     class FirewallTests {
         private FirewallBusiness business;
+        private Machine machine;
+        private const string Policy = @"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy";
 
+        /// <summary>
+        /// Only the Windows Firewall, with no other product; GetInformation reports one firewall,
+        /// so the machine has it switched off for the NotEnabled test and on for the others.
+        /// </summary>
         [SetUp]
         protected void Setup() {
+            machine = new Machine();
+            int on = TestContext.CurrentContext.Test.Name.Contains("NotEnabled") ? 0 : 1;
+            foreach (string profile in new[] { "StandardProfile", "PublicProfile" })
+                Registry.LocalMachine.CreateSubKey(Policy + "\\" + profile).SetValue("EnableFirewall", on);
             business = new FirewallBusiness();
+        }
+
+        [TearDown]
+        protected void TearDown() {
+            Registry.LocalMachine.DeleteSubKeyTree(Policy);
+            machine.Dispose();
         }
 
         [Test]
@@ -38,8 +55,8 @@ namespace BusinessTests {
             Assert.IsNotNull(result);
             Assert.IsTrue(result.Count > 0);
 
-            // This test and the one above each need a matching entry, so both pass only when the
-            // machine reports at least one enabled and one disabled firewall.
+            // Setup switches the firewall off for this test only, as one machine reports one
+            // firewall.
             bool found = false;
             foreach (FirewallInfo firewallInfo in result) {
                 if (firewallInfo.Enabled == "false" && firewallInfo.Alert != null) {

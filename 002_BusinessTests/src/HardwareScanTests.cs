@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using Business;
 using Entity;
+using Microsoft.Win32;
 using NUnit.Framework;
 
 namespace BusinessTests {
@@ -13,9 +15,26 @@ namespace BusinessTests {
         /// </summary>
         private string MEMORY_TOKEN = "memory";
         private string STORAGE_TOKEN = "storage";
+        private Machine machine;
+        private const string AppPath = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe";
 
+        /// <summary>
+        /// The diagnostics tool installed beside the tests, knowing a memory and a storage module
+        /// with one device and one test each.
+        /// </summary>
         [SetUp]
         public void Setup() {
+            machine = new Machine().Write("diag.xml", "<diag>" +
+                "<module name=\"Memory\" token=\"memory\"><device ID=\"mem0\" DISPLAY_NAME=\"DIMM 0\"/><test name=\"Pattern test\" id=\"2.1.1\"/></module>" +
+                "<module name=\"Storage\" token=\"storage\"><device ID=\"disk0\" DISPLAY_NAME=\"Disk 0\"/><test name=\"SMART status\" id=\"1.1.1\"/></module></diag>");
+            Registry.LocalMachine.CreateSubKey(AppPath).SetValue("Path", AppDomain.CurrentDomain.BaseDirectory);
+            business = new DiagBusiness();
+        }
+
+        [TearDown]
+        public void TearDown() {
+            Registry.LocalMachine.DeleteSubKeyTree(AppPath);
+            machine.Dispose();
         }
 
         [Test]

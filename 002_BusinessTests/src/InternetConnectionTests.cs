@@ -12,6 +12,20 @@ namespace BusinessTests
     public class InternetConnectionTests
     {
         InternetConnectionBusiness business;
+        Machine machine;
+
+        /// <summary>
+        /// One enabled wired adapter and a default route, so the machine is online.
+        /// </summary>
+        [SetUp]
+        public void Setup()
+        {
+            machine = new Machine().Write("route", "net0 00000000 0101A8C0 0003\n").Wmi("Win32_NetworkAdapter", "<instance><p name=\"Description\">Ethernet</p>" +
+                "<p name=\"NetConnectionID\">Ethernet</p><p name=\"NetEnabled\" type=\"boolean\">true</p><p name=\"NetConnectionStatus\" type=\"uint16\">2</p></instance>");
+        }
+
+        [TearDown]
+        public void TearDown() { machine.Dispose(); }
 
         [Test]
         public void GetInternetConnections_ReturnsListWithValidData()

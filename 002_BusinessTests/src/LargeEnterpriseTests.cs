@@ -1,7 +1,9 @@
 using Business;
 using Entity;
+using Microsoft.Win32;
 using NUnit.Framework;
 using System;
+using System.IO;
 using System.Management;
 
 namespace BusinessTests
@@ -10,15 +12,31 @@ namespace BusinessTests
     public class LargeEnterpriseTests
     {
         LargeEnterpriseBusiness business;
+        Machine machine;
+        string key;
 
+        /// <summary>
+        /// The custom folder named in the registry holds one tab with one web link.
+        /// </summary>
         [SetUp]
         public void Setup()
         {
+            machine = new Machine().Write("custom/resources/en_US/resources.xml", "<resources><Tools>Tools</Tools></resources>")
+                .Write("custom/Custom.xml", "<menu><tab id=\"tools\" label=\"$(Tools)\"><item id=\"web\" type=\"url\" command=\"http://localhost/\"/></tab></menu>");
+            key = (InitialValuesBusiness.Is64BitOperatingSystem ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\") + @"Evritra\Evritra Solution Center\Customizations";
+            Registry.LocalMachine.CreateSubKey(key).SetValue("CustomFolder", Path.Combine(machine.StubsData, "custom"));
             business = new LargeEnterpriseBusiness();
         }
 
+        [TearDown]
+        public void TearDown()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(key);
+            machine.Dispose();
+        }
+
         /// <summary>
-        /// Uses the real custom menu settings of the machine; tabs and items are checked only if
+        /// Uses the custom menu settings of the machine; tabs and items are checked only if
         /// present.
         /// </summary>
         [Test]

@@ -17,12 +17,23 @@ namespace BusinessTests
         /// before each test.
         /// </summary>
         MemoryBusiness business;
+        Machine machine;
 
+        /// <summary>
+        /// Two 4 GiB modules filling an 8 GiB array of two slots, and no memory events.
+        /// </summary>
         [SetUp]
         protected void Setup()
         {
+            string module = "<instance><p name=\"Capacity\" type=\"uint64\">4294967296</p></instance>";
+            machine = new Machine().Write("eventlog/Microsoft-Windows-Diagnosis-Pla%4Operational.xml", "<Events/>")
+                .Wmi("Win32_PhysicalMemoryArray", "<instance><p name=\"MaxCapacity\" type=\"uint32\">8388608</p><p name=\"MemoryDevices\" type=\"uint16\">2</p></instance>",
+                    "Win32_PhysicalMemory", module + module);
             business = new MemoryBusiness();
         }
+
+        [TearDown]
+        protected void TearDown() { machine.Dispose(); }
 
         [Test]
         public void GetInformation_ReturnsAtLeastOneSlot()

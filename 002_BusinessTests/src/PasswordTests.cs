@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Business;
 using Entity;
@@ -8,6 +9,7 @@ namespace BusinessTests {
     public class PasswordTests {
         private PasswordBusiness business;
         private List<PasswordInfo> result;
+        private Machine machine;
 
         /// <summary>
         /// GetInformation runs again before every test, so each test gets a fresh list instead of
@@ -15,9 +17,14 @@ namespace BusinessTests {
         /// </summary>
         [SetUp]
         public void Setup() {
+            // The current account has a password.
+            machine = new Machine().Write("passwd", Environment.UserName + ":secret\n");
             business = new PasswordBusiness();
             result = business.GetInformation();
         }
+
+        [TearDown]
+        public void TearDown() { machine.Dispose(); }
 
         [Test]
         public void GetPasswordInfo_ReturnsListNotEmpty() {

@@ -10,12 +10,22 @@ namespace BusinessTests
     public class ProductRegistrationTests
     {
         ProductRegistrationBusiness business;
+        Machine machine;
 
+        /// <summary>
+        /// An online machine with a serial number and the shipped settings, whose registration
+        /// server address is empty.
+        /// </summary>
         [SetUp]
         public void Setup()
         {
+            machine = new Machine().Write("route", "net0 00000000 0101A8C0 0003\n")
+                .Wmi("Win32_BIOS", "<instance><p name=\"SerialNumber\">PF0TEST1</p></instance>");
             business = new ProductRegistrationBusiness();
         }
+
+        [TearDown]
+        public void TearDown() { machine.Dispose(); }
 
         [Test]
         public void GetInformation_ReturnsNotNullInformation()

@@ -8,15 +8,31 @@ using Entity;
 
 namespace BusinessTests
 {
+    using Util;
+
     [TestFixture]
     public class SoftwareUpdateTests
     {
         SoftwareUpdateBusiness business;
+        Machine machine;
+        const string AutoUpdate = @"Software\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update";
 
+        /// <summary>
+        /// Automatic updates on (AUOptions 4) and one update installed on 1 May 2024.
+        /// </summary>
         [SetUp]
         public void Setup()
         {
+            machine = new Machine().Write("windowsupdate.xml", "<windowsupdate><entry Date=\"2024-05-01T10:00:00Z\" Title=\"Update\" Operation=\"1\" ResultCode=\"2\"/></windowsupdate>");
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(AutoUpdate).SetValue("AUOptions", 4);
             business = new SoftwareUpdateBusiness();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(AutoUpdate);
+            machine.Dispose();
         }
 
         #region Regular Execution Tests

@@ -11,15 +11,20 @@ namespace BusinessTests
         #region Constructor
 
         StatusBusiness business;
+        Machine machine;
 
         /// <summary>
         /// NUnit builds one fixture instance and reuses it, so this single StatusBusiness is shared
-        /// by every test below.
+        /// by every test below, on one machine with the shipped status file.
         /// </summary>
         public StatusTests()
         {
+            machine = new Machine();
             business = new StatusBusiness();
         }
+
+        [OneTimeTearDown]
+        public void TearDown() { machine.Dispose(); }
 
         #endregion
 

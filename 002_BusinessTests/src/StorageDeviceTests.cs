@@ -47,6 +47,11 @@ namespace BusinessTests
         [Test]
         public void GetStorageDevicesInformation_LogicalDiskWithMoreThan90PercentUsage_ReturnsCriticalAlert()
         {
+            foreach (LogicalDiskInfo logicalDisk in TestStorageDeviceFreeSpaceAlert(100, 1, 9)[0].LogicalDisks)
+            {
+                AssertHardDiskAlertInfo(logicalDisk.Alert);
+                Assert.AreEqual("Critical", logicalDisk.Alert.Type);
+            }
         }
 
         /// <summary>
@@ -60,7 +65,8 @@ namespace BusinessTests
             StorageDeviceInfo hardDisk = new StorageDeviceInfo()
             {
                 Size = (logicalDiskSize * 3).ToString(),
-                Caption = "TestDrive"
+                Caption = "TestDrive",
+                MediaType = "Fixed hard disk media"
             };
 
             LogicalDiskInfo logicalDisk1 = new LogicalDiskInfo()
@@ -68,6 +74,7 @@ namespace BusinessTests
                 Size = logicalDiskSize.ToString(),
                 FreeSpace = maxFreeSpace.ToString(),
                 Caption = "TestLogicalDrive1",
+                FileSystem = "NTFS",
                 VolumeName = "TestLogicalDrive1"
             };
 
@@ -76,6 +83,7 @@ namespace BusinessTests
                 Size = logicalDiskSize.ToString(),
                 FreeSpace = minFreeSpace.ToString(),
                 Caption = "TestLogicalDrive2",
+                FileSystem = "NTFS",
                 VolumeName = "TestLogicalDrive2"
             };
             // Random.Next excludes its upper bound, so this disk's free space lies in
@@ -86,6 +94,7 @@ namespace BusinessTests
                 Size = logicalDiskSize.ToString(),
                 FreeSpace = new Random().Next(minFreeSpace, maxFreeSpace).ToString(),
                 Caption = "TestLogicalDrive3",
+                FileSystem = "NTFS",
                 VolumeName = "TestLogicalDrive3"
             };
 
@@ -129,7 +138,7 @@ namespace BusinessTests
             Assert.IsTrue(alert.Category == "HDFreeSpace");
             Assert.IsTrue(alert.Module == "hardDriveScreen");
             Assert.IsTrue(alert.Menu == "system");
-            Assert.IsTrue(alert.Img == "hardDriveAlert");
+            Assert.IsTrue(alert.ImgToken == "hardDriveAlert");
             Assert.IsTrue(!alert.Ignored);
             Assert.IsTrue(alert.Visible);
         }

@@ -17,25 +17,24 @@ namespace BusinessTests
             + "<instance><p name=\"displayName\">Alpha</p><p name=\"productState\" type=\"uint32\">262144</p></instance>"
             + "<instance><p name=\"displayName\">Beta</p><p name=\"productState\" type=\"uint32\">266240</p></instance></class></namespace></wmi>";
 
-        [TestCase("Win32_CDROMDrive", "Drive")]
-        [TestCase("Win32_DesktopMonitor", "ScreenWidth")]
-        [TestCase("Win32_Keyboard", "Name")]
-        [TestCase("Win32_PhysicalMemory", "Capacity")]
-        [TestCase("Win32_BaseBoard", "Product")]
-        [TestCase("Win32_PointingDevice", "Manufacturer")]
-        [TestCase("Win32_SoundDevice", "Name")]
-        [TestCase("Win32_StartupCommand", "Command")]
-        [TestCase("Win32_VideoController", "AdapterRAM")]
-        [TestCase("Win32_Printer", "PortName")]
-        public void WmiSection_RowPerInstance(string wmiClass, string field)
+        [TestCase("CdRomDrive", "Win32_CDROMDrive", "Drive")]
+        [TestCase("Monitor", "Win32_DesktopMonitor", "ScreenWidth")]
+        [TestCase("Keyboard", "Win32_Keyboard", "Name")]
+        [TestCase("Memory", "Win32_PhysicalMemory", "Capacity")]
+        [TestCase("Motherboard", "Win32_BaseBoard", "Product")]
+        [TestCase("Mouse", "Win32_PointingDevice", "Manufacturer")]
+        [TestCase("SoundCard", "Win32_SoundDevice", "Name")]
+        [TestCase("StartupPrograms", "Win32_StartupCommand", "Command")]
+        [TestCase("VideoCard", "Win32_VideoController", "AdapterRAM")]
+        [TestCase("Printers", "Win32_Printer", "PortName")]
+        public void WmiSection_RowPerInstance(string section, string wmiClass, string field)
         {
             using (Machine machine = new Machine())
             {
-                Func<List<Dictionary<string, string>>> section = WmiSections[wmiClass];
-                Assert.IsEmpty(section());
+                Assert.IsEmpty(SystemInfo(section));
 
                 machine.Wmi(wmiClass, "<instance><p name=\"" + field + "\">one</p></instance><instance><p name=\"" + field + "\">two</p></instance>");
-                CollectionAssert.AreEqual(new[] { "one|DIV", "two|DIV" }, Fields(section(), field, "DIV"));
+                CollectionAssert.AreEqual(new[] { "one|DIV", "two|DIV" }, Fields(SystemInfo(section), field, "DIV"));
             }
         }
 
@@ -43,7 +42,7 @@ namespace BusinessTests
         public void Antivirus_TheProductScanningAndUpToDate()
         {
             using (new Machine().Write("wmi.xml", string.Format(SECURITY_CENTER, "AntivirusProduct")))
-                CollectionAssert.AreEqual(new[] { "Beta|true|true|true" }, Fields(Antivirus.GetAntivirus(), "ProductName", "AntivirusInstalled", "ScanningStatusEnabled", "UpToDateStatus"));
+                CollectionAssert.AreEqual(new[] { "Beta|true|true|true" }, Fields(SystemInfo("Antivirus"), "ProductName", "AntivirusInstalled", "ScanningStatusEnabled", "UpToDateStatus"));
         }
 
         [Test]
@@ -54,7 +53,7 @@ namespace BusinessTests
             using (Hklm registry = new Hklm())
             {
                 registry.Key(POLICY + "StandardProfile", "EnableFirewall", 1).Key(POLICY + "PublicProfile", "EnableFirewall", 0);
-                CollectionAssert.AreEqual(new[] { "Beta|true|false" }, Fields(Firewall.GetFirewall(), "ProductName", "Enabled", "Native"));
+                CollectionAssert.AreEqual(new[] { "Beta|true|false" }, Fields(SystemInfo("Firewall"), "ProductName", "Enabled", "Native"));
             }
         }
 
@@ -69,7 +68,7 @@ namespace BusinessTests
                     .Key(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\SystemInfoTestPatch", "DisplayVersion", "9");
 
                 CollectionAssert.AreEqual(new[] { "SystemInfoTest One|1.0|", "SystemInfoTest Two||Two Inc" },
-                    Fields(InstalledPrograms.GetInstalledPrograms(), "DisplayName", "DisplayVersion", "Publisher").Where(program => program.StartsWith("SystemInfoTest")));
+                    Fields(SystemInfo("InstalledPrograms"), "DisplayName", "DisplayVersion", "Publisher").Where(program => program.StartsWith("SystemInfoTest")));
             }
         }
 
@@ -80,11 +79,11 @@ namespace BusinessTests
             using (new Machine())
             using (Hklm registry = new Hklm())
             {
-                Assert.IsEmpty(WebBrowsers.GetWebBrowsers());
+                Assert.IsEmpty(SystemInfo("WebBrowsers"));
                 registry.Key(CLIENTS + "ONE.EXE", "", "One Browser").Key(CLIENTS + @"ONE.EXE\shell\open\command", "", "\"C:\\One\\one.exe\"")
                     .Key(CLIENTS + "TWO.EXE", "", "Two Browser").Key(CLIENTS + @"TWO.EXE\shell\open\command", "", "C:\\Two\\two.exe");
 
-                CollectionAssert.AreEqual(new[] { "One Browser|C:\\One\\one.exe", "Two Browser|C:\\Two\\two.exe" }, Fields(WebBrowsers.GetWebBrowsers(), "Name", "Path"));
+                CollectionAssert.AreEqual(new[] { "One Browser|C:\\One\\one.exe", "Two Browser|C:\\Two\\two.exe" }, Fields(SystemInfo("WebBrowsers"), "Name", "Path"));
             }
         }
 
@@ -100,7 +99,22 @@ namespace BusinessTests
                     + "<battery index=\"2\" health=\"Green\" name=\"Second\" percent=\"20\" designCapacity=\"24000\" fullChargeCapacity=\"23000\" genuine=\"true\"/></batteries>");
 
                 CollectionAssert.AreEqual(new[] { "main|Main|80 %|42000", "second|Second|20 %|23000" },
-                    Fields(Battery.GetBattery(), "BatteryNo", "DeviceName", "AtualCharge", "FullChargeCapacity"));
+                    Fields(SystemInfo("Battery"), "BatteryNo", "DeviceName", "AtualCharge", "FullChargeCapacity"));
+            }
+        }
+
+        /// <summary>
+        /// Mono's registry lowercases key names, so FingerPrintData (which compares the USB device
+        /// names case-sensitively) finds no sensor here: the test takes the no-reader answer.
+        /// </summary>
+        [Test]
+        public void FingerPrint_NoReaderAmongTheUsbDevices()
+        {
+            using (new Machine().Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>"))
+            using (Hklm registry = new Hklm())
+            {
+                registry.Key(@"SYSTEM\CurrentControlSet\Enum\USB\VID_046D&PID_C077");
+                CollectionAssert.AreEqual(new[] { "False|" }, Fields(SystemInfo("FingerPrint"), "HasFingerprint", "PathSoftware"));
             }
         }
 
@@ -113,16 +127,22 @@ namespace BusinessTests
         }
 
         /// <summary>
-        /// The sections read from one WMI class each, by that class.
+        /// The rows WMIController.GetSystemInfo&lt;section&gt; answers. WMIController is left out of
+        /// RenvoVel until it builds there; till then the Business.SystemInfo method it calls, and
+        /// then Lib.InvokeMethod("RenvoVel", "WMIController", "GetSystemInfo" + section, new object[0]).
         /// </summary>
-        private static readonly Dictionary<string, Func<List<Dictionary<string, string>>>> WmiSections = new Dictionary<string, Func<List<Dictionary<string, string>>>>
+        private static List<Dictionary<string, string>> SystemInfo(string section)
         {
-            { "Win32_CDROMDrive", CdRomDrive.GetDiskDrive }, { "Win32_DesktopMonitor", Display.GetDisplay },
-            { "Win32_Keyboard", Keyboard.GetKeyboard }, { "Win32_PhysicalMemory", Memory.GetMemory },
-            { "Win32_BaseBoard", Motherboard.GetMotherboard }, { "Win32_PointingDevice", Mouse.GetMouse },
-            { "Win32_SoundDevice", SoundCard.GetSoundCard }, { "Win32_StartupCommand", StartupPrograms.GetStartupPrograms },
-            { "Win32_VideoController", VideoCard.GetVideoCard }, { "Win32_Printer", Printers.GetPrinters },
-        };
+            return new Dictionary<string, Func<List<Dictionary<string, string>>>>
+            {
+                { "Antivirus", Antivirus.GetAntivirus }, { "Firewall", Firewall.GetFirewall }, { "CdRomDrive", CdRomDrive.GetDiskDrive },
+                { "Monitor", Display.GetDisplay }, { "InstalledPrograms", InstalledPrograms.GetInstalledPrograms }, { "Keyboard", Keyboard.GetKeyboard },
+                { "Memory", Memory.GetMemory }, { "Motherboard", Motherboard.GetMotherboard }, { "Mouse", Mouse.GetMouse },
+                { "SoundCard", SoundCard.GetSoundCard }, { "StartupPrograms", StartupPrograms.GetStartupPrograms }, { "VideoCard", VideoCard.GetVideoCard },
+                { "WebBrowsers", WebBrowsers.GetWebBrowsers }, { "Printers", Printers.GetPrinters }, { "FingerPrint", FingerPrint.GetFingerPrint },
+                { "Battery", Battery.GetBattery },
+            }[section]();
+        }
 
         /// <summary>
         /// Keys written under HKEY_LOCAL_MACHINE for one test, deleted after it.

@@ -1,8 +1,6 @@
 namespace Business.SystemInfo
 {
     using System.Collections.Generic;
-    using System.Linq;
-    using Entity;
 
     // The sections a Business class already computes, with its plain fields.
 
@@ -16,17 +14,12 @@ namespace Business.SystemInfo
     }
 
     /// <summary>
-    /// The firewall FirewallBusiness reports; its WMI failure comes back as the ERRO row.
+    /// The firewall FirewallBusiness reports (an enabled one first).
     /// </summary>
     public static class Firewall
     {
-        public static List<Dictionary<string, string>> GetFirewall()
-        {
-            List<FirewallInfo> firewalls = new FirewallBusiness().GetInformation();
-            FirewallInfo failure = firewalls.FirstOrDefault(f => f.ERRO != null);
-            return failure != null ? new List<Dictionary<string, string>> { new Dictionary<string, string> { { "ERRO", failure.ERRO } } }
-                : Rows.Entities(firewalls, "ProductName", "Enabled", "Native");
-        }
+        public static List<Dictionary<string, string>> GetFirewall() =>
+            Rows.Entities(new FirewallBusiness().GetInformation(), "ProductName", "Enabled", "Native");
     }
 
     /// <summary>
@@ -36,5 +29,15 @@ namespace Business.SystemInfo
     {
         public static List<Dictionary<string, string>> GetBattery() =>
             Rows.Entities(new BatteryBusiness().GetInformation(), "BatteryNo", "DeviceName", "Condition", "AtualCharge", "DesignCapacity", "FullChargeCapacity");
+    }
+
+    /// <summary>
+    /// The fingerprint reader FingerPrintBusiness finds (HasFingerprint False when there is none)
+    /// and the path of its software.
+    /// </summary>
+    public static class FingerPrint
+    {
+        public static List<Dictionary<string, string>> GetFingerPrint() =>
+            Rows.Entities(new[] { new FingerPrintBusiness().GetInformation() }, "HasFingerprint", "PathSoftware");
     }
 }
