@@ -1,4 +1,4 @@
-// Stand-in for WMI (System.Management): instances per namespace and class come from $STUBS_DATA/wmi.xml (format: stubs/README-wmi.md); only the members the tree calls.
+// Stand-in for WMI (System.Management): instances per namespace and class come from $STUBS_DATA/wmi.xml (format: README, "Stand-ins"); only the members the tree calls.
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;

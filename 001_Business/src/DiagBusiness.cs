@@ -337,7 +337,7 @@ namespace Business
                 }
                 else if (process.Contains(LORRILIA_CULTURE_PREFIX))
                 {
-                    Util.Util.RunApplication(GetLORRILIAPath(), LORRILIA_HW_SCAN_ARGS, false);
+                    Util.Util.RunApplication(Path.Combine(GetLORRILIAPath(), LORRILIA_APPLICATION_ID), LORRILIA_HW_SCAN_ARGS, false);
                 }
                 else if (process.Contains(LORRILIA_UPDATE_STATUS_ARGS) ||
                         process.Contains(LORRILIA_REBOOT_COUNT_ARGS) ||
@@ -353,7 +353,7 @@ namespace Business
                         // timeout.
                         proc[0].WaitForExit();
                     }
-                    Util.Util.RunApplication(GetLORRILIAPath(), LORRILIA_HW_SCAN_ARGS, false);
+                    Util.Util.RunApplication(Path.Combine(GetLORRILIAPath(), LORRILIA_APPLICATION_ID), LORRILIA_HW_SCAN_ARGS, false);
                 }
             }
         }

@@ -292,8 +292,6 @@ namespace Business
                 short dsk_index_SATA = 0;
                 short dsk_index = 0;
                 string findIndex = "0";
-                // findUID is never reset between disks, so a disk that is not testable still
-                // carries the Uid of the last testable disk found before it.
                 string findUID = "";
 
                 foreach (ManagementObject DiskDrive in diskDrive.Get())
@@ -304,6 +302,7 @@ namespace Business
                     else
                         dsk_index = dsk_index_SATA;
                     findIndex = "0";
+                    findUID = "";
                     foreach (DiskDiag Interface in lstIndexTestable)
                     {
                         // Compares the strings as they are; every match overwrites the last, so

@@ -41,7 +41,7 @@ namespace Business
         }
 
         /// <summary>
-        /// SharedObjectInfo holds fields, which Util.ConvertToListDictionary does not read.
+        /// The four share fields the controllers answer with, each share closed by DIV.
         /// </summary>
         private static List<Dictionary<string, string>> ToDictionaries(List<SharedObjectInfo> shares)
         {

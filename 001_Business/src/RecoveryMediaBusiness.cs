@@ -41,8 +41,7 @@ namespace Business
         /// </summary>
         public static List<Dictionary<string, string>> getRecoveryMediaPath()
         {
-            // Always returns one dictionary; on other machine types the "RecoveryPath" key is
-            // absent.
+            // Always returns one dictionary holding "RecoveryPath"; other machine types get "".
             List<Dictionary<string, string>> recoveryMediaList = new List<Dictionary<string, string>>();
             Dictionary<string, string> recoveryMedia = new Dictionary<string, string>();
             Dictionary<string, string> backupInfo = new Dictionary<string, string>();
@@ -74,7 +73,7 @@ namespace Business
             else
             {
                 backupInfo = BackupBusiness.GetRnRInformation();
-                recoveryMedia.Add("ThinkFamilyRecovery", "");
+                recoveryMedia.Add("RecoveryPath", "");
                 recoveryMedia.Add("DIV", "DIV");
                 recoveryMediaList.Add(recoveryMedia);
                 return recoveryMediaList;

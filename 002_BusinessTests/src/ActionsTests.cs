@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Management;
+using System.Linq;
 using Business;
 using Entity;
 using NUnit.Framework;
 using PerformanceMonitor;
+using RenvoVel;
 
 namespace BusinessTests
 {
@@ -39,12 +41,17 @@ namespace BusinessTests
             }
         }
 
+        private static List<Dictionary<string, string>> Call(string controller, string method, params object[] args)
+        {
+            return Lib.InvokeMethod("RenvoVel", controller, method, args);
+        }
+
         [Test]
         public void CreateAlertMemory_CommitsAndStartsTheMemorySet()
         {
             using (new Machine())
             {
-                var created = Actions.CreateAlertMemory()[0];
+                var created = Call("WMIController", "CreateAlertMemory")[0];
 
                 Assert.AreEqual("true", created["Create"]);
                 Assert.AreEqual("plaRunning", new Alerts().RunAlert("LORRILIA Memory")[0]["Current Status"]);
@@ -52,16 +59,18 @@ namespace BusinessTests
         }
 
         [Test]
-        public void CreateSimpleTapXML_SetsEveryScreenToNone()
+        public void TestStatusThenCreateSimpleTapXML_SetsWarrantyCriticalThenEveryScreenToNone()
         {
             using (new Machine())
-            {
-                new StatusBusiness().SetStatusValue(new StatusInfo { Id = "warrantyScreen", Status = AlertType.CRITICAL });
+                foreach (string create in new[] { "CreateEmptyXMLStatus", "CreateSimpleTapXML" })
+                {
+                    Call("WMIController", "TestStatus");
+                    Assert.AreEqual(AlertType.CRITICAL, new StatusBusiness().GetStatusValue("warrantyScreen").Status);
 
-                SimpleTapBusiness.CreateSimpleTapXML();
+                    Call("WMIController", create);
 
-                Assert.IsTrue(new StatusBusiness().GetInformation().TrueForAll(s => s.Status == AlertType.NONE));
-            }
+                    Assert.IsTrue(new StatusBusiness().GetInformation().TrueForAll(s => s.Status == AlertType.NONE));
+                }
         }
 
         [Test]
@@ -69,13 +78,13 @@ namespace BusinessTests
         {
             using (new Machine().Wmi("Win32_Share", Shares))
             {
-                var folders = PrinterFolderSharedBusiness.GetFoldersShared();
-                var printers = PrinterFolderSharedBusiness.GetPrintersShared();
+                var folders = Call("WMIController", "GetFoldersShared");
+                var printers = Call("WMIController", "GetPrintersShared");
 
                 Assert.AreEqual(1, folders.Count);
                 Assert.AreEqual("C:\\Docs", folders[0]["Path"]);
                 Assert.AreEqual("SharedPrinter", printers[0]["Type"]);
-                Assert.AreEqual(new[] { "Docs", "HP" }, new FileAndPrintersBusiness().GetInformation().ConvertAll(s => s.Name));
+                Assert.AreEqual(new[] { "Docs", "HP" }, Call("SystemController", "GetFileAndPrinterInfo").Select(s => s["Name"]));
             }
         }
 
@@ -84,21 +93,18 @@ namespace BusinessTests
         {
             using (new Machine().Wmi("Win32_Share", Shares))
             {
-                Assert.AreEqual("0", PrinterFolderSharedBusiness.RemoveShare("Docs")[0]["ReturnValue"]);
+                Assert.AreEqual("0", Call("WMIController", "RemoveShared", "Docs")[0]["ReturnValue"]);
 
-                Assert.IsEmpty(PrinterFolderSharedBusiness.GetFoldersShared());
-                Assert.Throws<ManagementException>(() => PrinterFolderSharedBusiness.RemoveShare("Docs"));
+                Assert.IsEmpty(Call("WMIController", "GetFoldersShared"));
+                StringAssert.StartsWith("Not found", Call("WMIController", "RemoveShared", "Docs")[0]["ERRO"]);
             }
         }
 
         [Test]
-        public void WindowsTools_ThrowWhenTheToolIsAbsent()
+        public void WindowsTools_ErroWhenTheToolIsAbsent()
         {
-            Assert.Catch(() => Actions.ShowTM());
-            Assert.Catch(() => Actions.RunDeviceManeger());
-            Assert.Catch(() => Actions.RunDiag("HWScan"));
-            Assert.Catch(() => Actions.ShowProperties("/tmp"));
-            Assert.Catch(() => PrinterFolderSharedBusiness.PropertiesPrint("\\\\PC\\HP"));
+            foreach (string[] call in new[] { new[] { "ShowTM" }, new[] { "RunDeviceManeger" }, new[] { "RunDiag", "HWScan" }, new[] { "ShowProperties", "/tmp" }, new[] { "PropertiesPrint", "HP" } })
+                Assert.IsTrue(Call("WMIController", call[0], call.Skip(1).ToArray<object>()).Single().ContainsKey("ERRO"), call[0]);
         }
     }
 }

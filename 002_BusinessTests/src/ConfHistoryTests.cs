@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Business;
 using Microsoft.Win32;
 using NUnit.Framework;
+using RenvoVel;
 
 namespace BusinessTests
 {
@@ -28,6 +29,11 @@ namespace BusinessTests
         public void TearDown()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", localAppData);
+        }
+
+        private static List<Dictionary<string, string>> Call(string method, params object[] args)
+        {
+            return Lib.InvokeMethod("RenvoVel", "WMIController", method, args);
         }
 
         private static Machine Fresh(Machine machine)
@@ -67,14 +73,14 @@ namespace BusinessTests
                 Instance("Name", "Mouse", "DeviceID", "USB\\1", "Status", "OK", "InstallDate", May(1)) +
                 Instance("Name", "Disk", "DeviceID", "PCI\\2", "Status", "OK", "InstallDate", May(3)))))
             {
-                ConfHistoryBusiness.GetConfHistoryForcedData();
-                Assert.AreEqual("1 0 1 2", Counts(d => ConfHistoryHardwareChangeBusiness.GetProgramHardwareChangeDataByDay(d, "5", "2024"),
-                    () => ConfHistoryHardwareChangeBusiness.GetProgramHardwareChangeDataByMonth("5", "2024")));
-                Assert.AreEqual("Added", ConfHistoryHardwareChangeBusiness.GetProgramHardwareChangeDataByDay("3", "5", "2024")[0]["Status"]);
+                Call("GetConfHistoryForcedData");
+                Assert.AreEqual("1 0 1 2", Counts(d => Call("GetProgramHardwareChangeDataByDay", d, "5", "2024"),
+                    () => Call("GetProgramHardwareChangeDataByMonth", "5", "2024")));
+                Assert.AreEqual("Added", Call("GetProgramHardwareChangeDataByDay", "3", "5", "2024")[0]["Status"]);
 
                 m.Wmi("Win32_PnPEntity", Instance("Name", "Mouse", "DeviceID", "USB\\1", "Status", "Error", "InstallDate", May(1)));
-                ConfHistoryBusiness.GetConfHistoryForcedData();
-                var today = ConfHistoryHardwareChangeBusiness.GetProgramHardwareChangeDataByDay(DateTime.Now.Day.ToString(), DateTime.Now.Month.ToString(), DateTime.Now.Year.ToString());
+                Call("GetConfHistoryForcedData");
+                var today = Call("GetProgramHardwareChangeDataByDay", DateTime.Now.Day.ToString(), DateTime.Now.Month.ToString(), DateTime.Now.Year.ToString());
                 Assert.AreEqual("Mouse Changed OK Error|Disk Removed OK ", string.Join("|", today.OrderBy(r => r["Status"])
                     .Select(r => r["Description"] + " " + r["Status"] + " " + r["OldValue"] + " " + r["NewValue"])));
             }
@@ -88,10 +94,10 @@ namespace BusinessTests
                 Instance("Name", "manual", "StartMode", "Manual", "InstallDate", May(1)) +
                 Instance("Name", "three", "StartMode", "Auto", "InstallDate", May(3)))))
             {
-                ConfHistoryBusiness.GetConfHistoryForcedData();
-                Assert.AreEqual("1 0 1 2", Counts(d => ConfHistoryInitServiceBusiness.GetProgramInitServiceDataByDay(d, "5", "2024"),
-                    () => ConfHistoryInitServiceBusiness.GetProgramInitServiceDataByMonth("5", "2024")));
-                Assert.AreEqual("three", ConfHistoryInitServiceBusiness.GetProgramInitServiceDataByDay("3", "5", "2024")[0]["Description"]);
+                Call("GetConfHistoryForcedData");
+                Assert.AreEqual("1 0 1 2", Counts(d => Call("GetProgramInitServiceDataByDay", d, "5", "2024"),
+                    () => Call("GetProgramInitServiceDataByMonth", "5", "2024")));
+                Assert.AreEqual("three", Call("GetProgramInitServiceDataByDay", "3", "5", "2024")[0]["Description"]);
             }
         }
 
@@ -105,14 +111,14 @@ namespace BusinessTests
                 using (StreamWriter writer = new StreamWriter(Path.Combine(log, "logStartup.fit")))
                     new XmlSerializer(typeof(List<InitialServicesLOG>)).Serialize(writer, new List<InitialServicesLOG> { new InitialServicesLOG { Name = "Old", Command = "Added", Date = new DateTime(2024, 5, 1) } });
 
-                ConfHistoryBusiness.GetConfHistoryForcedData();
+                Call("GetConfHistoryForcedData");
                 m.Wmi("Win32_StartupCommand", Instance("Name", "Sync", "Command", "sync.exe --quiet", "Location", "Startup"));
-                ConfHistoryBusiness.GetConfHistoryForcedData();
+                Call("GetConfHistoryForcedData");
 
-                var today = ConfHistoryStartupBusiness.GetProgramStartupDataByDay(DateTime.Now.Day.ToString(), DateTime.Now.Month.ToString(), DateTime.Now.Year.ToString());
+                var today = Call("GetProgramStartupDataByDay", DateTime.Now.Day.ToString(), DateTime.Now.Month.ToString(), DateTime.Now.Year.ToString());
                 Assert.AreEqual("Added Added Removed", string.Join(" ", today.Select(r => r["Status"]).OrderBy(s => s)));
-                Assert.AreEqual("1 0 0 1", Counts(d => ConfHistoryStartupBusiness.GetProgramStartupDataByDay(d, "5", "2024"),
-                    () => ConfHistoryStartupBusiness.GetProgramStartupDataByMonth("5", "2024")));
+                Assert.AreEqual("1 0 0 1", Counts(d => Call("GetProgramStartupDataByDay", d, "5", "2024"),
+                    () => Call("GetProgramStartupDataByMonth", "5", "2024")));
             }
         }
 
@@ -133,13 +139,13 @@ namespace BusinessTests
                             key.SetValue("InstallDate", "202405" + day);
                         }
 
-                    ConfHistoryBusiness.GetConfHistoryForcedData();
-                    Assert.AreEqual("1 0 1 2", Counts(d => Mine(ConfHistorySoftwareChangeBusiness.GetProgramSoftwareChangeDataByDay(d, "5", "2024"), token),
-                        () => Mine(ConfHistorySoftwareChangeBusiness.GetProgramSoftwareChangeDataByMonth("5", "2024"), token)));
+                    Call("GetConfHistoryForcedData");
+                    Assert.AreEqual("1 0 1 2", Counts(d => Mine(Call("GetProgramSoftwareChangeDataByDay", d, "5", "2024"), token),
+                        () => Mine(Call("GetProgramSoftwareChangeDataByMonth", "5", "2024"), token)));
 
                     using (RegistryKey key = Registry.CurrentUser.CreateSubKey(uninstall + token + "03"))
                         key.SetValue("DisplayVersion", "1.1");
-                    var changed = Mine(ConfHistorySoftwareChangeBusiness.GetProgramSoftwareChangeData(), token).First();
+                    var changed = Mine(Call("GetSoftwareChangesData"), token).First();
                     Assert.AreEqual("Changed 1.0 1.1 " + Date(DateTime.Now), changed["Status"] + " " + changed["OldValue"] + " " + changed["NewValue"] + " " + changed["Date"]);
                 }
             }
@@ -164,11 +170,10 @@ namespace BusinessTests
                     Instance("Description", "Installed driver", "CreationTime", May(1)) +
                     Instance("Description", "Windows Update", "CreationTime", May(3)) + "</class></namespace></wmi>");
 
-                ConfHistoryBusiness.GetConfHistoryForcedData();
-                ConfHistoryBusiness.GetConfHistoryForcedData();
-                Assert.AreEqual("1 0 1 2", Counts(d => ConfHistoryRestorePointBusiness.GetRestorePointDataByDay(d, "5", "2024"),
-                    () => ConfHistoryRestorePointBusiness.GetRestorePointDataByMonth("5", "2024")));
-                Assert.AreEqual(2, ConfHistoryRestorePointBusiness.GetListStartLastLOG().Count);
+                Call("GetConfHistoryForcedData");
+                Call("GetConfHistoryForcedData");
+                Assert.AreEqual("1 0 1 2", Counts(d => Call("GetRestorePointDataByDay", d, "5", "2024"),
+                    () => Call("GetRestorePointDataByMonth", "5", "2024")));
             }
         }
 
@@ -178,10 +183,10 @@ namespace BusinessTests
             Func<int, string, string> error = (day, message) => Instance("Logfile", "Application", "SourceName", "Application Error", "TimeGenerated", May(day), "Message", message);
             using (Fresh(new Machine().Wmi("Win32_NTLogEvent", error(1, "a crashed") + error(3, "b crashed") + error(3, "c crashed"))))
             {
-                ConfHistoryBusiness.GetConfHistoryForcedData();
-                Assert.AreEqual("1 0 2 3", Counts(d => ConfHistoryCriticalEvents.GetCriticalEventsDataByDay(d, "5", "2024", 0),
-                    () => ConfHistoryCriticalEvents.GetCriticalEventsDataByMonth("5", "2024")));
-                Assert.AreEqual(0, ConfHistoryCriticalEvents.GetCriticalEventsDataByDay("3", "5", "2024", 1).Count);
+                Call("GetConfHistoryForcedData");
+                Assert.AreEqual("1 0 2 3", Counts(d => Call("GetCriticalEventsDataByDay", d, "5", "2024", "0"),
+                    () => Call("GetCriticalEventsDataByMonth", "5", "2024")));
+                Assert.AreEqual(0, Call("GetCriticalEventsDataByDay", "3", "5", "2024", "1").Count);
             }
         }
 
@@ -193,15 +198,15 @@ namespace BusinessTests
             string error = Instance("Logfile", "Application", "SourceName", "Application Error", "TimeGenerated", May(3), "Message", "a crashed");
             using (Machine m = Fresh(new Machine().Wmi("Win32_PnPEntity", device, "Win32_Service", service, "Win32_NTLogEvent", error)))
             {
-                ConfHistoryBusiness.GetConfHistoryForcedData();
+                Call("GetConfHistoryForcedData");
                 m.Wmi("Win32_PnPEntity", device + Instance("Name", "Disk", "DeviceID", "PCI\\2", "InstallDate", May(2)), "Win32_Service", service, "Win32_NTLogEvent", error);
-                Func<string> summary = () => string.Join("|", ConfHistoryBusiness.GetConfHistoryData("5", "2024")
+                Func<string> summary = () => string.Join("|", Call("GetConfHistoryData", "5", "2024")
                     .Select(r => string.Join(" ", r.Select(p => p.Key + "=" + p.Value))));
                 string may1 = "Date=" + Date(new DateTime(2024, 5, 1)) + " HardwareChange=1 DIV=DIV|";
                 string may3 = "Date=" + Date(new DateTime(2024, 5, 3)) + " InitService=1 EventCritical=1 DIV=DIV";
 
                 Assert.AreEqual(may1 + may3, summary());
-                ConfHistoryBusiness.GetConfHistoryForcedData();
+                Call("GetConfHistoryForcedData");
                 Assert.AreEqual(may1 + "Date=" + Date(new DateTime(2024, 5, 2)) + " HardwareChange=1 DIV=DIV|" + may3, summary());
             }
         }

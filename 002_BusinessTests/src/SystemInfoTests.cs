@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Business.SystemInfo;
 using Microsoft.Win32;
 using NUnit.Framework;
+using RenvoVel;
 
 namespace BusinessTests
 {
@@ -127,21 +127,11 @@ namespace BusinessTests
         }
 
         /// <summary>
-        /// The rows WMIController.GetSystemInfo&lt;section&gt; answers. WMIController is left out of
-        /// RenvoVel until it builds there; till then the Business.SystemInfo method it calls, and
-        /// then Lib.InvokeMethod("RenvoVel", "WMIController", "GetSystemInfo" + section, new object[0]).
+        /// The rows WMIController.GetSystemInfo&lt;section&gt; answers, called as the command relay calls it.
         /// </summary>
         private static List<Dictionary<string, string>> SystemInfo(string section)
         {
-            return new Dictionary<string, Func<List<Dictionary<string, string>>>>
-            {
-                { "Antivirus", Antivirus.GetAntivirus }, { "Firewall", Firewall.GetFirewall }, { "CdRomDrive", CdRomDrive.GetDiskDrive },
-                { "Monitor", Display.GetDisplay }, { "InstalledPrograms", InstalledPrograms.GetInstalledPrograms }, { "Keyboard", Keyboard.GetKeyboard },
-                { "Memory", Memory.GetMemory }, { "Motherboard", Motherboard.GetMotherboard }, { "Mouse", Mouse.GetMouse },
-                { "SoundCard", SoundCard.GetSoundCard }, { "StartupPrograms", StartupPrograms.GetStartupPrograms }, { "VideoCard", VideoCard.GetVideoCard },
-                { "WebBrowsers", WebBrowsers.GetWebBrowsers }, { "Printers", Printers.GetPrinters }, { "FingerPrint", FingerPrint.GetFingerPrint },
-                { "Battery", Battery.GetBattery },
-            }[section]();
+            return Lib.InvokeMethod("RenvoVel", "WMIController", "GetSystemInfo" + section, new object[0]);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
@@ -154,6 +155,8 @@ namespace Util
 
         /// <summary>
         /// One dictionary per item: each public field's and property's name and its value as a string.
+        /// An object or a list inside an item is added member by member, as "Alert.Title" or
+        /// "LogicalDisks.0.Caption".
         /// </summary>
         public static List<Dictionary<string, string>> ConvertToListDictionary<T>(IEnumerable<T> items)
         {
@@ -163,17 +166,35 @@ namespace Util
             foreach (T item in items)
             {
                 Dictionary<string, string> properties = new Dictionary<string, string>();
-                if (item != null)
-                {
-                    foreach (FieldInfo field in item.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-                        properties[field.Name] = GetValue(field.GetValue(item));
-                    foreach (PropertyInfo property in item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-                        if (property.GetIndexParameters().Length == 0)
-                            properties[property.Name] = GetValue(property.GetValue(item, null));
-                }
+                AddMembers(properties, "", item);
                 result.Add(properties);
             }
             return result;
+        }
+
+        private static void AddMembers(Dictionary<string, string> properties, string prefix, object item)
+        {
+            if (item == null)
+                return;
+            foreach (FieldInfo field in item.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+                AddValue(properties, prefix + field.Name, field.GetValue(item));
+            foreach (PropertyInfo property in item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+                if (property.GetIndexParameters().Length == 0)
+                    AddValue(properties, prefix + property.Name, property.GetValue(item, null));
+        }
+
+        private static void AddValue(Dictionary<string, string> properties, string key, object value)
+        {
+            if (value is IEnumerable && !(value is string))
+            {
+                int index = 0;
+                foreach (object element in (IEnumerable)value)
+                    AddValue(properties, key + "." + index++, element);
+            }
+            else if (value != null && value.GetType().IsClass && !(value is string))
+                AddMembers(properties, key + ".", value);
+            else
+                properties[key] = GetValue(value);
         }
 
         public static double ConvertBytesToMegabytes(long bytes)

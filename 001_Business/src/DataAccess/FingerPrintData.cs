@@ -48,7 +48,7 @@ namespace Business.DataAccess
         public string[] GetSubKeyNames()
         {
             // USB enumeration key names have the form VID_xxxx&PID_xxxx, matching the arrays
-            // exactly; a name with an interface suffix will not match.
+            // whatever their case, as registry names do; a name with an interface suffix will not match.
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB");
 
             return rk.GetSubKeyNames();
@@ -59,11 +59,11 @@ namespace Business.DataAccess
             FingerPrintSensorEnum type = FingerPrintSensorEnum.No_Sensor;
             string[] array = this.GetSubKeyNames();
             // Validity is checked first, so Validity wins if both sensor kinds are present.
-            if (VALIDITY_SENSOR_PID_ARRAY.Intersect(array.ToList()).Any())
+            if (VALIDITY_SENSOR_PID_ARRAY.Intersect(array.ToList(), StringComparer.OrdinalIgnoreCase).Any())
             {
                 type = FingerPrintSensorEnum.Validity;
             }
-            else if (AUTHENTEC_SENSORS_PID_ARRAY.Intersect(array.ToList()).Any())
+            else if (AUTHENTEC_SENSORS_PID_ARRAY.Intersect(array.ToList(), StringComparer.OrdinalIgnoreCase).Any())
             {
                 type = FingerPrintSensorEnum.Authentec;
             }

@@ -287,9 +287,11 @@ namespace Business.SystemInfo
     }
 
     /// <summary>
-    /// Field layout for one 12-byte attribute record, marshalled sequentially: type, flags, value
-    /// and 8 vendor bytes. AttributeType must stay a byte-sized enum for the sizes to add up.
+    /// Field layout for one 12-byte attribute record, marshalled sequentially without padding:
+    /// type, flags, value and 8 vendor bytes. AttributeType must stay a byte-sized enum for the
+    /// sizes to add up.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct SmartAttribute
     {
         public SmartAttributeType AttributeType;

@@ -152,7 +152,7 @@ namespace Business.SystemInfo {
                     // Any exception leaves the keys not yet written unset. An undefined state
                     // number prints as the number itself, and underscores become spaces, e.g.
                     // Incoherent With Hardware.
-                    properties["BaseScore"] = Util.GetValue(winSatObject["GraphicsScore"]);
+                    properties["BaseScore"] = Util.GetValue(winSatObject["WinSPRLevel"]);
 
                     properties["ProcessorSubscore"] = Util.GetValue(winSatObject["CPUScore"]);
                     properties["MemoryRAMSubscore"] = Util.GetValue(winSatObject["MemoryScore"]);

@@ -16,13 +16,14 @@ namespace Business.SystemInfo
         #region Enums
 
         /// <summary>
-        /// Has only two members, so a cast from a CacheType value gives a numeric string instead of
-        /// a name.
+        /// Values follow the Win32_CacheMemory Level codes (Primary, Secondary, Tertiary); any other
+        /// code prints as its number.
         /// </summary>
         private enum ECacheLevel
         {
-            L1,
-            L2
+            L1 = 3,
+            L2 = 4,
+            L3 = 5
         }
 
         /// <summary>
@@ -85,16 +86,16 @@ namespace Business.SystemInfo
 
                 properties["Name"] = Util.GetValue(mo["Purpose"]);
 
-                properties["Level"] = ((ECacheLevel)Util.GetValueInt(mo["CacheType"])).ToString();
+                properties["Level"] = ((ECacheLevel)Util.GetValueInt(mo["Level"])).ToString();
 
                 properties["Type"] = ((ECacheType)Util.GetValueInt(mo["CacheType"])).ToString();
 
                 properties["Size"] = Util.GetValue(mo["MaxCacheSize"]);
 
-                // For example, code 5 gives "_4_way_Set_Associative", which becomes " 4 way Set
-                // Associative" with a leading space.
+                // For example, code 5 gives "_4_way_Set_Associative", which becomes "4 way Set
+                // Associative".
                 properties["Associativity"] =
-                    ((EAssociative)Util.GetValueInt(mo["Associativity"])).ToString().Replace("_", " ");
+                    ((EAssociative)Util.GetValueInt(mo["Associativity"])).ToString().Replace("_", " ").Trim();
 
                 properties["LineSize"] = Util.GetValue(mo["LineSize"]);
 
@@ -120,7 +121,7 @@ namespace Business.SystemInfo
             {
                 properties["NameProcessor"] = Util.GetValue(mo["Name"]);
                 properties["Cores"] = Util.GetValue(mo["NumberOfCores"]);
-                properties["Quantity"] = Util.GetValue(mo["NumberOfCores"]);
+                properties["Quantity"] = moe.Count.ToString();
                 properties["Threads"] = Util.GetValue(mo["NumberOfLogicalProcessors"]);
                 properties["Signature"] = string.Empty;
                 properties["Family"] = Util.GetValue(mo["Family"]);
@@ -162,10 +163,10 @@ namespace Business.SystemInfo
 
                 foreach (ManagementObject mo in moe)
                 {
-                    // CurrentTemperature is reported in tenths of a kelvin. The result is still in
-                    // kelvin, and the cast to long drops the fraction, so 3032 becomes "303".
+                    // CurrentTemperature is reported in tenths of a kelvin, 2732 being 0 Celsius;
+                    // the integer division drops the fraction, so 3132 becomes "40".
                     long _temp = Util.GetValueFloat(mo["CurrentTemperature"]);                    
-                    _temp = (_temp  / 10);
+                    _temp = ((_temp - 2732) / 10);
                     return _temp.ToString();
                 }              
                 return string.Empty;

@@ -1,0 +1,452 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using Business;
+using Entity;
+using Microsoft.Win32;
+using NUnit.Framework;
+using RenvoVel;
+
+namespace BusinessTests
+{
+    /// <summary>
+    /// One test per job, called as the command relay calls the controllers
+    /// (Lib.InvokeMethod with string arguments), on a fresh machine for each test.
+    /// </summary>
+    [TestFixture]
+    public class ControllerJobsTests
+    {
+        private const string APP_PATHS = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\";
+        private const string HW_TASK = "LORRILIAHardwareScan";
+        private const string TASKS = "tasks/Evritra/LORRILIA";
+        private const string FIREWALL = @"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\";
+
+        private Machine machine;
+        private readonly List<Action> undo = new List<Action>();
+
+        [SetUp]
+        public void SetUp()
+        {
+            machine = new Machine();
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            undo.Reverse();
+            undo.ForEach(action => action());
+            undo.Clear();
+            machine.Dispose();
+        }
+
+        private static List<Dictionary<string, string>> Call(string controller, string method, params string[] args)
+        {
+            return Lib.InvokeMethod("RenvoVel", controller, method, args.Cast<object>().ToArray());
+        }
+
+        /// <summary>
+        /// Sets an HKLM value. After the test the topmost key this creates is deleted, or the
+        /// value is put back as it was.
+        /// </summary>
+        private void SetRegistry(string key, string name, object value)
+        {
+            string top = null;
+            for (string k = key.TrimEnd('\\'); k != "" && Registry.LocalMachine.OpenSubKey(k) == null; k = k.Substring(0, Math.Max(0, k.LastIndexOf('\\'))))
+                top = k;
+            object old = top == null ? Registry.LocalMachine.OpenSubKey(key).GetValue(name) : null;
+            using (RegistryKey created = Registry.LocalMachine.CreateSubKey(key))
+                created.SetValue(name, value);
+            undo.Add(() =>
+            {
+                if (top != null)
+                    Registry.LocalMachine.DeleteSubKeyTree(top, false);
+                else
+                    using (RegistryKey existing = Registry.LocalMachine.CreateSubKey(key))
+                        if (old == null) existing.DeleteValue(name, false); else existing.SetValue(name, old);
+            });
+        }
+
+        private string Setting(string key)
+        {
+            XmlDocument settings = new XmlDocument();
+            settings.Load(Path.Combine(machine.LocalStore, "settings.xml"));
+            return settings["config"][key].InnerText;
+        }
+
+        private string TaskFile(string name)
+        {
+            return Path.Combine(machine.StubsData, TASKS, name + ".xml");
+        }
+
+        /// <summary>A shell script at path that appends its arguments, one a line, to output.</summary>
+        private static void WriteScript(string path, string output)
+        {
+            File.WriteAllText(path, "#!/bin/sh\nfor a in \"$@\"; do echo \"$a\" >> \"" + output + "\"; done\n");
+            Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
+        }
+
+        private static string WaitForFile(string path)
+        {
+            for (int i = 0; i < 100 && !File.Exists(path); i++)
+                Thread.Sleep(100);
+            Thread.Sleep(100);
+            return File.ReadAllText(path);
+        }
+
+        private static string Format(DateTime date)
+        {
+            return date.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+        }
+
+        // J17
+        [Test]
+        public void Backup_WindowsBackupTaskAndRegistry_RnRNotInstalled()
+        {
+            DateTime lastRun = DateTime.Now.AddDays(-40);
+            lastRun = lastRun.AddTicks(-(lastRun.Ticks % TimeSpan.TicksPerSecond));
+            machine.Write("tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.xml",
+                    "<Task><Triggers><TimeTrigger><StartBoundary>2099-01-01T10:00:00</StartBoundary></TimeTrigger></Triggers></Task>")
+                .Write("tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.lastrun", lastRun.ToString("s"));
+            SetRegistry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status", "LastSuccess", DateTime.UtcNow.AddDays(-45).ToFileTimeUtc());
+
+            Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();
+            Assert.AreEqual("true", backup["winStatus"]);
+            Assert.AreEqual(Format(lastRun), backup["winLastBackup"]);
+            Assert.AreEqual("01/01/2099 10:00:00", backup["winNextBackup"]);
+            Assert.AreEqual("NonCritical", backup["Alert.Type"]);
+
+            Dictionary<string, string> rnr = Call("WMIController", "GetRnRInformation").Single();
+            Assert.AreEqual("false", rnr["rnrInstaled"]);
+            Assert.AreEqual("", rnr["oneKeyPath"]);
+            Assert.AreEqual("", rnr["rnrLastBackup"]);
+        }
+
+        // J18
+        [Test]
+        public void RunRnrAndRunOKR_ToolsAbsent_Fail()
+        {
+            Assert.Throws<Win32Exception>(() => Call("WMIController", "RunRnr"));
+            Dictionary<string, string> okr = Call("WMIController", "RunOKR").Single();
+            Assert.AreEqual("false", okr["Result"]);
+            Assert.IsNotEmpty(okr["ERRO"]);
+        }
+
+        // J19
+        [Test]
+        public void RecoveryMedia_PathByFamily_AlertWhenTheToolIsMissing()
+        {
+            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>",
+                "Win32_DiskDrive", "<instance><p name=\"DeviceID\">\\\\.\\PHYSICALDRIVE0</p><p name=\"Index\" type=\"uint32\">0</p><p name=\"InterfaceType\">SCSI</p></instance>",
+                "Win32_DiskDriveToDiskPartition", "<instance><p name=\"Antecedent\">Win32_DiskDrive.DeviceID=\"\\\\\\\\.\\\\PHYSICALDRIVE0\"</p>"
+                    + "<p name=\"Dependent\">Win32_DiskPartition.DeviceID=\"Disk #0, Partition #1\"</p></instance>",
+                "Win32_DiskPartition", "<instance><p name=\"DeviceID\">Disk #0, Partition #1</p><p name=\"Index\" type=\"uint32\">1</p></instance>",
+                "Win32_LogicalDiskToPartition", "<instance><p name=\"Antecedent\">Win32_DiskPartition.DeviceID=\"Disk #0, Partition #1\"</p>"
+                    + "<p name=\"Dependent\">Win32_LogicalDisk.DeviceID=\"Q:\"</p></instance>",
+                "Win32_LogicalDisk", "<instance><p name=\"DeviceID\">Q:</p><p name=\"Caption\">Q:</p><p name=\"VolumeName\">Evritra_Recovery</p></instance>");
+            Assert.AreEqual("", Call("WMIController", "GetRecoveryMediaPath").Single()["RecoveryPath"]);
+            Dictionary<string, string> alert = Call("AlertController", "GetAlert", "RecoveryMediaPerformance").Single();
+            Assert.AreEqual("NonCritical", alert["Type"]);
+            Assert.AreEqual("RecoveryMediaAlertDescription", alert["Description"]);
+
+            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>");
+            Assert.AreEqual("-", Call("WMIController", "GetRecoveryMediaPath").Single()["RecoveryPath"]);
+            Assert.IsEmpty(Call("AlertController", "GetAlert", "RecoveryMediaPerformance"));
+
+            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">Series 5 Pro</p></instance>");
+            Assert.AreEqual("", Call("WMIController", "GetRecoveryMediaPath").Single()["RecoveryPath"]);
+            Assert.AreEqual("NonCritical", Call("AlertController", "GetAlert", "RecoveryMediaPerformance").Single()["Type"]);
+        }
+
+        // J20
+        [Test]
+        public void SoftwareUpdate_WindowsUpdateHistory_UpdateToolAbsent()
+        {
+            DateTime installed = DateTime.UtcNow.AddDays(-45);
+            installed = installed.AddTicks(-(installed.Ticks % TimeSpan.TicksPerSecond));
+            machine.Write("windowsupdate.xml", "<windowsupdate><entry Date=\"" + installed.ToString("s") + "Z\" Title=\"Update\" Operation=\"1\" ResultCode=\"2\"/></windowsupdate>")
+                .Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>");
+
+            Dictionary<string, string> update = Call("SystemController", "GetSoftwareUpdateInfo").Single();
+            Assert.AreEqual("0", update["winIDStatus"]);
+            Assert.AreEqual("false", update["winAutoDownloadUpdates"]);
+            Assert.AreEqual(Format(installed), update["winDtLastUpdate"]);
+            Assert.AreEqual("false", update["tvsuInstalled"]);
+
+            CollectionAssert.AreEquivalent(new Dictionary<string, string> { { "tvsuInstalled", "false" }, { "tvsuDtLastUpdate", "" }, { "tvsuApp", "" } },
+                Call("WMIController", "GetTVSUInformation").Single());
+        }
+
+        // J21
+        [Test]
+        public void TVSUSchedule_CreateRunFirstAndRemove()
+        {
+            string ran = Path.Combine(machine.Folder, "ran.txt");
+            WriteScript(Path.Combine(machine.Folder, "tvsu.exe"), ran);
+            SetRegistry(APP_PATHS + "tvsu.exe", "Path", machine.Folder);
+            DateTime start = DateTime.Today.AddDays(2).AddHours(9);
+
+            Call("WMIController", "CreateTVSUSchedule", ((int)ScheduleFrequency.MONTHLY).ToString(), start.ToString());
+            Assert.IsTrue(TaskSchdlr.Task.RunTask("TVSUSoftwareUpdate"));
+            Assert.AreEqual("/CM\n-search\nC\n-action\nLIST\n", WaitForFile(ran));
+            Assert.AreEqual(Format(start), Setting("UpdateScheduleNextRun"));
+            Assert.AreEqual("1", Setting("UpdateScheduleFrequencyIndex"));
+            Assert.AreEqual((start.Day - 1).ToString(), Setting("UpdateScheduleDayIndex"));
+
+            Call("WMIController", "CreateFirstTVSUSchedule");
+            Assert.AreEqual((DateTime.Today.Day - 1).ToString(), Setting("UpdateScheduleDayIndex"));
+            Assert.AreEqual("0", Setting("UpdateScheduleTimeIndex"));
+
+            Assert.AreEqual("True", Call("WMIController", "RemoveTVSUTask").Single()["RemoveTask"]);
+            FileAssert.DoesNotExist(TaskFile("TVSUSoftwareUpdate"));
+        }
+
+        // J25: a start in the past; the next run is the first one the frequency gives from now on.
+        [TestCase(ScheduleFrequency.DAILY, 1, 0)]
+        [TestCase(ScheduleFrequency.WEEKLY, 7, 0)]
+        [TestCase(ScheduleFrequency.BIWEEKLY, 14, 0)]
+        [TestCase(ScheduleFrequency.MONTHLY, 0, 1)]
+        public void CreateHWSchedule_EachFrequency_EnabledWithNextRun(ScheduleFrequency frequency, int days, int months)
+        {
+            DateTime start = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 5, 10, 30, 0).AddMonths(-2);
+            DateTime next = start;
+            while (next < DateTime.Now)
+                next = next.AddDays(days).AddMonths(months);
+            Assert.AreEqual("0", Call("WMIController", "CheckHWScheduleEnabled").Single()["Result"]);
+
+            Call("WMIController", "CreateHWSchedule", ((int)frequency).ToString(), start.ToString(CultureInfo.InvariantCulture));
+
+            Assert.AreEqual("1", Call("WMIController", "CheckHWScheduleEnabled").Single()["Result"]);
+            Assert.AreEqual(next.ToString(CultureInfo.InvariantCulture), Setting("HardwareCheckScheduleNextRun"));
+            Assert.AreEqual(((int)frequency).ToString(), Setting("HardwareCheckScheduleFrequencyIndex"));
+            Assert.AreEqual("4", Setting("HardwareCheckScheduleDayIndex"));
+        }
+
+        // J25
+        [Test]
+        public void CreateHWSchedule_OutsideZeroToThree_Refused()
+        {
+            Exception ex = Assert.Throws<Exception>(() => Call("WMIController", "CreateHWSchedule", "4", DateTime.Now.ToString(CultureInfo.InvariantCulture)));
+            Assert.AreEqual(WMIController.ENUM_OUT_OF_RANGE, ex.Message);
+        }
+
+        // J25
+        [Test]
+        public void HWScanReschedule_Weekly_MovesTheNextRunOneWeek()
+        {
+            DateTime start = DateTime.Today.AddDays(1).AddHours(8);
+            Call("WMIController", "CreateHWSchedule", ((int)ScheduleFrequency.WEEKLY).ToString(), start.ToString(CultureInfo.InvariantCulture));
+
+            Call("WMIController", "HWScanReschedule", start.ToString(CultureInfo.InvariantCulture), ((int)ScheduleFrequency.WEEKLY).ToString());
+
+            Assert.AreEqual(Format(start.AddDays(7)), TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_TASK)["NextRunTime"]);
+            Assert.AreEqual(start.AddDays(7).ToString(CultureInfo.InvariantCulture), Setting("HardwareCheckScheduleNextRun"));
+        }
+
+        // J25
+        [Test]
+        public void RemoveHardwareScanTask_ThenRemoveTask_GoneOnce()
+        {
+            Call("WMIController", "CreateHWSchedule", "0", DateTime.Now.ToString(CultureInfo.InvariantCulture));
+
+            Assert.AreEqual("True", Call("WMIController", "RemoveHardwareScanTask").Single()["RemoveTask"]);
+            Assert.AreEqual("0", Call("WMIController", "CheckHWScheduleEnabled").Single()["Result"]);
+            Assert.AreEqual("False", Call("WMIController", "RemoveTask", HW_TASK, TaskSchdlr.Task.PATH_FOLDER).Single()["RemoveTask"]);
+        }
+
+        // J25: the task runs LORRILIA.exe; a program of that name is started and stopped here.
+        [Test]
+        public void IsTaskRunning_WhileItsProgramRuns_IsTrue()
+        {
+            Call("WMIController", "CreateHWSchedule", "0", DateTime.Now.ToString(CultureInfo.InvariantCulture));
+            string program = Path.Combine(machine.Folder, "LORRILIA.exe");
+            File.Copy("/bin/sleep", program);
+
+            using (Process process = Process.Start(new ProcessStartInfo(program, "30") { UseShellExecute = false }))
+            {
+                Assert.AreEqual("True", Call("WMIController", "isTaskRunning", HW_TASK, TaskSchdlr.Task.PATH_FOLDER).Single()["isTaskRunning"]);
+                process.Kill();
+                process.WaitForExit();
+            }
+            Assert.AreEqual("False", Call("WMIController", "isTaskRunning", HW_TASK, TaskSchdlr.Task.PATH_FOLDER).Single()["isTaskRunning"]);
+        }
+
+        // J26
+        [Test]
+        public void HardwareScanAlert_NeverRunThenFailedScan()
+        {
+            Dictionary<string, string> alert = Call("AlertController", "GetAlert", "DiagnosticPerformance").Single();
+            Assert.AreEqual("NonCritical", alert["Type"]);
+            Assert.AreEqual("HardwareCheckAlertNeverRun", alert["Description"]);
+
+            SettingsBusiness settings = new SettingsBusiness();
+            settings.SetSettingsValue("HardwareCheckLastScan", DateTime.Today.ToString(CultureInfo.InvariantCulture));
+            settings.SetSettingsValue("HardwareCheckLastScanStatus", "diagError");
+            alert = Call("AlertController", "GetAlert", "DiagnosticPerformance").Single();
+            Assert.AreEqual("Critical", alert["Type"]);
+            Assert.AreEqual("HardwareCheckAlertDescription", alert["Description"]);
+        }
+
+        // J27
+        [Test]
+        public void DeviceManager_DevicesInError_ListedWithTheirStatusAndAlerted()
+        {
+            machine.Wmi("Win32_PnPEntity",
+                "<instance><p name=\"DeviceId\">PCI\\VEN_1</p><p name=\"Name\">Unknown device</p><p name=\"Description\">Unknown</p><p name=\"Status\">Error</p></instance>"
+                + "<instance><p name=\"DeviceId\">USB\\VID_2</p><p name=\"Name\">Camera</p><p name=\"Description\">Camera</p><p name=\"Manufacturer\">Maker</p><p name=\"Status\">Error</p></instance>"
+                + "<instance><p name=\"DeviceId\">PCI\\VEN_3</p><p name=\"Name\">Disk</p><p name=\"Description\">Disk</p><p name=\"Status\">OK</p></instance>");
+            string[] expected = { "PCI\\VEN_1|DeviceManagerNotInstalled", "USB\\VID_2|DeviceManagerDisabled" };
+
+            CollectionAssert.AreEqual(expected, Call("CheckupController", "GetDeviceManagerInfo").Select(d => d["DeviceId"] + "|" + d["Status"]));
+            CollectionAssert.AreEqual(expected, Call("WMIController", "GetDeviceManager").Select(d => d["DeviceId"] + "|" + d["Status"]));
+            Dictionary<string, string> alert = Call("AlertController", "GetAlert", "DeviceManager").Single();
+            Assert.AreEqual("NonCritical", alert["Type"]);
+            Assert.AreEqual("DeviceManagerAlertProblem", alert["Description"]);
+        }
+
+        // J38
+        [Test]
+        public void SaveClickData_LogsTheEventWithTheRecordedIds()
+        {
+            machine.Write("customerfeedback.xml", "<customerfeedback userId=\"U-17\" machineId=\"M-42\"/>");
+
+            Dictionary<string, string> click = Call("WMIController", "SaveClickData", "event7", "homeScreen", "scanButton").Single();
+
+            Assert.AreEqual("U-17", click["visitorID"]);
+            Assert.AreEqual("M-42", click["eVar12"]);
+            Assert.AreEqual("event7", click["events"]);
+            string logged = File.ReadAllText(Path.Combine(machine.StubsData, "customerfeedback.log"));
+            StringAssert.Contains("<value key=\"eVar4\">homeScreen</value><value key=\"eVar5\">scanButton</value>", logged);
+            StringAssert.Contains("<value key=\"visitorID\">U-17</value>", logged);
+        }
+
+        // J41: GetInitialData reads the DPI too, so the whole job needs an X display (the CI
+        // runs the tests under xvfb-run).
+        [Test]
+        public void GetInitialData_MachineFactsAndScreenDpi()
+        {
+            Assume.That(Environment.GetEnvironmentVariable("DISPLAY"), Is.Not.Null.And.Not.Empty, "no X display");
+            machine.Wmi("Win32_BIOS", "<instance><p name=\"SerialNumber\">PF0TEST1</p><p name=\"SMBIOSBIOSVersion\">N1ET50W</p></instance>",
+                "Win32_OperatingSystem", "<instance><p name=\"Caption\">Windows 10 Pro</p></instance>",
+                "Win32_ComputerSystemProduct", "<instance><p name=\"Name\">20XW</p><p name=\"Version\">ThinkPad T14</p></instance>");
+
+            Dictionary<string, string> info = Call("SystemController", "GetInitialData").Single();
+            Assert.AreEqual("PF0TEST1", info["SerialNumber"]);
+            Assert.AreEqual("Windows 10 Pro", info["OS"]);
+            Assert.AreEqual("ThinkPad", info["MachineType"]);
+            float dpi = float.Parse(Call("SystemController", "GetDPIValue").Single()["Result"]);
+            Assert.Greater(dpi, 0);
+            Assert.AreEqual(dpi.ToString(), info["DPI"]);
+        }
+
+        // J42
+        [Test]
+        public void GetSettingsInformation_ReadsSettingsXml()
+        {
+            SettingsBusiness settings = new SettingsBusiness();
+            settings.SetSettingsValue("DebugMode", "1");
+            settings.SetSettingsValue("MonitorBattery", "0");
+
+            Dictionary<string, string> info = Call("SystemController", "GetSettingsInformation").Single();
+            Assert.AreEqual("True", info["DebugMode"]);
+            Assert.AreEqual("0", info["MonitorBattery"]);
+            Assert.AreEqual("1", info["MonitorBackup"]);
+            Assert.AreEqual("False", info["deskbandVisible"]);
+        }
+
+        // J43: a policy hides the checkup tab and the welcome screen.
+        [Test]
+        public void GetLargeEnterpriseData_PoliciesHideATabAndWriteTheProfile()
+        {
+            string policies = (InitialValuesBusiness.Is64BitOperatingSystem ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\") + @"Policies\Evritra\Evritra Solution Center\";
+            SetRegistry(policies + "Checkup", "ShowCheckup", 0);
+            SetRegistry(policies + "Settings", "ShowWelcomeScreen", 0);
+            long all = Enum.GetValues(typeof(CustomFlagsEnum)).Cast<CustomFlagsEnum>().Aggregate(0L, (flags, flag) => flags | (long)flag);
+            long hidden = (long)(CustomFlagsEnum.Checkup_ShowCheckup | CustomFlagsEnum.Checkup_ShowHardwareScan | CustomFlagsEnum.Checkup_ShowHardwareScanAlert_SA
+                | CustomFlagsEnum.Checkup_ShowDeviceManager | CustomFlagsEnum.Checkup_ShowDeviceManagerAlert_SA | CustomFlagsEnum.Settings_ShowWelcomeScreen);
+
+            Dictionary<string, string> info = Call("SystemController", "GetLargeEnterpriseData").Single();
+
+            Assert.AreEqual((all & ~hidden).ToString(), info["customFlags"]);
+            Assert.AreEqual(((long)(CustomFlagsEnum.Checkup_ShowCheckup | CustomFlagsEnum.Settings_ShowWelcomeScreen)).ToString(), info["policies"]);
+            Assert.AreEqual("0", new ProfileBusiness().GetProfileValue("ShowWelcome"));
+        }
+
+        // J44: the categories AlertTests and the jobs above leave out, and an unknown one.
+        [Test]
+        public void GetAlert_FirewallOff_AndUnknownCategoryIsAnError()
+        {
+            SetRegistry(FIREWALL + "StandardProfile", "EnableFirewall", 0);
+            SetRegistry(FIREWALL + "PublicProfile", "EnableFirewall", 0);
+            Dictionary<string, string> alert = Call("AlertController", "GetAlert", "FirewallPerformance").Single();
+            Assert.AreEqual("NonCritical", alert["Type"]);
+            Assert.AreEqual("FirewallDisabledAlert", alert["Description"]);
+
+            Dictionary<string, string> error = Call("AlertController", "GetAlert", "firewallperformance").Single();
+            Assert.AreEqual(new[] { "ERRO" }, error.Keys.ToArray());
+        }
+
+        // J46
+        [Test]
+        public void InitializeThenFinalize_FreshAppDataAndTheSchedulerTasks()
+        {
+            SetRegistry(APP_PATHS + "LORRILIA.exe", "Path", TestContext.CurrentContext.TestDirectory);
+            string[] initTasks = { "CreateHardwareScanTask", "RebootCountTask", "Time72Task" };
+
+            Call("WMIController", "Initialize");
+
+            FileAssert.DoesNotExist(Path.Combine(machine.LocalStore, "profile.xml"));
+            FileAssert.Exists(Path.Combine(machine.LocalStore, "settings.xml"));
+            CollectionAssert.AreEquivalent(initTasks, Directory.GetFiles(Path.Combine(machine.StubsData, TASKS)).Select(Path.GetFileNameWithoutExtension));
+            StringAssert.Contains("WMI WMIController CreateFirstHWSchedule", File.ReadAllText(TaskFile("CreateHardwareScanTask")));
+
+            Call("WMIController", "CreateHWSchedule", "3", DateTime.Now.ToString(CultureInfo.InvariantCulture));
+            Call("WMIController", "Finalize");
+            CollectionAssert.IsEmpty(Directory.GetFiles(Path.Combine(machine.StubsData, TASKS)));
+        }
+
+        // J46: the shortcut goes to the desktop; the service programs are Windows-only and absent.
+        [Test]
+        public void Shortcut_CreatedThenDeleted_ServiceProgramsAbsent()
+        {
+            string desktop = Path.Combine(machine.Folder, "Desktop");
+            Directory.CreateDirectory(desktop);
+            string shortcut = Path.Combine(desktop, "Evritra Solution Center.lnk");
+            SetRegistry(APP_PATHS + "LORRILIA.exe", "", "/opt/lorrilia/LORRILIA.exe");
+            string xdgDesktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
+            try
+            {
+                Call("WMIController", "CreateShortcut");
+                Assert.AreEqual("TargetPath=/opt/lorrilia/LORRILIA.exe\r\n", File.ReadAllText(shortcut));
+                Call("WMIController", "DeleteShortcut");
+                FileAssert.DoesNotExist(shortcut);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", xdgDesktop);
+            }
+
+            Assert.Throws<Win32Exception>(() => Call("WMIController", "InstallWindowsService"));
+            Assert.Throws<Win32Exception>(() => Call("WMIController", "UninstallWindowsService"));
+        }
+
+        // J47
+        [Test]
+        public void ExecuteCMD_StartsTheProgramWithEachArgument_AndNeedsTwoParts()
+        {
+            string script = Path.Combine(machine.Folder, "args.sh"), output = Path.Combine(machine.Folder, "args.txt");
+            WriteScript(script, output);
+
+            Call("WMIController", "ExecuteCMD", script + ":::two words:::a\"quote:::back\\slash\\");
+
+            Assert.AreEqual("two words\na\"quote\nback\\slash\\\n", WaitForFile(output));
+            Assert.Throws<IndexOutOfRangeException>(() => Call("WMIController", "ExecuteCMD", script));
+        }
+    }
+}
