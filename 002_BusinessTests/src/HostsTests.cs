@@ -119,6 +119,25 @@ namespace BusinessTests
         }
 
         [Test]
+        public void GetBatteryData_AsksASeparateClientProcess()
+        {
+            SetRegistry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\Program Files\PWRMGRV");
+            machine.Write("battery.xml", "<batteries installPath=\"C:\\Program Files\\PWRMGRV\"><battery index=\"1\" health=\"Red\" barcode=\"1ZJ123\" name=\"45N1\" percent=\"80\" designCapacity=\"50000\" fullChargeCapacity=\"42000\" genuine=\"true\"/></batteries>");
+            string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", machine.Folder);
+            try
+            {
+                Dictionary<string, string> battery = Call("WMIController", "GetBatteryData").Single();
+                Assert.AreEqual("1ZJ123", battery["BarCodingNumber"]);
+                Assert.AreEqual("DIV", battery["DIV"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            }
+        }
+
+        [Test]
         public void GetBatteryInfo_EnergyManagementFamily_ReadsTheVendorLibrary()
         {
             machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">IdeaPad 5</p></instance>",

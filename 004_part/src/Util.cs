@@ -133,12 +133,17 @@ namespace Util
         public static string RunCmd32(string command, string method)
         {
             StringBuilder output = new StringBuilder();
-            using (SocketProxy proxy = SocketProxy.getInstance(new IPEndPoint(IPAddress.Loopback, 0)))
+            // A port of its own, so that this proxy is not the shared port-0 instance.
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using (SocketProxy proxy = SocketProxy.getInstance(port))
             using (ManualResetEvent connected = new ManualResetEvent(false))
             {
                 proxy.ServerConnected += delegate { connected.Set(); };
                 proxy.ServerStart();
-                RunApplication(Path.Combine(GetLORRILIAPath(), "LORRILIAServiceDiag.exe"), "client " + proxy.GetCurrentPort(), false);
+                RunApplication(Path.Combine(GetLORRILIAPath(), "LORRILIAServiceDiag.exe"), "client " + port, false);
                 connected.WaitOne();
                 proxy.WriteLine(command + method);
                 string line;
