@@ -113,6 +113,13 @@ namespace BusinessTests
             machine.Write("tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.xml",
                     "<Task><Triggers><TimeTrigger><StartBoundary>2099-01-01T10:00:00</StartBoundary></TimeTrigger></Triggers></Task>")
                 .Write("tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.lastrun", lastRun.ToString("s"));
+            // Windows 8 and later ask File History first: never configured (no filehistory.xml) is off,
+            // and with no backup yet that is FHDisabled; on, it is no alert. Then back to Windows 7.
+            machine.Wmi("Win32_OperatingSystem", "<instance><p name=\"Version\">10.0.19045</p></instance>");
+            Assert.AreEqual("FHDisabled", Call("SystemController", "GetBackupInfo").Single()["Alert.Description"]);
+            machine.Write("filehistory.xml", "<filehistory state=\"0xff\"/>");
+            Assert.AreEqual("", Call("SystemController", "GetBackupInfo").Single()["Alert"]);
+            machine.Wmi();
             SetRegistry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status", "LastSuccess", DateTime.UtcNow.AddDays(-45).ToFileTimeUtc());
 
             Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();

@@ -570,6 +570,7 @@ namespace TaskSchdlr
             }
             catch
             {
+                TaskInformation.Clear();
                 TaskInformation.Add("Enabled", string.Empty);
                 TaskInformation.Add("LastRunTime", string.Empty);
                 TaskInformation.Add("NextRunTime", string.Empty);
