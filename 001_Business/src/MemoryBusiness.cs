@@ -31,10 +31,10 @@ namespace Business
         /// </summary>
         public static string TimeFromYesterDay00h =  (86400000 + DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
         /// <summary>
-        /// Only the hour term is subtracted; minutes, seconds and milliseconds are added back. At
-        /// 01:30 this gives 86400000 - 3600000 + 1800000 = "84600000".
+        /// Milliseconds from yesterday 24:00 (today 00:00) to now, the near end of yesterday's
+        /// window. At 01:30 this is "5400000".
         /// </summary>
-        public static string TimeFromYesterDay24h = (86400000 - DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromYesterDay24h = (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
         #endregion
         #region Constructors
         /// <summary>

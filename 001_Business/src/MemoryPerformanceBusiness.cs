@@ -23,10 +23,10 @@ namespace Business
         /// </summary>
         public static string TimeFromYesterDay00h = (24 * 60 * 60 * 1000 + DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
         /// <summary>
-        /// Only the hour term is subtracted. At 01:00:30 this is 86400000 - 3600000 + 30000 =
-        /// 82830000.
+        /// Milliseconds back to midnight today, the near end of yesterday. At 01:00:30 this is
+        /// 3630000.
         /// </summary>
-        public static string TimeFromYesterDay24h = (24 * 60 * 60 * 1000 - DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromYesterDay24h = (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
 
         [Obsolete("Still being used by system info. After refactoring of system info this whole class can be deleted.")]
         public static List<Dictionary<string, string>> GetMaxMemory()

@@ -39,6 +39,12 @@ namespace BusinessTests
                 + Link("Win32_DiskPartition", "Disk #1, Partition #0", "Win32_LogicalDisk", "E:"),
         };
 
+        private static string PlaEvent(int id, DateTime time, string data)
+        {
+            return "<Event xmlns='http://schemas.microsoft.com/win/2004/08/events/event'><System><Provider Name='Microsoft-Windows-Diagnosis-PLA'/><EventID>" + id + "</EventID>"
+                + "<TimeCreated SystemTime='" + time.ToUniversalTime().ToString("o") + "'/><Execution ProcessID='4242' ThreadID='1'/></System>" + data + "</Event>";
+        }
+
         private readonly List<string> createdKeys = new List<string>();
 
         [TearDown]
@@ -214,10 +220,14 @@ namespace BusinessTests
                     "Win32_PhysicalMemoryArray", I("MaxCapacity:uint32", "16777216", "MemoryDevices:uint16", "2"),
                     "Win32_PhysicalMemory", I(("BankLabel,BANK 0,Capacity:uint64," + 4 * GIB + "," + module).Split(','))
                         + I(("BankLabel,BANK 2,Capacity:uint64," + 8 * GIB + "," + module).Split(',')))
-                .Write("eventlog/Microsoft-Windows-Diagnosis-Pla%4Operational.xml", "<Events/>"))
+                .Write("eventlog/Microsoft-Windows-Diagnosis-Pla%4Operational.xml", "<Events>" + PlaEvent(1003, DateTime.Today.AddDays(-2),
+                    "<UserData><DataCollectorSetStart><Name>LORRILIA Memory</Name></DataCollectorSetStart></UserData>")
+                    + string.Concat(Enumerable.Range(0, 5).Select(i => PlaEvent(2031, DateTime.Today.AddMinutes(-30).AddSeconds(10 * i), "")))
+                    + PlaEvent(2031, DateTime.Today.AddMinutes(1), "") + "</Events>"))
             {
-                Assert.AreEqual(16 * GIB + "|" + 16 * GIB + "|2|" + 12 * GIB + "|", Fields(Call("SystemController", "GetMemoryInfo").Single(),
-                    "maxMemory", "maxSlotMemory", "numberOfSlots", "totalMachineMemory", "Alert"));
+                // Five threshold events late yesterday, one today: yesterday's window holds five.
+                Assert.AreEqual(16 * GIB + "|" + 16 * GIB + "|2|" + 12 * GIB + "|AlertMemory5x", Fields(Call("SystemController", "GetMemoryInfo").Single(),
+                    "maxMemory", "maxSlotMemory", "numberOfSlots", "totalMachineMemory", "Alert.Description"));
                 CollectionAssert.AreEqual(new[] { "BANK 0|" + 4 * GIB + "|Samsung|2400|DIV", "BANK 2|" + 8 * GIB + "|Samsung|2400|DIV" },
                     Rows(Call("WMIController", "GetPhysicalMemories"), "BankLabel", "Capacity", "Manufacturer", "Speed", "DIV"));
                 Assert.AreEqual("16777216|2|DIV", Fields(Call("WMIController", "GetPhysicalMemoryArrays").Single(), "MaxCapacity", "MemoryDevices", "DIV"));

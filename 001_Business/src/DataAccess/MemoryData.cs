@@ -19,7 +19,7 @@ namespace Business.DataAccess
         /// 09:30:00.000 it is 86400000 + 34200000 = 120600000.
         /// </summary>
         public static string TimeFromYesterDay00h = (86400000 + (DateTime.Now.Hour * 60 * 60 * 1000) + (DateTime.Now.Minute * 60 * 1000) + (DateTime.Now.Second * 1000) + DateTime.Now.Millisecond).ToString();
-        public static string TimeFromYesterDay24h = (86400000 - (DateTime.Now.Hour * 60 * 60 * 1000) + (DateTime.Now.Minute * 60 * 1000) + (DateTime.Now.Second * 1000) + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromYesterDay24h = ((DateTime.Now.Hour * 60 * 60 * 1000) + (DateTime.Now.Minute * 60 * 1000) + (DateTime.Now.Second * 1000) + DateTime.Now.Millisecond).ToString();
 
         /// <summary>
         /// Multiplies the MaxMemoryCapacity value from RunCmd3's output by 1024, so
