@@ -141,14 +141,15 @@ namespace BusinessTests
         public void GetBatteryInfo_EnergyManagementFamily_ReadsTheVendorLibrary()
         {
             machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">IdeaPad 5</p></instance>",
-                "Win32_Battery", "<instance><p name=\"DeviceID\">BAT0</p><p name=\"Name\">Li-ion</p><p name=\"EstimatedChargeRemaining\" type=\"uint16\">80</p></instance>");
+                "Win32_Battery", "<instance><p name=\"DeviceID\">BAT0</p><p name=\"Name\">Li-ion</p><p name=\"EstimatedChargeRemaining\" type=\"uint16\">80</p></instance>"
+                    + "<instance><p name=\"DeviceID\">BAT1</p><p name=\"Name\">Li-ion</p></instance>");
             SetRegistry(@"SOFTWARE\Evritra\Energy Management", "ENERGY_INSTALLPATH", @"C:\Program Files\Energy Management\Energy Management.exe");
-            machine.Write("battery.xml", "<batteries><battery index=\"1\" health=\"Red\" genuine=\"true\"/></batteries>");
-            Dictionary<string, string> battery = Call("SystemController", "GetBatteryInfo").Single();
-            Assert.AreEqual("Red", battery["Condition"]);
-            Assert.AreEqual("80 %", battery["AtualCharge"]);
+            machine.Write("battery.xml", "<batteries><battery index=\"1\" health=\"Green\" genuine=\"true\"/><battery index=\"2\" health=\"Red\" genuine=\"true\"/></batteries>");
+            List<Dictionary<string, string>> batteries = Call("SystemController", "GetBatteryInfo");
+            CollectionAssert.AreEqual(new[] { "main:Green", "second:Red" }, batteries.Select(b => b["BatteryNo"] + ":" + b["Condition"]));
+            Assert.AreEqual("80 %", batteries[0]["AtualCharge"]);
             machine.Write("battery.xml", "<batteries><battery index=\"1\" health=\"Green\" genuine=\"false\"/></batteries>");
-            Assert.AreEqual("NotEvritraEquipment", Call("SystemController", "GetBatteryInfo").Single()["Condition"]);
+            Assert.AreEqual("NotEvritraEquipment", Call("SystemController", "GetBatteryInfo")[0]["Condition"]);
         }
 
         [Test]

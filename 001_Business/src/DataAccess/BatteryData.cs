@@ -224,8 +224,7 @@ namespace Business.DataAccess
                 obj.ID = Util.GetValue(bat["DeviceID"]);
 
                 obj.BarCodingNumber = "";
-                // Both branches judge the state from MAIN_BAT_BAD; SECOND_BAT_BAD is never read,
-                // so the second battery copies the main battery's state.
+                // The main battery is judged from MAIN_BAT_BAD, the second from SECOND_BAT_BAD.
                 if (index == 1)
                 {
                     if (BInformation.BAT_FAILURE)
@@ -249,7 +248,7 @@ namespace Business.DataAccess
                     {
                         obj.Condition = global::Entity.BatteryStatusEnum.RecommendedToReplace;
                     }
-                    else if (BInformation.MAIN_BAT_BAD)
+                    else if (BInformation.SECOND_BAT_BAD)
                     {
                         obj.Condition = global::Entity.BatteryStatusEnum.Red;
                     }
