@@ -42,7 +42,7 @@ namespace BusinessTests
         [Test]
         public void Battery_PowerManagerReportsRed_CriticalPoorAlert()
         {
-            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>")
+            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>")
                 .Write("battery.xml", "<batteries installPath=\"C:\\PWRMGRV\"><battery index=\"1\" health=\"Red\" name=\"Main\" genuine=\"true\"/></batteries>");
             const string PM_KEY = @"SOFTWARE\Evritra\PWRMGRV\Path";
             bool hadKey = Registry.LocalMachine.OpenSubKey(PM_KEY) != null;

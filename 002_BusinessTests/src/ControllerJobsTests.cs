@@ -104,7 +104,6 @@ namespace BusinessTests
             return date.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
-        // J17
         [Test]
         public void Backup_WindowsBackupTaskAndRegistry_RnRNotInstalled()
         {
@@ -134,7 +133,6 @@ namespace BusinessTests
             Assert.AreEqual("", rnr["rnrLastBackup"]);
         }
 
-        // J18
         [Test]
         public void RunRnrAndRunOKR_ToolsAbsent_Fail()
         {
@@ -144,11 +142,10 @@ namespace BusinessTests
             Assert.IsNotEmpty(okr["ERRO"]);
         }
 
-        // J19
         [Test]
         public void RecoveryMedia_PathByFamily_AlertWhenTheToolIsMissing()
         {
-            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>",
+            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>",
                 "Win32_DiskDrive", "<instance><p name=\"DeviceID\">\\\\.\\PHYSICALDRIVE0</p><p name=\"Index\" type=\"uint32\">0</p><p name=\"InterfaceType\">SCSI</p></instance>",
                 "Win32_DiskDriveToDiskPartition", "<instance><p name=\"Antecedent\">Win32_DiskDrive.DeviceID=\"\\\\\\\\.\\\\PHYSICALDRIVE0\"</p>"
                     + "<p name=\"Dependent\">Win32_DiskPartition.DeviceID=\"Disk #0, Partition #1\"</p></instance>",
@@ -161,7 +158,7 @@ namespace BusinessTests
             Assert.AreEqual("NonCritical", alert["Type"]);
             Assert.AreEqual("RecoveryMediaAlertDescription", alert["Description"]);
 
-            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>");
+            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>");
             Assert.AreEqual("-", Call("WMIController", "GetRecoveryMediaPath").Single()["RecoveryPath"]);
             Assert.IsEmpty(Call("AlertController", "GetAlert", "RecoveryMediaPerformance"));
 
@@ -170,14 +167,13 @@ namespace BusinessTests
             Assert.AreEqual("NonCritical", Call("AlertController", "GetAlert", "RecoveryMediaPerformance").Single()["Type"]);
         }
 
-        // J20
         [Test]
         public void SoftwareUpdate_WindowsUpdateHistory_UpdateToolAbsent()
         {
             DateTime installed = DateTime.UtcNow.AddDays(-45);
             installed = installed.AddTicks(-(installed.Ticks % TimeSpan.TicksPerSecond));
             machine.Write("windowsupdate.xml", "<windowsupdate><entry Date=\"" + installed.ToString("s") + "Z\" Title=\"Update\" Operation=\"1\" ResultCode=\"2\"/></windowsupdate>")
-                .Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>");
+                .Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>");
 
             Dictionary<string, string> update = Call("SystemController", "GetSoftwareUpdateInfo").Single();
             Assert.AreEqual("0", update["winIDStatus"]);
@@ -189,7 +185,6 @@ namespace BusinessTests
                 Call("WMIController", "GetTVSUInformation").Single());
         }
 
-        // J21
         [Test]
         public void TVSUSchedule_CreateRunFirstAndRemove()
         {
@@ -213,7 +208,7 @@ namespace BusinessTests
             FileAssert.DoesNotExist(TaskFile("TVSUSoftwareUpdate"));
         }
 
-        // J25: a start in the past; the next run is the first one the frequency gives from now on.
+        // a start in the past; the next run is the first one the frequency gives from now on.
         [TestCase(ScheduleFrequency.DAILY, 1, 0)]
         [TestCase(ScheduleFrequency.WEEKLY, 7, 0)]
         [TestCase(ScheduleFrequency.BIWEEKLY, 14, 0)]
@@ -234,7 +229,6 @@ namespace BusinessTests
             Assert.AreEqual("4", Setting("HardwareCheckScheduleDayIndex"));
         }
 
-        // J25
         [Test]
         public void CreateHWSchedule_OutsideZeroToThree_Refused()
         {
@@ -242,7 +236,6 @@ namespace BusinessTests
             Assert.AreEqual(WMIController.ENUM_OUT_OF_RANGE, ex.Message);
         }
 
-        // J25
         [Test]
         public void HWScanReschedule_Weekly_MovesTheNextRunOneWeek()
         {
@@ -255,7 +248,6 @@ namespace BusinessTests
             Assert.AreEqual(start.AddDays(7).ToString(CultureInfo.InvariantCulture), Setting("HardwareCheckScheduleNextRun"));
         }
 
-        // J25
         [Test]
         public void RemoveHardwareScanTask_ThenRemoveTask_GoneOnce()
         {
@@ -266,7 +258,7 @@ namespace BusinessTests
             Assert.AreEqual("False", Call("WMIController", "RemoveTask", HW_TASK, TaskSchdlr.Task.PATH_FOLDER).Single()["RemoveTask"]);
         }
 
-        // J25: the task runs LORRILIA.exe; a program of that name is started and stopped here.
+        // the task runs LORRILIA.exe; a program of that name is started and stopped here.
         [Test]
         public void IsTaskRunning_WhileItsProgramRuns_IsTrue()
         {
@@ -283,7 +275,6 @@ namespace BusinessTests
             Assert.AreEqual("False", Call("WMIController", "isTaskRunning", HW_TASK, TaskSchdlr.Task.PATH_FOLDER).Single()["isTaskRunning"]);
         }
 
-        // J26
         [Test]
         public void HardwareScanAlert_NeverRunThenFailedScan()
         {
@@ -299,7 +290,6 @@ namespace BusinessTests
             Assert.AreEqual("HardwareCheckAlertDescription", alert["Description"]);
         }
 
-        // J27
         [Test]
         public void DeviceManager_DevicesInError_ListedWithTheirStatusAndAlerted()
         {
@@ -316,7 +306,6 @@ namespace BusinessTests
             Assert.AreEqual("DeviceManagerAlertProblem", alert["Description"]);
         }
 
-        // J38
         [Test]
         public void SaveClickData_LogsTheEventWithTheRecordedIds()
         {
@@ -332,7 +321,7 @@ namespace BusinessTests
             StringAssert.Contains("<value key=\"visitorID\">U-17</value>", logged);
         }
 
-        // J41: GetInitialData reads the DPI too, so the whole job needs an X display (the CI
+        // GetInitialData reads the DPI too, so the whole job needs an X display (the CI
         // runs the tests under xvfb-run).
         [Test]
         public void GetInitialData_MachineFactsAndScreenDpi()
@@ -340,7 +329,7 @@ namespace BusinessTests
             Assume.That(Environment.GetEnvironmentVariable("DISPLAY"), Is.Not.Null.And.Not.Empty, "no X display");
             machine.Wmi("Win32_BIOS", "<instance><p name=\"SerialNumber\">PF0TEST1</p><p name=\"SMBIOSBIOSVersion\">N1ET50W</p></instance>",
                 "Win32_OperatingSystem", "<instance><p name=\"Caption\">Windows 10 Pro</p></instance>",
-                "Win32_ComputerSystemProduct", "<instance><p name=\"Name\">20XW</p><p name=\"Version\">ThinkPad T14</p></instance>");
+                "Win32_ComputerSystemProduct", "<instance><p name=\"Name\">MT01</p><p name=\"Version\">ThinkPad Series 5</p></instance>");
 
             Dictionary<string, string> info = Call("SystemController", "GetInitialData").Single();
             Assert.AreEqual("PF0TEST1", info["SerialNumber"]);
@@ -351,7 +340,6 @@ namespace BusinessTests
             Assert.AreEqual(dpi.ToString(), info["DPI"]);
         }
 
-        // J42
         [Test]
         public void GetSettingsInformation_ReadsSettingsXml()
         {
@@ -366,7 +354,7 @@ namespace BusinessTests
             Assert.AreEqual("False", info["deskbandVisible"]);
         }
 
-        // J43: a policy hides the checkup tab and the welcome screen.
+        // a policy hides the checkup tab and the welcome screen.
         [Test]
         public void GetLargeEnterpriseData_PoliciesHideATabAndWriteTheProfile()
         {
@@ -384,7 +372,7 @@ namespace BusinessTests
             Assert.AreEqual("0", new ProfileBusiness().GetProfileValue("ShowWelcome"));
         }
 
-        // J44: the categories AlertTests and the jobs above leave out, and an unknown one.
+        // the categories AlertTests and the jobs above leave out, and an unknown one.
         [Test]
         public void GetAlert_FirewallOff_AndUnknownCategoryIsAnError()
         {
@@ -398,7 +386,6 @@ namespace BusinessTests
             Assert.AreEqual(new[] { "ERRO" }, error.Keys.ToArray());
         }
 
-        // J46
         [Test]
         public void InitializeThenFinalize_FreshAppDataAndTheSchedulerTasks()
         {
@@ -417,7 +404,7 @@ namespace BusinessTests
             CollectionAssert.IsEmpty(Directory.GetFiles(Path.Combine(machine.StubsData, TASKS)));
         }
 
-        // J46: the shortcut goes to the desktop; the service programs are Windows-only and absent.
+        // the shortcut goes to the desktop; the service programs are Windows-only and absent.
         [Test]
         public void Shortcut_CreatedThenDeleted_ServiceProgramsAbsent()
         {
@@ -443,7 +430,6 @@ namespace BusinessTests
             Assert.Throws<Win32Exception>(() => Call("WMIController", "UninstallWindowsService"));
         }
 
-        // J47
         [Test]
         public void ExecuteCMD_StartsTheProgramWithEachArgument_AndNeedsTwoParts()
         {

@@ -37,7 +37,7 @@ namespace BusinessTests
         {
             machine = new Machine().Wmi(
                 "Win32_BIOS", "<instance><p name=\"SerialNumber\">PF0TEST1</p></instance>",
-                "Win32_ComputerSystemProduct", "<instance><p name=\"Name\">20L5CTO1WW</p><p name=\"Version\">ThinkPad T480</p></instance>",
+                "Win32_ComputerSystemProduct", "<instance><p name=\"Name\">MT01</p><p name=\"Version\">ThinkPad Series 5</p></instance>",
                 "Win32_Battery", "<instance><p name=\"DeviceID\">BAT0</p><p name=\"Name\">Li-ion</p><p name=\"EstimatedChargeRemaining\" type=\"uint16\">80</p></instance>");
             machine.Write("route", ROUTE + DEFAULT_ROUTE).Write("diag.xml", DIAG);
             SetRegistry(APP_PATHS, "Path", TestContext.CurrentContext.TestDirectory);
@@ -140,7 +140,7 @@ namespace BusinessTests
         [Test]
         public void GetBatteryInfo_EnergyManagementFamily_ReadsTheVendorLibrary()
         {
-            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">IdeaPad 5</p></instance>",
+            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">IdeaPad Series 5</p></instance>",
                 "Win32_Battery", "<instance><p name=\"DeviceID\">BAT0</p><p name=\"Name\">Li-ion</p><p name=\"EstimatedChargeRemaining\" type=\"uint16\">80</p></instance>"
                     + "<instance><p name=\"DeviceID\">BAT1</p><p name=\"Name\">Li-ion</p></instance>");
             SetRegistry(@"SOFTWARE\Evritra\Energy Management", "ENERGY_INSTALLPATH", @"C:\Program Files\Energy Management\Energy Management.exe");

@@ -104,13 +104,12 @@ namespace BusinessTests
         }
 
         /// <summary>
-        /// Mono's registry lowercases key names, so FingerPrintData (which compares the USB device
-        /// names case-sensitively) finds no sensor here: the test takes the no-reader answer.
+        /// The one USB device is not among the known fingerprint sensors: the no-reader answer.
         /// </summary>
         [Test]
         public void FingerPrint_NoReaderAmongTheUsbDevices()
         {
-            using (new Machine().Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad T14</p></instance>"))
+            using (new Machine().Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>"))
             using (Hklm registry = new Hklm())
             {
                 registry.Key(@"SYSTEM\CurrentControlSet\Enum\USB\VID_046D&PID_C077");

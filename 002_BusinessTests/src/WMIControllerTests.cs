@@ -58,7 +58,7 @@ namespace BusinessTests
         public void Win32_BIOS_AndInitValues_TheMachinesIdentity()
         {
             using (new Machine().Wmi("Win32_BIOS", I("SerialNumber", "PF0TEST1", "SMBIOSBIOSVersion", "N1ET50W"),
-                "Win32_ComputerSystemProduct", I("Name", "20XW", "Version", "Series 5 Pro"), "Win32_SystemEnclosure", I("ChassisTypes:uint16[]", "10")))
+                "Win32_ComputerSystemProduct", I("Name", "MT01", "Version", "Series 5 Pro"), "Win32_SystemEnclosure", I("ChassisTypes:uint16[]", "10")))
             {
                 Assert.AreEqual("PF0TEST1|N1ET50W", Fields(Call("WMIController", "Win32_BIOS").Single(), "SerialNumber", "SMBIOSBIOSVersion"));
                 Assert.AreEqual("Series|Series|Portable", Fields(Call("WMIController", "InitValues").Single(), "MachineType", "MachineTypeExtension", "ChassisTypes"));

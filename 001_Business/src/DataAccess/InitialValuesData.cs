@@ -141,9 +141,8 @@ namespace Business.DataAccess
         }
 
         /// <summary>
-        /// The family is the first word of the product version: "ThinkPad T480" gives ThinkPad,
-        /// other Think* words (ThinkCentre, ThinkStation) give Think, Idea* words give IdeaPad;
-        /// any other word is kept.
+        /// The family is the first word of the product version: "ThinkPad Series 5" gives ThinkPad,
+        /// other Think* words give Think, Idea* words give IdeaPad; any other word is kept.
         /// </summary>
         private static string GetMachineType(string version)
         {
