@@ -9,7 +9,8 @@ namespace WindowWrapper
         public static class NativeMethods
         {
             /// <summary>
-            /// True when a process has a main window with this title; that window is the one to bring forward.
+            /// Whether a process has a main window with this title. No window manager is called
+            /// here, so nothing is brought to the front.
             /// </summary>
             public static bool FocusWindow(string windowTitle)
             {
