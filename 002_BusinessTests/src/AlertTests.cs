@@ -36,28 +36,17 @@ namespace BusinessTests
         }
 
         /// <summary>
-        /// The power manager is found in the registry (Mono's machine store); the key is removed
-        /// again afterwards unless it was there before.
+        /// The power manager is found in the registry (Mono's machine store).
         /// </summary>
         [Test]
         public void Battery_PowerManagerReportsRed_CriticalPoorAlert()
         {
             machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>")
                 .Write("battery.xml", "<batteries installPath=\"C:\\PWRMGRV\"><battery index=\"1\" health=\"Red\" name=\"Main\" genuine=\"true\"/></batteries>");
-            const string PM_KEY = @"SOFTWARE\Evritra\PWRMGRV\Path";
-            bool hadKey = Registry.LocalMachine.OpenSubKey(PM_KEY) != null;
-            Registry.LocalMachine.CreateSubKey(PM_KEY).SetValue("", @"C:\PWRMGRV");
-            try
-            {
-                Dictionary<string, string> alert = GetOnlyAlert("BatteryPerformance");
-                Assert.AreEqual("Critical", alert["Type"]);
-                Assert.AreEqual("BatteryConditionValuePoor", alert["Description"]);
-            }
-            finally
-            {
-                if (!hadKey)
-                    Registry.LocalMachine.DeleteSubKeyTree(PM_KEY, false);
-            }
+            machine.Registry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\PWRMGRV");
+            Dictionary<string, string> alert = GetOnlyAlert("BatteryPerformance");
+            Assert.AreEqual("Critical", alert["Type"]);
+            Assert.AreEqual("BatteryConditionValuePoor", alert["Description"]);
         }
 
         [Test]

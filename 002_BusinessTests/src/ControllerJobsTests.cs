@@ -28,7 +28,6 @@ namespace BusinessTests
         private const string FIREWALL = @"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\";
 
         private Machine machine;
-        private readonly List<Action> undo = new List<Action>();
 
         [SetUp]
         public void SetUp()
@@ -39,37 +38,12 @@ namespace BusinessTests
         [TearDown]
         public void TearDown()
         {
-            undo.Reverse();
-            undo.ForEach(action => action());
-            undo.Clear();
             machine.Dispose();
         }
 
         private static List<Dictionary<string, string>> Call(string controller, string method, params string[] args)
         {
             return Lib.InvokeMethod("RenvoVel", controller, method, args.Cast<object>().ToArray());
-        }
-
-        /// <summary>
-        /// Sets an HKLM value. After the test the topmost key this creates is deleted, or the
-        /// value is put back as it was.
-        /// </summary>
-        private void SetRegistry(string key, string name, object value)
-        {
-            string top = null;
-            for (string k = key.TrimEnd('\\'); k != "" && Registry.LocalMachine.OpenSubKey(k) == null; k = k.Substring(0, Math.Max(0, k.LastIndexOf('\\'))))
-                top = k;
-            object old = top == null ? Registry.LocalMachine.OpenSubKey(key).GetValue(name) : null;
-            using (RegistryKey created = Registry.LocalMachine.CreateSubKey(key))
-                created.SetValue(name, value);
-            undo.Add(() =>
-            {
-                if (top != null)
-                    Registry.LocalMachine.DeleteSubKeyTree(top, false);
-                else
-                    using (RegistryKey existing = Registry.LocalMachine.CreateSubKey(key))
-                        if (old == null) existing.DeleteValue(name, false); else existing.SetValue(name, old);
-            });
         }
 
         private string Setting(string key)
@@ -119,7 +93,7 @@ namespace BusinessTests
             machine.Write("filehistory.xml", "<filehistory state=\"0xff\"/>");
             Assert.AreEqual("", Call("SystemController", "GetBackupInfo").Single()["Alert"]);
             machine.Wmi();
-            SetRegistry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status", "LastSuccess", DateTime.UtcNow.AddDays(-45).ToFileTimeUtc());
+            machine.Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status", "LastSuccess", DateTime.UtcNow.AddDays(-45).ToFileTimeUtc());
 
             Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();
             Assert.AreEqual("true", backup["winStatus"]);
@@ -190,7 +164,7 @@ namespace BusinessTests
         {
             string ran = Path.Combine(machine.Folder, "ran.txt");
             WriteScript(Path.Combine(machine.Folder, "tvsu.exe"), ran);
-            SetRegistry(APP_PATHS + "tvsu.exe", "Path", machine.Folder);
+            machine.Registry(APP_PATHS + "tvsu.exe", "Path", machine.Folder);
             DateTime start = DateTime.Today.AddDays(2).AddHours(9);
 
             Call("WMIController", "CreateTVSUSchedule", ((int)ScheduleFrequency.MONTHLY).ToString(), start.ToString());
@@ -359,8 +333,8 @@ namespace BusinessTests
         public void GetLargeEnterpriseData_PoliciesHideATabAndWriteTheProfile()
         {
             string policies = (InitialValuesBusiness.Is64BitOperatingSystem ? @"SOFTWARE\Wow6432Node\" : @"SOFTWARE\") + @"Policies\Evritra\Evritra Solution Center\";
-            SetRegistry(policies + "Checkup", "ShowCheckup", 0);
-            SetRegistry(policies + "Settings", "ShowWelcomeScreen", 0);
+            machine.Registry(policies + "Checkup", "ShowCheckup", 0);
+            machine.Registry(policies + "Settings", "ShowWelcomeScreen", 0);
             long all = Enum.GetValues(typeof(CustomFlagsEnum)).Cast<CustomFlagsEnum>().Aggregate(0L, (flags, flag) => flags | (long)flag);
             long hidden = (long)(CustomFlagsEnum.Checkup_ShowCheckup | CustomFlagsEnum.Checkup_ShowHardwareScan | CustomFlagsEnum.Checkup_ShowHardwareScanAlert_SA
                 | CustomFlagsEnum.Checkup_ShowDeviceManager | CustomFlagsEnum.Checkup_ShowDeviceManagerAlert_SA | CustomFlagsEnum.Settings_ShowWelcomeScreen);
@@ -376,8 +350,8 @@ namespace BusinessTests
         [Test]
         public void GetAlert_FirewallOff_AndUnknownCategoryIsAnError()
         {
-            SetRegistry(FIREWALL + "StandardProfile", "EnableFirewall", 0);
-            SetRegistry(FIREWALL + "PublicProfile", "EnableFirewall", 0);
+            machine.Registry(FIREWALL + "StandardProfile", "EnableFirewall", 0);
+            machine.Registry(FIREWALL + "PublicProfile", "EnableFirewall", 0);
             Dictionary<string, string> alert = Call("AlertController", "GetAlert", "FirewallPerformance").Single();
             Assert.AreEqual("NonCritical", alert["Type"]);
             Assert.AreEqual("FirewallDisabledAlert", alert["Description"]);
@@ -389,7 +363,7 @@ namespace BusinessTests
         [Test]
         public void InitializeThenFinalize_FreshAppDataAndTheSchedulerTasks()
         {
-            SetRegistry(APP_PATHS + "LORRILIA.exe", "Path", TestContext.CurrentContext.TestDirectory);
+            machine.Registry(APP_PATHS + "LORRILIA.exe", "Path", TestContext.CurrentContext.TestDirectory);
             string[] initTasks = { "CreateHardwareScanTask", "RebootCountTask", "Time72Task" };
 
             Call("WMIController", "Initialize");
@@ -411,7 +385,7 @@ namespace BusinessTests
             string desktop = Path.Combine(machine.Folder, "Desktop");
             Directory.CreateDirectory(desktop);
             string shortcut = Path.Combine(desktop, "Evritra Solution Center.lnk");
-            SetRegistry(APP_PATHS + "LORRILIA.exe", "", "/opt/lorrilia/LORRILIA.exe");
+            machine.Registry(APP_PATHS + "LORRILIA.exe", "", "/opt/lorrilia/LORRILIA.exe");
             string xdgDesktop = Environment.GetEnvironmentVariable("XDG_DESKTOP_DIR");
             Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", desktop);
             try

@@ -30,7 +30,6 @@ namespace BusinessTests
             + "<test name=\"SMART status\" id=\"1.1.1\" result=\"PASSED\"/><test name=\"Long read\" id=\"1.2.1\" result=\"PASSED\" seconds=\"60\"/></module></diag>";
 
         private Machine machine;
-        private readonly List<string> createdKeys = new List<string>();
 
         [SetUp]
         public void SetUp()
@@ -40,26 +39,13 @@ namespace BusinessTests
                 "Win32_ComputerSystemProduct", "<instance><p name=\"Name\">MT01</p><p name=\"Version\">ThinkPad Series 5</p></instance>",
                 "Win32_Battery", "<instance><p name=\"DeviceID\">BAT0</p><p name=\"Name\">Li-ion</p><p name=\"EstimatedChargeRemaining\" type=\"uint16\">80</p></instance>");
             machine.Write("route", ROUTE + DEFAULT_ROUTE).Write("diag.xml", DIAG);
-            SetRegistry(APP_PATHS, "Path", TestContext.CurrentContext.TestDirectory);
+            machine.Registry(APP_PATHS, "Path", TestContext.CurrentContext.TestDirectory);
         }
 
         [TearDown]
         public void TearDown()
         {
-            createdKeys.ForEach(key => Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key, false));
-            createdKeys.Clear();
             machine.Dispose();
-        }
-
-        private void SetRegistry(string key, string name, string value)
-        {
-            string top = null;
-            for (string k = key; k != "" && Microsoft.Win32.Registry.LocalMachine.OpenSubKey(k) == null; k = k.Substring(0, Math.Max(0, k.LastIndexOf('\\'))))
-                top = k;
-            if (top != null)
-                createdKeys.Add(top);
-            using (RegistryKey created = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
-                created.SetValue(name, value);
         }
 
         private static List<Dictionary<string, string>> Call(string controller, string method, params object[] args)
@@ -111,7 +97,7 @@ namespace BusinessTests
         [Test]
         public void GetBatteryInfo_PowerManagerFamily_ReadsTheBatteries()
         {
-            SetRegistry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\Program Files\PWRMGRV");
+            machine.Registry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\Program Files\PWRMGRV");
             machine.Write("battery.xml", "<batteries installPath=\"C:\\Program Files\\PWRMGRV\"><battery index=\"1\" health=\"Green\" barcode=\"1ZJ123\" name=\"45N1\" percent=\"80\" designCapacity=\"50000\" fullChargeCapacity=\"42000\" genuine=\"true\"/></batteries>");
             Dictionary<string, string> battery = Call("SystemController", "GetBatteryInfo").Single();
             Assert.AreEqual("Green", battery["Condition"]);
@@ -121,7 +107,7 @@ namespace BusinessTests
         [Test]
         public void GetBatteryData_AsksASeparateClientProcess()
         {
-            SetRegistry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\Program Files\PWRMGRV");
+            machine.Registry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\Program Files\PWRMGRV");
             machine.Write("battery.xml", "<batteries installPath=\"C:\\Program Files\\PWRMGRV\"><battery index=\"1\" health=\"Red\" barcode=\"1ZJ123\" name=\"45N1\" percent=\"80\" designCapacity=\"50000\" fullChargeCapacity=\"42000\" genuine=\"true\"/></batteries>");
             string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", machine.Folder);
@@ -143,7 +129,7 @@ namespace BusinessTests
             machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">IdeaPad Series 5</p></instance>",
                 "Win32_Battery", "<instance><p name=\"DeviceID\">BAT0</p><p name=\"Name\">Li-ion</p><p name=\"EstimatedChargeRemaining\" type=\"uint16\">80</p></instance>"
                     + "<instance><p name=\"DeviceID\">BAT1</p><p name=\"Name\">Li-ion</p></instance>");
-            SetRegistry(@"SOFTWARE\Evritra\Energy Management", "ENERGY_INSTALLPATH", @"C:\Program Files\Energy Management\Energy Management.exe");
+            machine.Registry(@"SOFTWARE\Evritra\Energy Management", "ENERGY_INSTALLPATH", @"C:\Program Files\Energy Management\Energy Management.exe");
             machine.Write("battery.xml", "<batteries><battery index=\"1\" health=\"Green\" genuine=\"true\"/><battery index=\"2\" health=\"Red\" genuine=\"true\"/></batteries>");
             List<Dictionary<string, string>> batteries = Call("SystemController", "GetBatteryInfo");
             CollectionAssert.AreEqual(new[] { "main:Green", "second:Red" }, batteries.Select(b => b["BatteryNo"] + ":" + b["Condition"]));

@@ -49,10 +49,9 @@ namespace BusinessTests
         public void Firewall_TheEnabledOneOverTheDisabledWindowsFirewall()
         {
             const string POLICY = @"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\";
-            using (new Machine().Write("wmi.xml", string.Format(SECURITY_CENTER, "FirewallProduct")))
-            using (Hklm registry = new Hklm())
+            using (Machine machine = new Machine().Write("wmi.xml", string.Format(SECURITY_CENTER, "FirewallProduct")))
             {
-                registry.Key(POLICY + "StandardProfile", "EnableFirewall", 1).Key(POLICY + "PublicProfile", "EnableFirewall", 0);
+                machine.Registry(POLICY + "StandardProfile", "EnableFirewall", 1).Registry(POLICY + "PublicProfile", "EnableFirewall", 0);
                 CollectionAssert.AreEqual(new[] { "Beta|true|false" }, Fields(SystemInfo("Firewall"), "ProductName", "Enabled", "Native"));
             }
         }
@@ -60,12 +59,11 @@ namespace BusinessTests
         [Test]
         public void InstalledPrograms_BothViewsAndOnlyNamedEntries()
         {
-            using (new Machine())
-            using (Hklm registry = new Hklm())
+            using (Machine machine = new Machine())
             {
-                registry.Key(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\SystemInfoTestOne", "DisplayName", "SystemInfoTest One", "DisplayVersion", "1.0")
-                    .Key(@"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall\SystemInfoTestTwo", "DisplayName", "SystemInfoTest Two", "Publisher", "Two Inc")
-                    .Key(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\SystemInfoTestPatch", "DisplayVersion", "9");
+                machine.Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\SystemInfoTestOne", "DisplayName", "SystemInfoTest One", "DisplayVersion", "1.0")
+                    .Registry(@"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall\SystemInfoTestTwo", "DisplayName", "SystemInfoTest Two", "Publisher", "Two Inc")
+                    .Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\SystemInfoTestPatch", "DisplayVersion", "9");
 
                 CollectionAssert.AreEqual(new[] { "SystemInfoTest One|1.0|", "SystemInfoTest Two||Two Inc" },
                     Fields(SystemInfo("InstalledPrograms"), "DisplayName", "DisplayVersion", "Publisher").Where(program => program.StartsWith("SystemInfoTest")));
@@ -76,12 +74,11 @@ namespace BusinessTests
         public void WebBrowsers_NameAndProgramOfEachRegisteredBrowser()
         {
             const string CLIENTS = @"SOFTWARE\Clients\StartMenuInternet\";
-            using (new Machine())
-            using (Hklm registry = new Hklm())
+            using (Machine machine = new Machine())
             {
                 Assert.IsEmpty(SystemInfo("WebBrowsers"));
-                registry.Key(CLIENTS + "ONE.EXE", "", "One Browser").Key(CLIENTS + @"ONE.EXE\shell\open\command", "", "\"C:\\One\\one.exe\"")
-                    .Key(CLIENTS + "TWO.EXE", "", "Two Browser").Key(CLIENTS + @"TWO.EXE\shell\open\command", "", "C:\\Two\\two.exe");
+                machine.Registry(CLIENTS + "ONE.EXE", "", "One Browser").Registry(CLIENTS + @"ONE.EXE\shell\open\command", "", "\"C:\\One\\one.exe\"")
+                    .Registry(CLIENTS + "TWO.EXE", "", "Two Browser").Registry(CLIENTS + @"TWO.EXE\shell\open\command", "", "C:\\Two\\two.exe");
 
                 CollectionAssert.AreEqual(new[] { "One Browser|C:\\One\\one.exe", "Two Browser|C:\\Two\\two.exe" }, Fields(SystemInfo("WebBrowsers"), "Name", "Path"));
             }
@@ -91,9 +88,8 @@ namespace BusinessTests
         public void Battery_EachBatteryThePowerManagerReads()
         {
             using (Machine machine = new Machine())
-            using (Hklm registry = new Hklm())
             {
-                registry.Key(@"SOFTWARE\Evritra\PWRMGRV\Path", "", machine.Folder);
+                machine.Registry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", machine.Folder);
                 machine.Write("battery.xml", "<batteries installPath=\"" + machine.Folder + "\">"
                     + "<battery index=\"1\" health=\"Green\" name=\"Main\" percent=\"80\" designCapacity=\"50000\" fullChargeCapacity=\"42000\" genuine=\"true\"/>"
                     + "<battery index=\"2\" health=\"Green\" name=\"Second\" percent=\"20\" designCapacity=\"24000\" fullChargeCapacity=\"23000\" genuine=\"true\"/></batteries>");
@@ -109,10 +105,9 @@ namespace BusinessTests
         [Test]
         public void FingerPrint_NoReaderAmongTheUsbDevices()
         {
-            using (new Machine().Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>"))
-            using (Hklm registry = new Hklm())
+            using (Machine machine = new Machine().Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>"))
             {
-                registry.Key(@"SYSTEM\CurrentControlSet\Enum\USB\VID_046D&PID_C077");
+                machine.Registry(@"SYSTEM\CurrentControlSet\Enum\USB\VID_046D&PID_C077");
                 CollectionAssert.AreEqual(new[] { "False|" }, Fields(SystemInfo("FingerPrint"), "HasFingerprint", "PathSoftware"));
             }
         }
@@ -131,28 +126,6 @@ namespace BusinessTests
         private static List<Dictionary<string, string>> SystemInfo(string section)
         {
             return Lib.InvokeMethod("RenvoVel", "WMIController", "GetSystemInfo" + section, new object[0]);
-        }
-
-        /// <summary>
-        /// Keys written under HKEY_LOCAL_MACHINE for one test, deleted after it.
-        /// </summary>
-        private sealed class Hklm : IDisposable
-        {
-            private readonly List<string> paths = new List<string>();
-
-            public Hklm Key(string path, params object[] namesAndValues)
-            {
-                using (RegistryKey key = Registry.LocalMachine.CreateSubKey(path))
-                    for (int i = 0; i < namesAndValues.Length; i += 2)
-                        key.SetValue((string)namesAndValues[i], namesAndValues[i + 1]);
-                paths.Add(path);
-                return this;
-            }
-
-            public void Dispose()
-            {
-                paths.ForEach(path => Registry.LocalMachine.DeleteSubKeyTree(path, false));
-            }
         }
     }
 }

@@ -45,15 +45,6 @@ namespace BusinessTests
                 + "<TimeCreated SystemTime='" + time.ToUniversalTime().ToString("o") + "'/><Execution ProcessID='4242' ThreadID='1'/></System>" + data + "</Event>";
         }
 
-        private readonly List<string> createdKeys = new List<string>();
-
-        [TearDown]
-        public void TearDown()
-        {
-            createdKeys.ForEach(key => Registry.LocalMachine.DeleteSubKeyTree(key, false));
-            createdKeys.Clear();
-        }
-
         [Test]
         public void Win32_BIOS_AndInitValues_TheMachinesIdentity()
         {
@@ -169,17 +160,14 @@ namespace BusinessTests
         public void GetSystemInfoInputDevices_ConnectedDevicesThroughHubsWithTheirDrivers()
         {
             const string CLASS = @"SYSTEM\ControlSet001\Control\Class\{7e0c5b4e-0000-4000-8000-0000000000a1}";
-            using (new Machine().Wmi("Win32_DiskDrive", I("DeviceID", @"\\.\PHYSICALDRIVE1", "PNPDeviceID", @"USBSTOR\DISK&VEN_X\AA11&0"))
+            using (Machine machine = new Machine().Wmi("Win32_DiskDrive", I("DeviceID", @"\\.\PHYSICALDRIVE1", "PNPDeviceID", @"USBSTOR\DISK&VEN_X\AA11&0"))
                 .Write("usb.xml", "<usb><controller><hub description=\"Root Hub\">"
                     + "<device description=\"USB Keyboard\" manufacturer=\"Keys Inc\" speed=\"UsbLowSpeed\" driverKey=\"{7e0c5b4e-0000-4000-8000-0000000000a1}\\0000\"/>"
                     + "<device description=\"USB Mass Storage Device\" serial=\"AA11\" speed=\"UsbHighSpeed\"/><device description=\"USB Mass Storage Device\" serial=\"BB22\"/>"
                     + "<device description=\"Unplugged\" connected=\"false\"/><hub description=\"Hub\"><device description=\"Camera\" speed=\"SuperSpeed\"/></hub>"
                     + "</hub></controller></usb>"))
             {
-                Hklm(CLASS + @"\0000", "DriverDesc", "HID Keyboard Device");
-                Hklm(CLASS + @"\0000", "DriverVersion", "10.0.1");
-                Hklm(CLASS + @"\0000", "ProviderName", "Microsoft");
-                createdKeys.Add(CLASS);
+                machine.Registry(CLASS + @"\0000", "DriverDesc", "HID Keyboard Device", "DriverVersion", "10.0.1", "ProviderName", "Microsoft");
 
                 CollectionAssert.AreEqual(new[]
                 {
@@ -257,9 +245,9 @@ namespace BusinessTests
         [Test]
         public void GetDiskDrives_Diag_TheDisksMarkedTestableByTheTool()
         {
-            using (new Machine().Wmi(DISKS).Write("diag.xml", "<diag><module name=\"Storage\" token=\"storage\"><device ID=\"WD-0\" DISPLAY_NAME=\"SSD 256\" INDEX=\"0\"/></module></diag>"))
+            using (Machine machine = new Machine().Wmi(DISKS).Write("diag.xml", "<diag><module name=\"Storage\" token=\"storage\"><device ID=\"WD-0\" DISPLAY_NAME=\"SSD 256\" INDEX=\"0\"/></module></diag>"))
             {
-                Hklm(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe", "Path", TestContext.CurrentContext.TestDirectory);
+                machine.Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe", "Path", TestContext.CurrentContext.TestDirectory);
 
                 CollectionAssert.AreEqual(new[] { "SSD 256|0|1|WD-0|DIV", "USB Stick|1|0||DIV" },
                     Rows(Call("WMIController", "GetDiskDrives_Diag"), "Caption", "Index", "Testable", "UID", "DIV"));
@@ -329,15 +317,6 @@ namespace BusinessTests
         {
             return I("Description", description, "MACAddress", mac, "NetConnectionID", description, "NetConnectionStatus:uint16", status,
                 "NetEnabled:boolean", enabled, "GUID", guid, "PNPDeviceID", pnp);
-        }
-
-        private void Hklm(string path, string name, object value)
-        {
-            using (RegistryKey existing = Registry.LocalMachine.OpenSubKey(path))
-                if (existing == null)
-                    createdKeys.Add(path);
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(path))
-                key.SetValue(name, value);
         }
     }
 }

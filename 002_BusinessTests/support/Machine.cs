@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Win32;
 
 namespace BusinessTests
 {
@@ -12,6 +14,7 @@ namespace BusinessTests
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "machine-" + Guid.NewGuid().ToString("N"));
         private readonly string stubsData = Environment.GetEnvironmentVariable("STUBS_DATA");
+        private readonly List<Action> undo = new List<Action>();
 
         public Machine()
         {
@@ -48,8 +51,37 @@ namespace BusinessTests
             return Write("wmi.xml", "<wmi><namespace name=\"root\\CIMV2\">" + classes + "</namespace></wmi>");
         }
 
+        /// <summary>
+        /// Sets HKLM values under key (with none, only creates it). Dispose deletes the topmost key
+        /// this created, or puts each value back as it was.
+        /// </summary>
+        public Machine Registry(string key, params object[] namesAndValues)
+        {
+            string top = null;
+            for (string k = key.TrimEnd('\\'); k != "" && Microsoft.Win32.Registry.LocalMachine.OpenSubKey(k) == null; k = k.Substring(0, Math.Max(0, k.LastIndexOf('\\'))))
+                top = k;
+            using (RegistryKey created = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
+                for (int i = 0; i < namesAndValues.Length; i += 2)
+                {
+                    string name = (string)namesAndValues[i];
+                    object old = created.GetValue(name);
+                    created.SetValue(name, namesAndValues[i + 1]);
+                    if (top == null)
+                        undo.Add(() =>
+                        {
+                            using (RegistryKey existing = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(key))
+                                if (old == null) existing.DeleteValue(name, false); else existing.SetValue(name, old);
+                        });
+                }
+            if (top != null)
+                undo.Add(() => Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(top, false));
+            return this;
+        }
+
         public void Dispose()
         {
+            undo.Reverse();
+            undo.ForEach(action => action());
             Util.Util.AppDataFolder = null;
             Environment.SetEnvironmentVariable("STUBS_DATA", stubsData);
             Directory.Delete(Folder, true);
