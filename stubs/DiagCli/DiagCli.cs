@@ -20,10 +20,7 @@ namespace DiagCli
         public static int Main(string[] args)
         {
             Console.Out.NewLine = "\r\n";
-            string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-            if (string.IsNullOrEmpty(dir))
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-            string file = Path.Combine(dir, "diag.xml");
+            string file = StubsData.PathOf("diag.xml");
             List<XElement> modules = File.Exists(file) ? XDocument.Load(file).Root.Elements("module").ToList() : new List<XElement>();
 
             if (args.Contains("-A"))

@@ -13,10 +13,7 @@ namespace FileHistory
     {
         public static void Main()
         {
-            string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-            if (string.IsNullOrEmpty(dir))
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-            string file = Path.Combine(dir, "filehistory.xml");
+            string file = StubsData.PathOf("filehistory.xml");
             XElement config = File.Exists(file) ? XDocument.Load(file).Root : new XElement("filehistory");
             if (config.Attribute("error") != null)
                 Console.Write("Erro: " + (string)config.Attribute("error") + "\r\n");

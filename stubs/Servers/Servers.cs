@@ -49,10 +49,7 @@ namespace Servers
 
         static XElement Load(string name)
         {
-            string dir = Environment.GetEnvironmentVariable("STUBS_DATA");
-            if (string.IsNullOrEmpty(dir))
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "stubs");
-            string file = Path.Combine(dir, name);
+            string file = StubsData.PathOf(name);
             return File.Exists(file) ? XDocument.Load(file).Root : null;
         }
 
