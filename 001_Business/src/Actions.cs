@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Runtime.InteropServices;
+using Entity.DataConstants.Resources;
 using PerformanceMonitor;
 
 namespace Business
@@ -15,7 +16,6 @@ namespace Business
     /// </summary>
     public class Actions
     {
-        private const string LOCAL_STORE = @"\LORRILIA\Local Store\";
         private const string MEMORY_ALERT = "LORRILIA Memory";
         private static readonly string[] APP_DATA_FILES = { "settings.xml", "profile.xml", "status.xml", "alerts.xml" };
 
@@ -25,7 +25,7 @@ namespace Business
         /// </summary>
         public void checkIfAppDataFilesExist()
         {
-            string localStore = Util.GetAppDataFolder() + LOCAL_STORE;
+            string localStore = Util.GetAppDataFolder() + ResourceFolders.LOCAL_STORE;
             Directory.CreateDirectory(localStore);
             foreach (string name in APP_DATA_FILES)
             {

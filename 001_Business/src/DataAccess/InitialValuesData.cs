@@ -4,6 +4,7 @@ using System.Management;
 using System.Xml;
 using Business.DataAccess.Interfaces;
 using Entity;
+using Entity.DataConstants.Resources;
 using Microsoft.Win32;
 
 namespace Business.DataAccess
@@ -122,7 +123,7 @@ namespace Business.DataAccess
             {
                 XmlDocument settings = new XmlDocument();
                 settings.XmlResolver = null;
-                settings.Load(Util.GetAppDataFolder() + @"\LORRILIA\Local Store\settings.xml");
+                settings.Load(Util.GetAppDataFolder() + ResourceFolders.LOCAL_STORE + "settings.xml");
                 if (settings["config"] == null)
                     info.ERRO = "settings.xml has no config element";
             }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using Business.DataAccess.Interfaces;
 using Entity;
+using Entity.DataConstants.Resources;
 
 namespace Business.DataAccess
 {
@@ -17,7 +18,6 @@ namespace Business.DataAccess
     /// </summary>
     public class StatusData : Data, IStatusData
     {
-        private const string LOCAL_STORE = @"\LORRILIA\Local Store\";
         private const string STATUS_FILE = "status.xml";
         private const string STATUS_TEMP_FILE = "statusTemp.xml";
         private static readonly XmlSerializer serializer = new XmlSerializer(typeof(List<StatusInfo>));
@@ -92,7 +92,7 @@ namespace Business.DataAccess
 
         private static string FilePath(string name)
         {
-            return Util.GetAppDataFolder() + LOCAL_STORE + name;
+            return Util.GetAppDataFolder() + ResourceFolders.LOCAL_STORE + name;
         }
 
         private static List<StatusInfo> Read(string path)
@@ -109,7 +109,7 @@ namespace Business.DataAccess
 
         private static void Write(string path, List<StatusInfo> list)
         {
-            Directory.CreateDirectory(Util.GetAppDataFolder() + LOCAL_STORE);
+            Directory.CreateDirectory(Util.GetAppDataFolder() + ResourceFolders.LOCAL_STORE);
             using (FileStream stream = File.Create(path))
                 serializer.Serialize(stream, list);
         }
