@@ -65,7 +65,7 @@ namespace BusinessTests
         {
             SettingsBusiness settings = new SettingsBusiness();
             settings.SetSettingsValue("WarrantyWED", Util.Util.GetFormattedDate(DateTime.Today.AddDays(20)));
-            settings.SetSettingsValue("WarrantysdfDesc", "Base");
+            settings.SetSettingsValue("WarrantySDFDesc", "Base");
             settings.SetSettingsValue("WarrantyWEDLastServerAcessDate", Util.Util.GetFormattedDate(DateTime.Today));
 
             Dictionary<string, string> alert = GetOnlyAlert("WarrantyPerformance");

@@ -107,6 +107,32 @@ namespace BusinessTests
             Assert.AreEqual("", rnr["rnrLastBackup"]);
         }
 
+        // the recovery tool is installed (its key and folder) and its log, which Mono keeps
+        // under the current folder, says it is disabled; no backup yet.
+        [Test]
+        public void Backup_RecoveryToolInstalledButDisabled_NoToolsAlert()
+        {
+            machine.Registry(@"SOFTWARE\Evritra\Rescue and Recovery", "InstallPath", machine.Folder)
+                .Write("tasks/TVT/LaunchRnR.xml", "<Task><Triggers><TimeTrigger><StartBoundary>2099-01-01T10:00:00</StartBoundary></TimeTrigger></Triggers></Task>");
+            string directory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = machine.Folder;
+            try
+            {
+                Directory.CreateDirectory("C:/swshare");
+                File.WriteAllText("C:/swshare/rr.log", "2026-12-01 10:00:00 RescueRecovery: Running: rrcmd.exe backup location=L: disable schedule\n");
+                // Mono looks for C:\swshare\rr.log by that very name and opens it with / for \: both are there.
+                Process.Start("cp", @"C:/swshare/rr.log 'C:\swshare\rr.log'").WaitForExit();
+                Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();
+                Assert.AreEqual("true|false", backup["rnrInstaled"] + "|" + backup["rnrStatus"]);
+                Assert.AreEqual("BackupNoCriticalNoTools", backup["Alert.Description"]);
+                Assert.AreEqual("true", Call("WMIController", "GetRnRInformation").Single()["rnrInstaled"]);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = directory;
+            }
+        }
+
         [Test]
         public void RunRnrAndRunOKR_ToolsAbsent_Fail()
         {
@@ -213,13 +239,14 @@ namespace BusinessTests
         [Test]
         public void HWScanReschedule_Weekly_MovesTheNextRunOneWeek()
         {
-            DateTime start = DateTime.Today.AddDays(1).AddHours(8);
+            DateTime start = DateTime.Today.AddDays(1).AddHours(8), moved = start.AddDays(1).AddHours(7);
             Call("WMIController", "CreateHWSchedule", ((int)ScheduleFrequency.WEEKLY).ToString(), start.ToString(CultureInfo.InvariantCulture));
 
-            Call("WMIController", "HWScanReschedule", start.ToString(CultureInfo.InvariantCulture), ((int)ScheduleFrequency.WEEKLY).ToString());
+            Call("WMIController", "HWScanReschedule", moved.ToString(CultureInfo.InvariantCulture), ((int)ScheduleFrequency.WEEKLY).ToString());
 
-            Assert.AreEqual(Format(start.AddDays(7)), TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_TASK)["NextRunTime"]);
-            Assert.AreEqual(start.AddDays(7).ToString(CultureInfo.InvariantCulture), Setting("HardwareCheckScheduleNextRun"));
+            Assert.AreEqual(Format(moved.AddDays(7)), TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_TASK)["NextRunTime"]);
+            Assert.AreEqual(moved.AddDays(7).ToString(CultureInfo.InvariantCulture), Setting("HardwareCheckScheduleNextRun"));
+            Assert.AreEqual("15|" + (moved.AddDays(7).Day - 1), Setting("HardwareCheckScheduleTimeIndex") + "|" + Setting("HardwareCheckScheduleDayIndex"));
         }
 
         [Test]
@@ -312,6 +339,8 @@ namespace BusinessTests
             float dpi = float.Parse(Call("SystemController", "GetDPIValue").Single()["Result"]);
             Assert.Greater(dpi, 0);
             Assert.AreEqual(dpi.ToString(), info["DPI"]);
+            Assert.Greater(double.Parse(info["fontSize"]), 0);
+            Assert.IsNotEmpty(info["fontFamily"]);
         }
 
         [Test]

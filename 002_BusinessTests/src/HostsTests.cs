@@ -153,6 +153,7 @@ namespace BusinessTests
                     Assert.AreEqual(days == 0 ? "WarrantyBoxExpiresToday" : "WarrantyBoxExpires," + days, info.Alert.Description);
                 }
                 Assert.AreEqual("1ZJ123", new SettingsBusiness().GetSettingsValue("BatteryBarCode"));
+                Assert.AreEqual("3 Year Depot", Call("SystemController", "GetSettingsInformation").Single()["WarrantySDFDesc"]);
                 Stop(servers);
                 servers = null;
                 WarrantyInfo cached = new SupportController().GetWarrantyInfo("False");
@@ -191,6 +192,7 @@ namespace BusinessTests
                 machine.Write("registration.xml", "<registrations><machine serial=\"PF0TEST1\" date=\"2023-04-05\"/></registrations>");
                 ProductRegistrationInfo info = new SupportController().GetProductRegistrationInfo();
                 Assert.AreEqual(Util.Util.GetFormattedDate(new DateTime(2023, 4, 5)), info.RegistrationDate);
+                Assert.AreEqual(new DateTime(2023, 4, 5).ToString(), Call("SystemController", "GetSettingsInformation").Single()["ProductRegistrationDate"]);
                 Assert.IsNull(info.Alert);
             }
             finally

@@ -1,4 +1,5 @@
 using NUnit.Framework;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -16,14 +17,15 @@ namespace BusinessTests
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;
+            info.RedirectStandardError = true;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             return Process.Start(info);
         }
 
-        public static string ReadUntil(Process server, string prefix)
+        public static string ReadUntil(TextReader output, string prefix)
         {
             string line;
-            while ((line = server.StandardOutput.ReadLine()) != null)
+            while ((line = output.ReadLine()) != null)
                 if (line.StartsWith(prefix))
                     return line;
             return null;
@@ -35,11 +37,30 @@ namespace BusinessTests
             using (Process server = StartServer())
             {
                 server.StandardInput.WriteLine("WMI NoSuchController Run");
-                StringAssert.Contains("NoSuchController", ReadUntil(server, "ERRO:::"));
+                StringAssert.Contains("NoSuchController", ReadUntil(server.StandardError, "ERRO:::"));
 
                 server.StandardInput.WriteLine("EXIT");
                 Assert.IsTrue(server.WaitForExit(20000));
                 Assert.IsEmpty(Process.GetProcessesByName("LORRILIAServiceDiag"));
+            }
+        }
+
+        [Test, Timeout(60000)]
+        public void RunDiag_EachLineOnceOnStandardOutput_ThenReturn()
+        {
+            using (Machine machine = new Machine().Write("diag.xml", "<diag><module name=\"Memory\" token=\"memory\"><test name=\"Quick\" id=\"1.1.1\" result=\"PASSED\"/></module></diag>")
+                .Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe", "Path", TestContext.CurrentContext.TestDirectory))
+            using (Process server = StartServer())
+            {
+                server.StandardInput.WriteLine("WMI DiagController RunDiag \"-Mmemory -T1.1.1\"");
+                List<string> lines = new List<string>();
+                string line;
+                while ((line = server.StandardOutput.ReadLine()) != null && line != "RETURN")
+                    lines.Add(line);
+
+                CollectionAssert.AreEqual(new[] { "START:::memory:::1.1.1", "RESULT:::memory:::1.1.1:::PASSED", "FINISHED:::PASSED" }, lines);
+                server.StandardInput.WriteLine("EXIT");
+                Assert.IsTrue(server.WaitForExit(20000));
             }
         }
     }

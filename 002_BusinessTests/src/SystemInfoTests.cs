@@ -42,7 +42,10 @@ namespace BusinessTests
         public void Antivirus_TheProductScanningAndUpToDate()
         {
             using (new Machine().Write("wmi.xml", string.Format(SECURITY_CENTER, "AntivirusProduct")))
+            {
                 CollectionAssert.AreEqual(new[] { "Beta|true|true|true" }, Fields(SystemInfo("Antivirus"), "ProductName", "AntivirusInstalled", "ScanningStatusEnabled", "UpToDateStatus"));
+                CollectionAssert.AreEqual(new[] { "Beta|DIV" }, Fields(Lib.InvokeMethod("RenvoVel", "WMIController", "GetAntivirusesData", new object[0]), "ProductName", "DIV"));
+            }
         }
 
         [Test]

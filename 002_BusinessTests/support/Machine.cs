@@ -74,7 +74,12 @@ namespace BusinessTests
                         });
                 }
             if (top != null)
-                undo.Add(() => Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(top, false));
+                undo.Add(() =>
+                {
+                    // Mono keeps a key the code opened with a trailing \ until it is closed, deleted or not.
+                    Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key.TrimEnd('\\') + "\\")?.Close();
+                    Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(top, false);
+                });
             return this;
         }
 

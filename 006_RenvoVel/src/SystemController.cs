@@ -154,6 +154,9 @@ namespace RenvoVel
             // Non-positive DPI values are stored as 0.
             float dpi = GetDPIValue();
             info.DPI = dpi > 0 ? dpi : 0;
+            // The system's UI font, in points.
+            info.fontSize = System.Drawing.SystemFonts.MessageBoxFont.Size;
+            info.fontFamily = System.Drawing.SystemFonts.MessageBoxFont.Name;
 
             //Alert list
             info.ListAlertsXML = AlertFileWriter.GetAlertList();

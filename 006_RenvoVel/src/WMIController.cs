@@ -1225,7 +1225,7 @@ namespace RenvoVel
 
             try
             {
-
+                dataTable = Business.SystemInfo.Antivirus.GetAntivirus();
                 return dataTable;
             }
             catch (Exception ex)

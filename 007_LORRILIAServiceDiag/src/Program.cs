@@ -195,6 +195,9 @@ namespace LORRILIAServiceDiag
         /// <param name="port">The port.</param>
         static void client_main(string port)
         {
+            // Started by the relay, the client shares its console here (on Windows it has its own,
+            // hidden): its own lines go to standard error, so standard output carries each answer once.
+            Console.SetOut(Console.Error);
             proxy = SocketProxy.getInstance(GetEndPoint(port));
             proxy.ClientConnect();
             Logger logger = Logger.getInstance();

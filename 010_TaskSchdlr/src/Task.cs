@@ -751,6 +751,7 @@ namespace TaskSchdlr
                 // schedule is active.
                 Task.RemoveTask("LORRILIAHardwareScan", PathEvritraFolder);
                 CreateHWSchedule((ScheduleFrequency)frequency, currentDate.ToString(CultureInfo.InvariantCulture));
+                xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
                 xmldoc["config"]["HardwareCheckScheduleNextRun"].InnerText = Convert.ToString(currentDate, CultureInfo.InvariantCulture);
                 xmldoc["config"]["HardwareCheckScheduleFrequencyIndex"].InnerText = Convert.ToString(frequency);
                 xmldoc["config"]["HardwareCheckScheduleEnabled"].InnerText = "1";

@@ -88,11 +88,11 @@ namespace Business.DataAccess
             #region Get Rescue and Recovery Informations and put in a EvritraBackupInfo object
 
             //1 - Looking for Rescue and Recovery in Registry key
-            string regKeyBackup = @"SOFTWARE\Wow6432Node\Lenovo\Rescue and Recovery\";
+            string regKeyBackup = @"SOFTWARE\Wow6432Node\Evritra\Rescue and Recovery\";
             // The 32-bit view under Wow6432Node is tried first, then the native key.
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
             {
-                regKeyBackup = @"Software\Lenovo\Rescue and Recovery\";
+                regKeyBackup = @"Software\Evritra\Rescue and Recovery\";
             }
             //2 - Check if there's anything with the registry key
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
@@ -104,7 +104,7 @@ namespace Business.DataAccess
                 // installed.
                 if (listTablesIni[0]["MachineTypeExtension"] == "IdeaPad")
                 {
-                    pathInstall = GetPathOneKey(@"SOFTWARE\Lenovo\OneKey App\OneKey Recovery");
+                    pathInstall = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
                 }
 
                 windowsInfo.oneKeyPath = pathInstall;
@@ -127,7 +127,7 @@ namespace Business.DataAccess
             }
 
             //Save Onekey information
-            windowsInfo.oneKeyPath = GetPathOneKey(@"SOFTWARE\Lenovo\OneKey App\OneKey Recovery");
+            windowsInfo.oneKeyPath = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
 
             // Get some values from registry keys
             string instalPath = string.Empty;
@@ -140,10 +140,10 @@ namespace Business.DataAccess
             // This appended path is overwritten on the next line and never used.
             regKeyBackup += @"Backups\Local\";
             //New registry for RnR PP
-            regKeyBackup = @"SOFTWARE\Wow6432Node\Lenovo\Rescue and Recovery\Settings\Usage\";
+            regKeyBackup = @"SOFTWARE\Wow6432Node\Evritra\Rescue and Recovery\Settings\Usage\";
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
             {
-                regKeyBackup = @"Software\Lenovo\Rescue and Recovery\Settings\Usage\";
+                regKeyBackup = @"Software\Evritra\Rescue and Recovery\Settings\Usage\";
             }
 
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
@@ -158,10 +158,10 @@ namespace Business.DataAccess
             }
 
             // Get backup location in Windows Registry and send what we find to the function SetRnRBackupLocation
-            regKeyBackup = @"SOFTWARE\Wow6432Node\Lenovo\Rescue and Recovery\Settings\Backup";
+            regKeyBackup = @"SOFTWARE\Wow6432Node\Evritra\Rescue and Recovery\Settings\Backup";
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
             {
-                regKeyBackup = @"Software\Lenovo\Rescue and Recovery\Settings\Backup\";
+                regKeyBackup = @"Software\Evritra\Rescue and Recovery\Settings\Backup\";
             }
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
             {
@@ -213,7 +213,7 @@ namespace Business.DataAccess
                     // is taken from lastApp, not lastRunning.
                     instalPath = lastApp.Substring(pos + 25, strPosition - (pos + 25));
                 }
-                windowsInfo.rnrStatus = ((lastRunning.IndexOf("disable") < 0)).ToString();
+                windowsInfo.rnrStatus = ((lastRunning.IndexOf("disable") < 0)).ToString().ToLower();
 
                 int pos1 = lastUpdate.IndexOf("time=");
                 DateTime cmTime = DateTime.Now;
@@ -290,10 +290,10 @@ namespace Business.DataAccess
 
                 // Get backups list in Windows Registry
 
-                regKeyBackup = @"SOFTWARE\Wow6432Node\Lenovo\Rescue and Recovery\Backups\";
+                regKeyBackup = @"SOFTWARE\Wow6432Node\Evritra\Rescue and Recovery\Backups\";
                 if (RegistryClass.GetRegistry(regKeyBackup) == null)
                 {
-                    regKeyBackup = @"SOFTWARE\Lenovo\Rescue and Recovery\Backups";
+                    regKeyBackup = @"SOFTWARE\Evritra\Rescue and Recovery\Backups";
                 }
                 if (RegistryClass.GetRegistry(regKeyBackup) == null)
                 {
@@ -537,10 +537,10 @@ namespace Business.DataAccess
 
             else
             {
-                regInfo = RegistryClass.GetRegistry(@"SOFTWARE\Wow6432Node\Lenovo\OneKey App\OneKey Recovery");
+                regInfo = RegistryClass.GetRegistry(@"SOFTWARE\Wow6432Node\Evritra\OneKey App\OneKey Recovery");
                 if (regInfo != null && regInfo.GetValue("InstallPath") != null)
                 {
-                    installPath = Path.Combine(RegistryClass.GetRegistry(@"SOFTWARE\Wow6432Node\Lenovo\OneKey App\OneKey Recovery").GetValue("InstallPath").ToString(), "OneKey Recovery.exe");
+                    installPath = Path.Combine(RegistryClass.GetRegistry(@"SOFTWARE\Wow6432Node\Evritra\OneKey App\OneKey Recovery").GetValue("InstallPath").ToString(), "OneKey Recovery.exe");
                 }
                 else
                 {
@@ -601,19 +601,19 @@ namespace Business.DataAccess
             string onekeyPath = string.Empty;
 
             // The argument is not used; the two fixed OneKey keys are always read.
-            RegistryKey regInfo = RegistryClass.GetRegistry(@"SOFTWARE\Lenovo\OneKey App\OneKey Recovery");
+            RegistryKey regInfo = RegistryClass.GetRegistry(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
             if (regInfo != null && regInfo.GetValue("InstallPath") != null)
             {
                 onekeyPath =
                     Path.Combine(
-                        RegistryClass.GetRegistry(@"SOFTWARE\Lenovo\OneKey App\OneKey Recovery").GetValue("InstallPath").ToString(),
+                        RegistryClass.GetRegistry(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery").GetValue("InstallPath").ToString(),
                         "OneKey Recovery.exe");
             }
             else
             {
-                regInfo = RegistryClass.GetRegistry(@"SOFTWARE\Wow6432Node\Lenovo\OneKey App\OneKey Recovery");
+                regInfo = RegistryClass.GetRegistry(@"SOFTWARE\Wow6432Node\Evritra\OneKey App\OneKey Recovery");
                 if (regInfo != null && regInfo.GetValue("InstallPath") != null)
-                    onekeyPath = Path.Combine(RegistryClass.GetRegistry(@"SOFTWARE\Wow6432Node\Lenovo\OneKey App\OneKey Recovery").GetValue("InstallPath").ToString(), "OneKey Recovery.exe");
+                    onekeyPath = Path.Combine(RegistryClass.GetRegistry(@"SOFTWARE\Wow6432Node\Evritra\OneKey App\OneKey Recovery").GetValue("InstallPath").ToString(), "OneKey Recovery.exe");
             }
             return onekeyPath;
         }

@@ -35,6 +35,8 @@ namespace Business.DataAccess
                             else
                                 pi.SetValue(settingsInfo, false, null);
                         }
+                        else if (pi.PropertyType.Equals(typeof(DateTime?)))
+                            pi.SetValue(settingsInfo, Util.ConvertToDateDefaultCulture(GetSettingsValue(pi.Name)), null);
                         else
                             pi.SetValue(settingsInfo, GetSettingsValue(pi.Name), null);
                     }

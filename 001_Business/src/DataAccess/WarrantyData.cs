@@ -14,7 +14,7 @@ namespace Business.DataAccess
     using Util;
 
     /// <summary>
-    /// The warranty cache lives in settings.xml under the keys WarrantyWED, WarrantysdfDesc and
+    /// The warranty cache lives in settings.xml under the keys WarrantyWED, WarrantySDFDesc and
     /// WarrantyWEDLastServerAcessDate.
     /// </summary>
     public class WarrantyData : Data, Interfaces.IWarrantyData
@@ -40,7 +40,7 @@ namespace Business.DataAccess
             xmlDocument.Load(settingsFilePath);
 
             string strWED = xmlDocument["config"]["WarrantyWED"].InnerText;
-            string sdfDesc = xmlDocument["config"]["WarrantysdfDesc"].InnerText;
+            string sdfDesc = xmlDocument["config"]["WarrantySDFDesc"].InnerText;
             try
             {
                 DateTime objDate;
@@ -68,7 +68,7 @@ namespace Business.DataAccess
                 SettingsBusiness busySettings = new SettingsBusiness();
                 string strWED = busySettings.GetSettingsValue("WarrantyWED");
                 string strLastServerAcessDate = busySettings.GetSettingsValue("WarrantyWEDLastServerAcessDate");
-                string sdfDesc = busySettings.GetSettingsValue("WarrantysdfDesc");
+                string sdfDesc = busySettings.GetSettingsValue("WarrantySDFDesc");
 
                 // Unlike HasCachedWarranty, the description may be empty here; only the date and
                 // the last-access date are required.
@@ -104,7 +104,7 @@ namespace Business.DataAccess
 			// Stored as "MM/dd/yyyy HH:mm" in en-US form, so seconds are dropped. A null wed
 			// converts to DateTime.MinValue.
 			xmlDocument["config"]["WarrantyWED"].InnerText = Convert.ToDateTime(warranty.wed, new CultureInfo("en-US")).ToString("MM/dd/yyyy HH:mm", new CultureInfo("en-US"));
-            xmlDocument["config"]["WarrantysdfDesc"].InnerText = warranty.type;
+            xmlDocument["config"]["WarrantySDFDesc"].InnerText = warranty.type;
             // The access time is the moment of caching, not a value taken from the warranty.
             xmlDocument["config"]["WarrantyWEDLastServerAcessDate"].InnerText = DateTime.Now.ToString("MM/dd/yyyy HH:mm",new CultureInfo("en-US"));            
             xmlDocument.Save(settingsFilePath);
@@ -336,7 +336,7 @@ namespace Business.DataAccess
             busy.SetSettingsValue("BatteryWarrantyDate", Util.GetFormattedDate(warranty.batteryWED.Value));
             busy.SetSettingsValue("WarrantyWED", Util.GetFormattedDate(warranty.wed.Value));
             busy.SetSettingsValue("WarrantyWEDLastServerAcessDate", Util.GetFormattedDate(DateTime.Now));
-            busy.SetSettingsValue("WarrantysdfDesc", warranty.type);
+            busy.SetSettingsValue("WarrantySDFDesc", warranty.type);
         }
 
         #endregion
