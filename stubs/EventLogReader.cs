@@ -10,7 +10,7 @@ using System.Xml.XPath;
 
 namespace System.Diagnostics.Eventing.Reader
 {
-    public enum PathType { LogName = 1, FilePath = 2 }
+    public enum PathType { LogName = 1 }
 
     public class EventLogException : Exception
     {
@@ -20,8 +20,7 @@ namespace System.Diagnostics.Eventing.Reader
     public class EventLogQuery
     {
         internal readonly string Path, Query;
-        internal readonly PathType PathType;
-        public EventLogQuery(string path, PathType pathType, string query) { Path = path; PathType = pathType; Query = query; }
+        public EventLogQuery(string path, PathType pathType, string query) { Path = path; Query = query; }
     }
 
     /// <summary>Each log is one file of &lt;Event&gt; elements (Windows event schema) under an &lt;Events&gt; root.</summary>
@@ -69,7 +68,7 @@ namespace System.Diagnostics.Eventing.Reader
             catch (XmlException ex) { throw new EventLogException("The specified query is invalid.", ex); }
             foreach (var s in selects)
             {
-                string file = query.PathType == PathType.FilePath ? s.Item1 : EventLogFiles.FileOf(s.Item1);
+                string file = EventLogFiles.FileOf(s.Item1);
                 if (!File.Exists(file)) throw new EventLogException("The specified channel could not be found.");
                 var doc = XDocument.Load(file);
                 foreach (var e in doc.Descendants().ToList())

@@ -13,7 +13,6 @@ namespace System.Management.Automation
 {
     public abstract class PSMemberInfo
     {
-        public string Name { get; protected set; }
     }
 
     public abstract class PSPropertyInfo : PSMemberInfo
@@ -23,7 +22,7 @@ namespace System.Management.Automation
 
     public class PSNoteProperty : PSPropertyInfo
     {
-        public PSNoteProperty(string name, object value) { Name = name; Value = value; }
+        public PSNoteProperty(object value) { Value = value; }
         public override object Value { get; set; }
     }
 
@@ -96,7 +95,7 @@ namespace System.Management.Automation
                 {
                     var o = new PSObject();
                     foreach (XAttribute a in e.Attributes())
-                        o.Properties.Add(new PSNoteProperty(a.Name.LocalName, Typed(a)));
+                        o.Properties.Add(new PSNoteProperty(Typed(a)));
                     return o;
                 })
                 .OrderByDescending(o => o.Properties.Select(p => p.Value).OfType<DateTime>().DefaultIfEmpty(DateTime.MinValue).First())

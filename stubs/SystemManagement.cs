@@ -171,7 +171,6 @@ namespace System.Management
         internal static readonly Dictionary<string, string[]> Signatures = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
             { "Win32_Process.Create", new[] { "CommandLine", "CurrentDirectory", "ProcessStartupInformation", "ProcessId" } },
-            { "Win32_Share.Create", new[] { "Path", "Name", "Type", "MaximumAllowed", "Description", "Password", "Access" } },
         };
 
         static readonly Dictionary<string, Type> Types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase)

@@ -5,8 +5,6 @@ using Business.DataAccess.Interfaces;
 
 namespace Business
 {
-    using Util;
-
     /// <summary>
     /// The batteries, each with the alert its state calls for. Idea machines are read through Energy
     /// Management, or through the EM9 tool's status word when that reading finds no software; the
@@ -145,12 +143,12 @@ namespace Business
         /// </summary>
         public static List<Dictionary<string, string>> GetBatteryData()
         {
-            return ToTable(new BatteryData().GetThinkBatteryInfo(true));
+            return SystemInfo.Rows.Table(new BatteryData().GetThinkBatteryInfo(true));
         }
 
         public static List<Dictionary<string, string>> GetBatteryDataIdea()
         {
-            return ToTable(new BatteryData().GetIdeaBatteryInfo());
+            return SystemInfo.Rows.Table(new BatteryData().GetIdeaBatteryInfo());
         }
 
         /// <summary>
@@ -163,16 +161,6 @@ namespace Business
             foreach (Dictionary<string, string> row in table)
                 if (row.TryGetValue("SoftwarePath", out path) && !string.IsNullOrEmpty(path))
                     row["SoftwarePath"] = BatteryData.FixPath(path);
-        }
-
-        /// <summary>
-        /// Each row ends with DIV, which separates the rows in the command relay's output.
-        /// </summary>
-        private static List<Dictionary<string, string>> ToTable(List<BatteryInfo> batteries)
-        {
-            List<Dictionary<string, string>> table = Util.ConvertToListDictionary(batteries);
-            table.ForEach(row => row["DIV"] = "DIV");
-            return table;
         }
     }
 }

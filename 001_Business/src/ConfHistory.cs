@@ -48,9 +48,9 @@ namespace Business
                 new XmlSerializer(typeof(List<T>)).Serialize(writer, list);
         }
 
-        public static IEnumerable<ManagementBaseObject> Wmi(string scope, string query)
+        public static IEnumerable<ManagementObject> Wmi(string scope, string query)
         {
-            return new ManagementObjectSearcher(scope, query).Get().Cast<ManagementBaseObject>();
+            return new ManagementObjectSearcher(scope, query).Get().Cast<ManagementObject>();
         }
 
         /// <summary>

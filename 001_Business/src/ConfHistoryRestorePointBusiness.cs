@@ -25,11 +25,6 @@ namespace Business
             Describe = l => new[] { l.Description, ConfHistory.ADDED }
         };
 
-        public static string PathSaveFileLog
-        {
-            get { return History.PathSaveFileLog; }
-        }
-
         /// <summary>
         /// The saved history; empty when none was saved yet.
         /// </summary>

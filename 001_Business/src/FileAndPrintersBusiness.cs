@@ -13,7 +13,6 @@ namespace Business
     public class FileAndPrintersBusiness : Business<List<SharedObjectInfo>, IFileAndPrinterData>
     {
         public FileAndPrintersBusiness() { bk = new FileAndPrinterData(); }
-        public FileAndPrintersBusiness(IFileAndPrinterData data) : base(data) { }
 
         /// <summary>
         /// The shared folders, then the shared printers.

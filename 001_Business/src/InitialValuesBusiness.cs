@@ -20,11 +20,6 @@ namespace Business
             this.bk = new InitialValuesData();
         }
 
-        public InitialValuesBusiness(IInitialValuesData data)
-            : base(data)
-        {
-        }
-
         public static bool Is64BitOperatingSystem
         {
             get { return InitialValuesData.Is64BitOperatingSystem; }

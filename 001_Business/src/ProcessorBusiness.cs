@@ -5,8 +5,6 @@ using Business.DataAccess.Interfaces;
 
 namespace Business
 {
-    using Util;
-
     public class ProcessorBusiness : Business<List<CPUInfo>, IProcessorData>
     {
         public ProcessorBusiness()
@@ -25,9 +23,7 @@ namespace Business
         /// </summary>
         public static List<Dictionary<string, string>> GetCPU()
         {
-            List<Dictionary<string, string>> table = Util.ConvertToListDictionary(new ProcessorBusiness().GetInformation());
-            table.ForEach(row => row["DIV"] = "DIV");
-            return table;
+            return SystemInfo.Rows.Table(new ProcessorBusiness().GetInformation());
         }
     }
 }

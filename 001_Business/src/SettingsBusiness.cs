@@ -14,11 +14,6 @@ namespace Business
             this.bk = new SettingsData();
         }
 
-        public SettingsBusiness(ISettingsData data)
-            : base(data)
-        {
-        }
-
         public override SettingsInfo GetInformation()
         {
             return this.bk.GetInformation();

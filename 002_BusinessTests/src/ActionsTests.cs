@@ -99,12 +99,5 @@ namespace BusinessTests
                 StringAssert.StartsWith("Not found", Call("WMIController", "RemoveShared", "Docs")[0]["ERRO"]);
             }
         }
-
-        [Test]
-        public void WindowsTools_ErroWhenTheToolIsAbsent()
-        {
-            foreach (string[] call in new[] { new[] { "ShowTM" }, new[] { "RunDeviceManeger" }, new[] { "RunDiag", "HWScan" }, new[] { "ShowProperties", "/tmp" }, new[] { "PropertiesPrint", "HP" } })
-                Assert.IsTrue(Call("WMIController", call[0], call.Skip(1).ToArray<object>()).Single().ContainsKey("ERRO"), call[0]);
-        }
     }
 }

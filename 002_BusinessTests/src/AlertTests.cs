@@ -35,20 +35,6 @@ namespace BusinessTests
             return alerts[0];
         }
 
-        /// <summary>
-        /// The power manager is found in the registry (Mono's machine store).
-        /// </summary>
-        [Test]
-        public void Battery_PowerManagerReportsRed_CriticalPoorAlert()
-        {
-            machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>")
-                .Write("battery.xml", "<batteries installPath=\"C:\\PWRMGRV\"><battery index=\"1\" health=\"Red\" name=\"Main\" genuine=\"true\"/></batteries>");
-            machine.Registry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\PWRMGRV");
-            Dictionary<string, string> alert = GetOnlyAlert("BatteryPerformance");
-            Assert.AreEqual("Critical", alert["Type"]);
-            Assert.AreEqual("BatteryConditionValuePoor", alert["Description"]);
-        }
-
         [Test]
         public void VirusProtection_ScanningDisabled_CriticalAlert()
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -28,16 +27,19 @@ namespace BusinessTests
         private const string FIREWALL = @"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\";
 
         private Machine machine;
+        private string directory;
 
         [SetUp]
         public void SetUp()
         {
             machine = new Machine();
+            directory = Environment.CurrentDirectory;
         }
 
         [TearDown]
         public void TearDown()
         {
+            Environment.CurrentDirectory = directory;
             machine.Dispose();
         }
 
@@ -58,11 +60,23 @@ namespace BusinessTests
             return Path.Combine(machine.StubsData, TASKS, name + ".xml");
         }
 
-        /// <summary>A shell script at path that appends its arguments, one a line, to output.</summary>
+        /// <summary>A shell script at path that appends its name, then its arguments, one a line, to output.</summary>
         private static void WriteScript(string path, string output)
         {
-            File.WriteAllText(path, "#!/bin/sh\nfor a in \"$@\"; do echo \"$a\" >> \"" + output + "\"; done\n");
+            File.WriteAllText(path, "#!/bin/sh\nbasename \"$0\" >> \"" + output + "\"\nfor a in \"$@\"; do printf '%s\\n' \"$a\" >> \"" + output + "\"; done\n");
             Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
+        }
+
+        /// <summary>
+        /// The recovery tool's log C:\swshare\rr.log, under the machine's folder made the current one:
+        /// Mono looks for it by that very name and opens it with / for \, so both are written.
+        /// </summary>
+        private void WriteRecoveryLog(string content)
+        {
+            Environment.CurrentDirectory = machine.Folder;
+            Directory.CreateDirectory("C:/swshare");
+            File.WriteAllText("C:/swshare/rr.log", content);
+            Process.Start("cp", @"C:/swshare/rr.log 'C:\swshare\rr.log'").WaitForExit();
         }
 
         private static string WaitForFile(string path)
@@ -107,39 +121,35 @@ namespace BusinessTests
             Assert.AreEqual("", rnr["rnrLastBackup"]);
         }
 
-        // the recovery tool is installed (its key and folder) and its log, which Mono keeps
-        // under the current folder, says it is disabled; no backup yet.
+        // the recovery tool is installed (its key and folder) and its log says it is disabled; no backup yet.
         [Test]
         public void Backup_RecoveryToolInstalledButDisabled_NoToolsAlert()
         {
             machine.Registry(@"SOFTWARE\Evritra\Rescue and Recovery", "InstallPath", machine.Folder)
                 .Write("tasks/TVT/LaunchRnR.xml", "<Task><Triggers><TimeTrigger><StartBoundary>2099-01-01T10:00:00</StartBoundary></TimeTrigger></Triggers></Task>");
-            string directory = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = machine.Folder;
-            try
-            {
-                Directory.CreateDirectory("C:/swshare");
-                File.WriteAllText("C:/swshare/rr.log", "2026-12-01 10:00:00 RescueRecovery: Running: rrcmd.exe backup location=L: disable schedule\n");
-                // Mono looks for C:\swshare\rr.log by that very name and opens it with / for \: both are there.
-                Process.Start("cp", @"C:/swshare/rr.log 'C:\swshare\rr.log'").WaitForExit();
-                Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();
-                Assert.AreEqual("true|false", backup["rnrInstaled"] + "|" + backup["rnrStatus"]);
-                Assert.AreEqual("BackupNoCriticalNoTools", backup["Alert.Description"]);
-                Assert.AreEqual("true", Call("WMIController", "GetRnRInformation").Single()["rnrInstaled"]);
-            }
-            finally
-            {
-                Environment.CurrentDirectory = directory;
-            }
+            WriteRecoveryLog("2026-12-01 10:00:00 RescueRecovery: Running: rrcmd.exe backup location=L: disable schedule\n");
+
+            Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();
+            Assert.AreEqual("true|false", backup["rnrInstaled"] + "|" + backup["rnrStatus"]);
+            Assert.AreEqual("BackupNoCriticalNoTools", backup["Alert.Description"]);
+            Assert.AreEqual("true", Call("WMIController", "GetRnRInformation").Single()["rnrInstaled"]);
         }
 
+        // each tool is a script in the folder its registry key names.
         [Test]
-        public void RunRnrAndRunOKR_ToolsAbsent_Fail()
+        public void RunRnrAndRunOKR_StartTheRecoveryTools()
         {
-            Assert.Throws<Win32Exception>(() => Call("WMIController", "RunRnr"));
-            Dictionary<string, string> okr = Call("WMIController", "RunOKR").Single();
-            Assert.AreEqual("false", okr["Result"]);
-            Assert.IsNotEmpty(okr["ERRO"]);
+            string rnr = Path.Combine(machine.Folder, "rnr_simple.exe"), okr = Path.Combine(machine.Folder, "OneKey Recovery.exe");
+            WriteScript(rnr, rnr + ".txt");
+            WriteScript(okr, okr + ".txt");
+            machine.Registry(@"SOFTWARE\Evritra\Rescue and Recovery", "InstallPath", machine.Folder + "/")
+                .Registry(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery", "InstallPath", machine.Folder);
+            WriteRecoveryLog("2026-12-01 10:00:00 RescueRecovery: Running: rrcmd.exe backup location=L: daily schedule\n");
+
+            Call("WMIController", "RunRnr");
+            Assert.AreEqual("rnr_simple.exe\n", File.ReadAllText(rnr + ".txt"));
+            Assert.AreEqual("true", Call("WMIController", "RunOKR").Single()["Result"]);
+            Assert.AreEqual("OneKey Recovery.exe\n", WaitForFile(okr + ".txt"));
         }
 
         [Test]
@@ -195,7 +205,7 @@ namespace BusinessTests
 
             Call("WMIController", "CreateTVSUSchedule", ((int)ScheduleFrequency.MONTHLY).ToString(), start.ToString());
             Assert.IsTrue(TaskSchdlr.Task.RunTask("TVSUSoftwareUpdate"));
-            Assert.AreEqual("/CM\n-search\nC\n-action\nLIST\n", WaitForFile(ran));
+            Assert.AreEqual("tvsu.exe\n/CM\n-search\nC\n-action\nLIST\n", WaitForFile(ran));
             Assert.AreEqual(Format(start), Setting("UpdateScheduleNextRun"));
             Assert.AreEqual("1", Setting("UpdateScheduleFrequencyIndex"));
             Assert.AreEqual((start.Day - 1).ToString(), Setting("UpdateScheduleDayIndex"));
@@ -407,9 +417,9 @@ namespace BusinessTests
             CollectionAssert.IsEmpty(Directory.GetFiles(Path.Combine(machine.StubsData, TASKS)));
         }
 
-        // the shortcut goes to the desktop; the service programs are Windows-only and absent.
+        // the shortcut goes to the desktop.
         [Test]
-        public void Shortcut_CreatedThenDeleted_ServiceProgramsAbsent()
+        public void Shortcut_CreatedThenDeleted()
         {
             string desktop = Path.Combine(machine.Folder, "Desktop");
             Directory.CreateDirectory(desktop);
@@ -428,9 +438,51 @@ namespace BusinessTests
             {
                 Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", xdgDesktop);
             }
+        }
 
-            Assert.Throws<Win32Exception>(() => Call("WMIController", "InstallWindowsService"));
-            Assert.Throws<Win32Exception>(() => Call("WMIController", "UninstallWindowsService"));
+        // Windows' programs are scripts on the PATH here; the front end is in the folder its key names.
+        [Test]
+        public void WindowsTools_StartTheirPrograms()
+        {
+            string[] programs = { "taskmgr.exe", "mmc.exe", "rundll32.exe", "LORRILIA.exe", "installService.bat", "sc.exe" };
+            foreach (string program in programs)
+                WriteScript(Path.Combine(machine.Folder, program), Path.Combine(machine.Folder, program + ".txt"));
+            machine.Registry(APP_PATHS + "LORRILIA.exe", "Path", machine.Folder);
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", machine.Folder + ":" + path);
+            try
+            {
+                Call("WMIController", "ShowTM");
+                Call("WMIController", "RunDeviceManeger");
+                Call("WMIController", "PropertiesPrint", "HP");
+                Call("WMIController", "RunDiag", "HWScan");
+                Call("WMIController", "InstallWindowsService");
+                Call("WMIController", "UninstallWindowsService");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+
+            // Mono's argument parser reads the quoted \\ that starts the printer path as one \.
+            string[] arguments = { "", "devmgmt.msc\n", "printui.dll,PrintUIEntry\n/p\n/n\n\\" + Environment.MachineName + "\\HP\n", "-diag\nHWScan\n", "", "delete\nLORRILIAWinService\n" };
+            for (int i = 0; i < programs.Length; i++)
+                Assert.AreEqual(programs[i] + "\n" + arguments[i], WaitForFile(Path.Combine(machine.Folder, programs[i] + ".txt")));
+        }
+
+        // a front end started with a language (-l) is asked for the scan; one already scanning is not.
+        [Test]
+        public void RunHardwareScan_StartsTheScanUnlessOneRuns()
+        {
+            string program = Path.Combine(machine.Folder, "LORRILIA.exe");
+            WriteScript(program, program + ".txt");
+            machine.Registry(APP_PATHS + "LORRILIA.exe", "Path", machine.Folder);
+            machine.Wmi("Win32_Process", "<instance><p name=\"Caption\">LORRILIA.exe</p><p name=\"CommandLine\">LORRILIA.exe -diag HWScan</p></instance>");
+            Call("DiagController", "RunHardwareScan");
+            machine.Wmi("Win32_Process", "<instance><p name=\"Caption\">LORRILIA.exe</p><p name=\"CommandLine\">LORRILIA.exe -l en</p></instance>");
+            Call("DiagController", "RunHardwareScan");
+
+            Assert.AreEqual("LORRILIA.exe\n-diag\nHWScan\n", WaitForFile(program + ".txt"));
         }
 
         [Test]
@@ -441,7 +493,7 @@ namespace BusinessTests
 
             Call("WMIController", "ExecuteCMD", script + ":::two words:::a\"quote:::back\\slash\\");
 
-            Assert.AreEqual("two words\na\"quote\nback\\slash\\\n", WaitForFile(output));
+            Assert.AreEqual("args.sh\ntwo words\na\"quote\nback\\slash\\\n", WaitForFile(output));
             Assert.Throws<IndexOutOfRangeException>(() => Call("WMIController", "ExecuteCMD", script));
         }
     }

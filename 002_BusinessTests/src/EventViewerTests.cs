@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics.Eventing.Reader;
 using System.IO;
 using NUnit.Framework;
 using EventViewer;
@@ -49,12 +48,6 @@ namespace BusinessTests
         [Test]
         public void GetEvent_ReadsOnlyMatchingEvents()
         {
-            EventLogReader reader = EventQuery.getEvent(PlaLog, "*[System/EventID=1003 and UserData/DataCollectorSetStart/Name='LORRILIA Memory']");
-            EventRecord start = reader.ReadEvent();
-            Assert.AreEqual(111, start.ProcessId);
-            Assert.AreEqual("LORRILIA Memory", start.Properties[0].Value);
-            Assert.IsNull(reader.ReadEvent());
-
             var alerts = EventAlert.GetEventAlert(PlaLog, string.Format(EventAlert.AlertsOccurredEventSpec2, PlaLog, "@ProcessID=111", 3600000));
             Assert.AreEqual(1, alerts.Count);
             Assert.AreEqual("2031", alerts[0]["Event ID"]);

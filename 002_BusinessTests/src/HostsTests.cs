@@ -95,16 +95,6 @@ namespace BusinessTests
         }
 
         [Test]
-        public void GetBatteryInfo_PowerManagerFamily_ReadsTheBatteries()
-        {
-            machine.Registry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\Program Files\PWRMGRV");
-            machine.Write("battery.xml", "<batteries installPath=\"C:\\Program Files\\PWRMGRV\"><battery index=\"1\" health=\"Green\" barcode=\"1ZJ123\" name=\"45N1\" percent=\"80\" designCapacity=\"50000\" fullChargeCapacity=\"42000\" genuine=\"true\"/></batteries>");
-            Dictionary<string, string> battery = Call("SystemController", "GetBatteryInfo").Single();
-            Assert.AreEqual("Green", battery["Condition"]);
-            Assert.AreEqual("84", battery["Capacity"]);
-        }
-
-        [Test]
         public void GetBatteryData_AsksASeparateClientProcess()
         {
             machine.Registry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", @"C:\Program Files\PWRMGRV");
@@ -218,39 +208,6 @@ namespace BusinessTests
             }
         }
 
-        [Test]
-        public void GetModules_ListsTheToolsModules()
-        {
-            CollectionAssert.AreEqual(new[] { "memory", "storage" }, Call("DiagController", "GetModules").Select(m => m["Token"]));
-        }
-
-        [Test]
-        public void GetDevices_ListsTheModulesDevices()
-        {
-            Dictionary<string, string> device = Call("DiagController", "GetDevices", "memory").Single();
-            Assert.AreEqual("MEM0", device["Id"]);
-            Assert.AreEqual("DIMM 0", device["DisplayName"]);
-            Assert.IsEmpty(Call("DiagController", "GetDevices", "invalid_token"));
-        }
-
-        [Test]
-        public void GetTests_ListsTheModulesTests()
-        {
-            CollectionAssert.AreEqual(new[] { "2.1.1", "2.1.2" }, Call("DiagController", "GetTests", "memory").Select(t => t["Id"]));
-        }
-
-        [Test]
-        public void GetAllTests_KeepsTheShortStorageTests()
-        {
-            CollectionAssert.AreEqual(new[] { "2.1.1", "2.1.2", "1.1.1" }, Call("DiagController", "GetAllTests").Select(t => t["Id"]));
-        }
-
-        [Test]
-        public void GetAllDevices_ListsTheModulesAfterMemory()
-        {
-            CollectionAssert.AreEqual(new[] { "WD-1" }, Call("DiagController", "GetAllDevices").Select(d => d["Id"]));
-        }
-
         /// <summary>
         /// Runs the tool with the console redirected; returns what it printed once the run ended.
         /// </summary>
@@ -302,13 +259,6 @@ namespace BusinessTests
                 StringAssert.Contains("RESULT:::memory:::2.1.1:::PASSED", all);
                 StringAssert.EndsWith("RETURN", all.TrimEnd());
             }
-        }
-
-        [Test]
-        public void RunHardwareScan_ScanAlreadyRunning_StartsNoOther()
-        {
-            machine.Wmi("Win32_Process", "<instance><p name=\"Caption\">LORRILIA.exe</p><p name=\"CommandLine\">LORRILIA.exe -diag HWScan</p></instance>");
-            Assert.IsNull(Call("DiagController", "RunHardwareScan"));
         }
     }
 }

@@ -37,11 +37,20 @@ namespace BusinessTests
         [Test]
         public void GetStorageDevicesInformation_LogicalDiskLessThan80PercentUsage_ReturnsNoAlert()
         {
+            foreach (LogicalDiskInfo logicalDisk in TestStorageDeviceFreeSpaceAlert(100, 21, 99)[0].LogicalDisks)
+            {
+                Assert.IsNull(logicalDisk.Alert);
+            }
         }
 
         [Test]
         public void GetStorageDevicesInformation_LogicalDiskBetween80And90PercentUsage_ReturnsNonCriticalAlert()
         {
+            foreach (LogicalDiskInfo logicalDisk in TestStorageDeviceFreeSpaceAlert(100, 11, 19)[0].LogicalDisks)
+            {
+                AssertHardDiskAlertInfo(logicalDisk.Alert);
+                Assert.AreEqual("NonCritical", logicalDisk.Alert.Type);
+            }
         }
 
         [Test]

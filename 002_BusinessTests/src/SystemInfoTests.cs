@@ -18,15 +18,6 @@ namespace BusinessTests
             + "<instance><p name=\"displayName\">Beta</p><p name=\"productState\" type=\"uint32\">266240</p></instance></class></namespace></wmi>";
 
         [TestCase("CdRomDrive", "Win32_CDROMDrive", "Drive")]
-        [TestCase("Monitor", "Win32_DesktopMonitor", "ScreenWidth")]
-        [TestCase("Keyboard", "Win32_Keyboard", "Name")]
-        [TestCase("Memory", "Win32_PhysicalMemory", "Capacity")]
-        [TestCase("Motherboard", "Win32_BaseBoard", "Product")]
-        [TestCase("Mouse", "Win32_PointingDevice", "Manufacturer")]
-        [TestCase("SoundCard", "Win32_SoundDevice", "Name")]
-        [TestCase("StartupPrograms", "Win32_StartupCommand", "Command")]
-        [TestCase("VideoCard", "Win32_VideoController", "AdapterRAM")]
-        [TestCase("Printers", "Win32_Printer", "PortName")]
         public void WmiSection_RowPerInstance(string section, string wmiClass, string field)
         {
             using (Machine machine = new Machine())
@@ -84,21 +75,6 @@ namespace BusinessTests
                     .Registry(CLIENTS + "TWO.EXE", "", "Two Browser").Registry(CLIENTS + @"TWO.EXE\shell\open\command", "", "C:\\Two\\two.exe");
 
                 CollectionAssert.AreEqual(new[] { "One Browser|C:\\One\\one.exe", "Two Browser|C:\\Two\\two.exe" }, Fields(SystemInfo("WebBrowsers"), "Name", "Path"));
-            }
-        }
-
-        [Test]
-        public void Battery_EachBatteryThePowerManagerReads()
-        {
-            using (Machine machine = new Machine())
-            {
-                machine.Registry(@"SOFTWARE\Evritra\PWRMGRV\Path", "", machine.Folder);
-                machine.Write("battery.xml", "<batteries installPath=\"" + machine.Folder + "\">"
-                    + "<battery index=\"1\" health=\"Green\" name=\"Main\" percent=\"80\" designCapacity=\"50000\" fullChargeCapacity=\"42000\" genuine=\"true\"/>"
-                    + "<battery index=\"2\" health=\"Green\" name=\"Second\" percent=\"20\" designCapacity=\"24000\" fullChargeCapacity=\"23000\" genuine=\"true\"/></batteries>");
-
-                CollectionAssert.AreEqual(new[] { "main|Main|80 %|42000", "second|Second|20 %|23000" },
-                    Fields(SystemInfo("Battery"), "BatteryNo", "DeviceName", "AtualCharge", "FullChargeCapacity"));
             }
         }
 

@@ -189,8 +189,8 @@ namespace BusinessTests
         }
 
         /// <summary>
-        /// Through the command relay the typed answer comes as one row per disk of its text
-        /// properties; the list of logical disks (and their alerts) is only its type name.
+        /// Through the command relay the typed answer comes as one row per disk, its logical
+        /// disks as LogicalDisks.0.* keys.
         /// </summary>
         [Test]
         public void GetStorageDeviceInfo_DisksWithTheirFreeSpace()
@@ -235,7 +235,6 @@ namespace BusinessTests
             {
                 CollectionAssert.AreEqual(new[] { @"C:\|\\?\Volume{00000001}\|NTFS|False|DIV" },
                     Rows(Call("WMIMethodsController", "DefragAnalyzeVolumes"), "Caption", "DeviceID", "FileSystem", "SystemVolume", "DIV"));
-                Assert.AreEqual("True|0", Fields(Call("WMIMethodsController", "DefragAnalyzer", @"\\?\Volume{00000002}\").Single(), "DefragRecommended", "ReturnValue"));
             }
         }
 

@@ -5,17 +5,6 @@ namespace Entity
     /// </summary>
     public enum AlertCategory
     {
-        HDFreeSpace,
-        MemoryPerformance,
-        BackupPerformance,
-        SoftwareUpdatePerformance,
-        BatteryPerformance,
-        VirusProtectionPerformance,
-        WarrantyPerformance,
-        FirewallPerformance,
-        DiagnosticPerformance,
-        DeviceManager,
-        RecoveryMediaPerformance,
-        ProductRegistrationPerformance
+        WarrantyPerformance
     }
 }

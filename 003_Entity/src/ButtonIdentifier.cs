@@ -5,8 +5,6 @@ namespace Entity
     /// </summary>
     public enum ButtonIdentifier
     {
-        checkup,
-        security,
         system,
         support
     }

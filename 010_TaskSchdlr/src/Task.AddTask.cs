@@ -8,6 +8,20 @@ namespace TaskSchdlr
     public static partial class Task
     {
         /// <summary>
+        /// Connects the scheduler and gives a new task definition by Evritra, described by TaskName and
+        /// run at the highest level.
+        /// </summary>
+        private static ITaskDefinition NewTaskDefinition(TaskSchedulerClass scheduler, string TaskName)
+        {
+            scheduler.Connect(null, null, null, null);
+            ITaskDefinition taskDefinition = scheduler.NewTask(0);
+            taskDefinition.RegistrationInfo.Author = "Evritra";
+            taskDefinition.RegistrationInfo.Description = TaskName;
+            taskDefinition.Principal.RunLevel = _TASK_RUNLEVEL.TASK_RUNLEVEL_HIGHEST;
+            return taskDefinition;
+        }
+
+        /// <summary>
         /// Registers TaskName in Folder: one trigger of TriggerType starting at Start (DaysInterval is the
         /// day or week interval, DaysOfWeek and DaysOfMonth the bit masks Task.cs builds) and one action
         /// running Executable with Arguments; then records the schedule in settings.xml. False on failure.
@@ -19,11 +33,7 @@ namespace TaskSchdlr
             try
             {
                 TaskSchedulerClass scheduler = new TaskSchedulerClass();
-                scheduler.Connect(null, null, null, null);
-                ITaskDefinition taskDefinition = scheduler.NewTask(0);
-                taskDefinition.RegistrationInfo.Author = "Evritra";
-                taskDefinition.RegistrationInfo.Description = TaskName;
-                taskDefinition.Principal.RunLevel = _TASK_RUNLEVEL.TASK_RUNLEVEL_HIGHEST;
+                ITaskDefinition taskDefinition = NewTaskDefinition(scheduler, TaskName);
                 taskDefinition.Settings.StartWhenAvailable = true;
                 taskDefinition.Settings.DisallowStartIfOnBatteries = false;
 

@@ -31,11 +31,7 @@ namespace TaskSchdlr
             try
             {
                 TaskSchedulerClass scheduler = new TaskSchedulerClass();
-                scheduler.Connect(null, null, null, null);
-                ITaskDefinition taskDefinition = scheduler.NewTask(0);
-                taskDefinition.RegistrationInfo.Author = "Evritra";
-                taskDefinition.RegistrationInfo.Description = TaskName;
-                taskDefinition.Principal.RunLevel = _TASK_RUNLEVEL.TASK_RUNLEVEL_HIGHEST;
+                ITaskDefinition taskDefinition = NewTaskDefinition(scheduler, TaskName);
                 IWeeklyTrigger logonWeekTrigger = taskDefinition.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_WEEKLY) as IWeeklyTrigger;
                 logonWeekTrigger.WeeksInterval = 2;
                 logonWeekTrigger.DaysOfWeek = 3;

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Management;
 using System.Xml;
 using Business.DataAccess.Interfaces;
@@ -43,9 +44,7 @@ namespace Business.DataAccess
         /// </summary>
         internal static ManagementObject First(string query)
         {
-            foreach (ManagementObject obj in new ManagementObjectSearcher(WMI_ROOT_PATH, query).Get())
-                return obj;
-            return null;
+            return ConfHistory.Wmi(WMI_ROOT_PATH, query).FirstOrDefault();
         }
 
         /// <summary>

@@ -5,17 +5,6 @@ namespace Business.Helpers
     /// </summary>
     public enum AlertImgToken : int
     {
-        hardDriveAlert,
-        memoryAlert,
-        backupAlert,
-        softwareUpdateAlert,
-        batteryAlert,
-        virusProtectionAlert,
-        warrantyAlert,
-        firewallAlert,
-        diagAlert,
-        deviceManagerAlert,
-        recoveryMediaAlert,
-        productRegistrationAlert
+        warrantyAlert
     }
 }

@@ -5,7 +5,6 @@ namespace Business.Helpers
     /// </summary>
     public enum LORRILIAAlertType : int
     {
-        None,
         Critical,
         NonCritical
     }

@@ -3,7 +3,6 @@ namespace Business.SystemInfo
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using System.Management;
     using Microsoft.Win32;
     using Util;
 
@@ -28,8 +27,17 @@ namespace Business.SystemInfo
         /// </summary>
         public static List<Dictionary<string, string>> Wmi(string wmiClass, params string[] fields)
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT " + string.Join(", ", fields) + " FROM " + wmiClass);
-            return Of(searcher.Get().Cast<ManagementObject>(), (mo, field) => mo[field], fields);
+            return Of(ConfHistory.Wmi(@"root\CIMV2", "SELECT " + string.Join(", ", fields) + " FROM " + wmiClass), (mo, field) => mo[field], fields);
+        }
+
+        /// <summary>
+        /// Every member of each item, as Util.ConvertToListDictionary gives them, closed by DIV.
+        /// </summary>
+        public static List<Dictionary<string, string>> Table<T>(IEnumerable<T> items)
+        {
+            List<Dictionary<string, string>> table = Util.ConvertToListDictionary(items);
+            table.ForEach(row => row["DIV"] = "DIV");
+            return table;
         }
 
         /// <summary>

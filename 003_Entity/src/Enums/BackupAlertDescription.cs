@@ -1,14 +1,9 @@
 namespace Entity.Enums
 {
     /// <summary>
-    /// The Alert.Description values of the backup alert.
+    /// The backup alert's descriptions; only the namespace is used (by using lines), no member.
     /// </summary>
     public enum BackupAlertDescription
     {
-        BackupNoCriticalNoTools,
-        FHDisabled,
-        FirstBackup,
-        BackupNoCritical30,
-        BackupCritical60
     }
 }

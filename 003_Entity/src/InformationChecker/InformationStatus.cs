@@ -1,12 +1,10 @@
 namespace Entity.InformationChecker
 {
     /// <summary>
-    /// Enum form of AlertType: the outcome of checking a piece of information.
+    /// The outcome of checking a piece of information; only the namespace is used (by using
+    /// lines), no member.
     /// </summary>
     public enum InformationStatus
     {
-        None,
-        Critical,
-        NonCritical
     }
 }
