@@ -154,9 +154,12 @@ namespace RenvoVel
             // Non-positive DPI values are stored as 0.
             float dpi = GetDPIValue();
             info.DPI = dpi > 0 ? dpi : 0;
-            // The system's UI font, in points.
-            info.fontSize = System.Drawing.SystemFonts.MessageBoxFont.Size;
-            info.fontFamily = System.Drawing.SystemFonts.MessageBoxFont.Name;
+            // The system's UI font, in points; each read of MessageBoxFont builds a new font.
+            using (System.Drawing.Font font = System.Drawing.SystemFonts.MessageBoxFont)
+            {
+                info.fontSize = font.Size;
+                info.fontFamily = font.Name;
+            }
 
             //Alert list
             info.ListAlertsXML = AlertFileWriter.GetAlertList();
