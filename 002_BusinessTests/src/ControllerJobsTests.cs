@@ -486,7 +486,7 @@ namespace BusinessTests
         }
 
         [Test]
-        public void ExecuteCMD_StartsTheProgramWithEachArgument_AndNeedsTwoParts()
+        public void ExecuteCMD_StartsTheProgramWithEachArgument_OrWithNone()
         {
             string script = Path.Combine(machine.Folder, "args.sh"), output = Path.Combine(machine.Folder, "args.txt");
             WriteScript(script, output);
@@ -494,7 +494,9 @@ namespace BusinessTests
             Call("WMIController", "ExecuteCMD", script + ":::two words:::a\"quote:::back\\slash\\");
 
             Assert.AreEqual("args.sh\ntwo words\na\"quote\nback\\slash\\\n", WaitForFile(output));
-            Assert.Throws<IndexOutOfRangeException>(() => Call("WMIController", "ExecuteCMD", script));
+            File.Delete(output);
+            Call("WMIController", "ExecuteCMD", script);
+            Assert.AreEqual("args.sh\n", WaitForFile(output));
         }
     }
 }

@@ -1508,7 +1508,7 @@ namespace RenvoVel
             string[] filtro = { ":::" };
             string[] letras = parameters.Split(filtro, StringSplitOptions.RemoveEmptyEntries);
 
-            string p1 = QuoteArgument(letras[1]);
+            string p1 = letras.Length > 1 ? QuoteArgument(letras[1]) : string.Empty;
 
             for (int i = 2; i < letras.Length; i++ )
                 p1 = p1 + " " + QuoteArgument(letras[i]);
