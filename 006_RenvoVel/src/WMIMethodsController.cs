@@ -39,10 +39,16 @@ namespace RenvoVel
                     string DeviceID = Util.GetValue(mngObj["DeviceID"]).ToString();
                     if (DeviceID != string.Empty)
                     {
-                        // Always has an entry at index 0, but on WMI failure that entry holds only
-                        // "ERRO", so this indexer throws KeyNotFoundException, which the catch
-                        // below does not handle.
+                        // Always has an entry at index 0; on WMI failure that entry holds only
+                        // "ERRO", which ends the listing as any other WMI failure does.
                         Dictionary<string, string> fooData = DefragAnalyzer(DeviceID)[0];
+                        string erro;
+                        if (fooData.TryGetValue("ERRO", out erro))
+                        {
+                            dicVolumes.Add("ERRO", erro);
+                            lstVolumes.Add(dicVolumes);
+                            return lstVolumes;
+                        }
 
                         // Only volumes with an exact "False" are kept; any other string, including
                         // an empty value, drops the volume.
