@@ -74,10 +74,8 @@ namespace PerformanceMonitor {
             Item.Add("Create", "true");
 
             if (Start) {
-               // The RunAlert result list is discarded; "Run" reports true even if that start
-               // failed.
-               RunAlert(performanceAlert.name);
-               Item.Add("Run", "true");
+               // "Run" is false when RunAlert reports an error.
+               Item.Add("Run", RunAlert(performanceAlert.name)[0].ContainsKey("ERRO") ? "false" : "true");
             } else
                Item.Add("Run", "false");
 
