@@ -62,11 +62,17 @@ namespace BusinessTests
         public void RunRemoveShared_SharedFolderAsParameter_ReturnsShareFolderRemoved()
         {
             CreateFakeFolderAndShare();
-            // Needs the share created just before; the folder is removed afterwards only if
-            // RemoveShare does not throw.
-            var share = business.RemoveShare("ShareTestFolder");
-            Assert.NotNull(share);
-            DeleteFakeFolder();
+            // Needs the share created just before; the folder is removed afterwards even if
+            // RemoveShare throws or the assertion fails.
+            try
+            {
+                var share = business.RemoveShare("ShareTestFolder");
+                Assert.NotNull(share);
+            }
+            finally
+            {
+                DeleteFakeFolder();
+            }
         }
 
         /// <summary>
