@@ -92,6 +92,45 @@ namespace BusinessTests
         }
 
         /// <summary>
+        /// Two IDE disks, each with its own S.M.A.R.T. record (named by the disk's PNPDeviceID and
+        /// "_0"), listed in the other order and with the attributes in another order each: every
+        /// disk shows its own temperature (194, raw bytes 0 and 3) and raw counts of power-on
+        /// hours (9), power cycles (12) and pending sectors (197, not the reallocated 5).
+        /// </summary>
+        [Test]
+        public void HardDrive_EachDiskItsOwnSmartAttributesFoundByIdWithRawCounts()
+        {
+            string disks = "", partitions = "", smart = "";
+            int[][][] records =
+            {
+                new[] { new[] { 9, 98, 1234 }, new[] { 12, 97, 56 }, new[] { 5, 100, 3 }, new[] { 197, 100, 7 }, new[] { 194, 35, 35 | 52 << 24 } },
+                new[] { new[] { 194, 41, 41 | 60 << 24 }, new[] { 197, 100, 2 }, new[] { 12, 99, 300 }, new[] { 9, 77, 20000 } },
+            };
+            for (int disk = 0; disk < 2; disk++)
+            {
+                byte[] data = new byte[362];
+                for (int i = 0; i < records[disk].Length; i++)
+                {
+                    data[2 + 12 * i] = (byte)records[disk][i][0];
+                    data[2 + 12 * i + 3] = (byte)records[disk][i][1];
+                    BitConverter.GetBytes(records[disk][i][2]).CopyTo(data, 2 + 12 * i + 5);
+                }
+                disks += "<instance><p name=\"DeviceID\">\\\\.\\PHYSICALDRIVE" + disk + "</p><p name=\"Index\" type=\"uint32\">" + disk
+                    + "</p><p name=\"InterfaceType\">IDE</p><p name=\"Caption\">Disk " + disk + "</p><p name=\"Size\" type=\"uint64\">256060514304</p>"
+                    + "<p name=\"PNPDeviceID\">IDE\\DISKSSD\\4&amp;1A2B&amp;0&amp;" + disk + ".0.0</p></instance>";
+                partitions += "<instance><p name=\"DiskIndex\" type=\"uint32\">" + disk + "</p><p name=\"Index\" type=\"uint32\">0</p><p name=\"BootPartition\" type=\"boolean\">false</p></instance>";
+                smart = "<instance><p name=\"InstanceName\">IDE\\DiskSSD\\4&amp;1a2b&amp;0&amp;" + disk + ".0.0_0</p><p name=\"VendorSpecific\" type=\"uint8[]\">"
+                    + string.Join(" ", data) + "</p></instance>" + smart;
+            }
+            using (new Machine().Write("wmi.xml", "<wmi><namespace name=\"root\\CIMV2\"><class name=\"Win32_DiskDrive\">" + disks + "</class><class name=\"Win32_DiskPartition\">" + partitions
+                + "</class></namespace><namespace name=\"root\\WMI\"><class name=\"MSStorageDriver_ATAPISmartData\">" + smart + "</class></namespace></wmi>"))
+            {
+                CollectionAssert.AreEqual(new[] { "Disk 0|35|52|1234|56|7", "Disk 1|41|60|20000|300|2" }, Fields(SystemInfo("HardDrive"), "Identification", "Temperature",
+                    "MaximumTemperaturePowerCycle", "PowerOnHours", "PowerCycles", "PendingReallocationCount"));
+            }
+        }
+
+        /// <summary>
         /// Each row's fields joined with '|'.
         /// </summary>
         private static IEnumerable<string> Fields(List<Dictionary<string, string>> rows, params string[] fields)

@@ -26,7 +26,8 @@ namespace BusinessTests
         private static readonly string[] DISKS =
         {
             "Win32_DiskDrive", I("DeviceID", @"\\.\PHYSICALDRIVE0", "Index:uint32", "0", "InterfaceType", "IDE", "Caption", "SSD 256", "Model", "SSD 256",
-                    "SerialNumber", "S0001", "FirmwareRevision", "1.0", "MediaType", "Fixed hard disk media", "Size:uint64", "256060514304")
+                    "SerialNumber", "S0001", "FirmwareRevision", "1.0", "MediaType", "Fixed hard disk media", "Size:uint64", "256060514304",
+                    "PNPDeviceID", @"IDE\DISKSSD_256\4&1A2B&0&0.0.0")
                 + I("DeviceID", @"\\.\PHYSICALDRIVE1", "Index:uint32", "1", "InterfaceType", "USB", "Caption", "USB Stick", "MediaType", "Removable Media", "Size:uint64", (30 * GIB).ToString()),
             "Win32_DiskPartition", Partition(0, 0, true) + Partition(0, 1, false) + Partition(0, 2, false) + Partition(1, 0, false),
             "Win32_DiskDriveToDiskPartition", Link("Win32_DiskDrive", @"\\\\.\\PHYSICALDRIVE0", "Win32_DiskPartition", "Disk #0, Partition #0")
@@ -75,29 +76,31 @@ namespace BusinessTests
 
         /// <summary>
         /// SMART records of 12 bytes (id, 2 flag bytes, value, worst, 6 raw bytes, 1 reserved)
-        /// after the 2-byte version; record 16 is the temperature, read at fixed offsets 199 (raw
-        /// byte 0) and 202 (raw byte 3).
+        /// after the 2-byte version, for the disk's PNPDeviceID; the counts are raw, and the
+        /// temperature record (194, here the 17th) holds the current temperature in raw byte 0
+        /// (offset 199) and the maximum in raw byte 3 (offset 202).
         /// </summary>
         [Test]
         public void GetSystemInfoHardDrive_ARowPerPartitionTheFirstWithDiskAndSmart()
         {
             byte[] smart = new byte[2 + 12 * 17];
-            int[][] records = { new[] { 0, 0x09, 98 }, new[] { 1, 0x0C, 97 }, new[] { 2, 0x05, 100 }, new[] { 3, 0xBE, 65 }, new[] { 16, 0xC2, 35 } };
+            int[][] records = { new[] { 0, 0x09, 98, 201 }, new[] { 1, 0x0C, 97, 56 }, new[] { 2, 0xC5, 100, 3 }, new[] { 3, 0xBE, 65, 0 }, new[] { 16, 0xC2, 35, 35 } };
             foreach (int[] r in records)
             {
                 smart[2 + 12 * r[0]] = (byte)r[1];
                 smart[2 + 12 * r[0] + 3] = (byte)r[2];
                 smart[2 + 12 * r[0] + 4] = 1;
+                smart[2 + 12 * r[0] + 5] = (byte)r[3];
             }
-            smart[199] = 35;
             smart[202] = 52;
             using (Machine machine = new Machine())
             {
-                machine.Write("wmi.xml", "<wmi>" + Wmi(@"root\CIMV2", DISKS) + Wmi(@"root\WMI", "MSStorageDriver_ATAPISmartData", I("VendorSpecific:uint8[]", string.Join(" ", smart))) + "</wmi>");
+                machine.Write("wmi.xml", "<wmi>" + Wmi(@"root\CIMV2", DISKS) + Wmi(@"root\WMI", "MSStorageDriver_ATAPISmartData",
+                    I("InstanceName", @"IDE\DiskSSD_256\4&1a2b&0&0.0.0_0", "VendorSpecific:uint8[]", string.Join(" ", smart))) + "</wmi>");
 
                 CollectionAssert.AreEqual(new[]
                 {
-                    "SSD 256|238.47|256GB|35|52|98|97|100|65|C:|200.00GB|15.00GB|185.00GB|DIV",
+                    "SSD 256|238.47|256GB|35|52|201|56|3|65|C:|200.00GB|15.00GB|185.00GB|DIV",
                     "-|-|-|-|-|-|-|-|-|D:|20.00GB|10.00GB|10.00GB|DIV",
                     "-|-|-|-|-|-|-|-|-|E:|30.00GB|29.00GB|1.00GB|DIV",
                 }, Rows(Call("WMIController", "GetSystemInfoHardDrive"), "Identification", "Size", "MarketedSize", "Temperature", "MaximumTemperaturePowerCycle",

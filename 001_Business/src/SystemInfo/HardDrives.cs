@@ -139,7 +139,7 @@ namespace Business.SystemInfo
                 properties["RotationRate"] = Util.Util.GetValue(string.Empty); ;
 
                 //Temperatura do Disco
-                GetTemperatureInformation(properties);
+                GetTemperatureInformation(properties, Util.Util.GetValue(result["PNPDeviceID"]));
 
                 //Propriedades referentes a adminitração do disco
                 properties["Status"] = Util.Util.GetValue(string.Empty);
@@ -159,11 +159,11 @@ namespace Business.SystemInfo
         }
 
         /// <summary>
-        /// Copies the first S.M.A.R.T. record into the map. "NOT SUPPORTED" blanks every field. Any
-        /// other ManagementException only adds an "ERRO" key, and exceptions of other types
-        /// propagate.
+        /// Copies the S.M.A.R.T. record of the drive with this PNPDeviceID into the map. "NOT
+        /// SUPPORTED" blanks every field. Any other ManagementException only adds an "ERRO" key,
+        /// and exceptions of other types propagate.
         /// </summary>
-        private static void GetTemperatureInformation(Dictionary<string, string> properties)
+        private static void GetTemperatureInformation(Dictionary<string, string> properties, string pnpDeviceId)
         {
             try
             {
@@ -173,17 +173,26 @@ namespace Business.SystemInfo
 
                 foreach (ManagementObject result in results2)
                 {
-                    // The cast yields null if the property is absent, and then the indexing below
-                    // throws NullReferenceException, which the catch does not handle. An array of
-                    // 202 bytes or fewer throws IndexOutOfRangeException.
+                    // A drive's record is named by its PNPDeviceID followed by "_0", in any case.
+                    if (!Util.Util.GetValue(result["InstanceName"]).StartsWith(pnpDeviceId + "_", StringComparison.OrdinalIgnoreCase))
+                        continue;
+
+                    // The cast yields null if the property is absent, and then the parsing below
+                    // throws NullReferenceException, which the catch does not handle.
                     byte[] arrVendorSpecific = (byte[])result["VendorSpecific"];
-                    string temperaturaDisk = arrVendorSpecific[199].ToString();
-                    string maxTemp = arrVendorSpecific[202].ToString();
 
-
-                    // Parses the raw attribute table. The two fixed-offset reads above bypass this
-                    // parsing.
+                    // Parses the raw attribute table.
                     SmartData smartData = new SmartData(arrVendorSpecific);
+
+                    // The temperature attribute (194) holds the current temperature in raw byte 0
+                    // and the maximum in raw byte 3.
+                    string temperaturaDisk = string.Empty;
+                    string maxTemp = string.Empty;
+                    if (smartData.Attributes.Where(a => a.AttributeType == (SmartAttributeType)0xC2).Count() > 0)
+                    {
+                        temperaturaDisk = smartData[(SmartAttributeType)0xC2].VendorData[1].ToString();
+                        maxTemp = smartData[(SmartAttributeType)0xC2].VendorData[4].ToString();
+                    }
 
                     properties["Temperature"] = temperaturaDisk;
                     properties["MaximumTemperaturePowerCycle"] = maxTemp;
@@ -198,37 +207,38 @@ namespace Business.SystemInfo
                     // Single() cannot throw here, because SmartData stores at most one attribute
                     // per type as dictionary keys.
                     if (smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.PowerCycleCount).Count() > 0)
-                        properties["PowerCycles"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.PowerCycleCount).Single().Value.ToString();
+                        properties["PowerCycles"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.PowerCycleCount).Single().RawValue.ToString();
                     else
                         properties["PowerCycles"] = string.Empty;
                     
                     if (smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.PowerOnHoursPOH).Count() > 0)
-                        properties["PowerOnHours"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.PowerOnHoursPOH).Single().Value.ToString();
+                        properties["PowerOnHours"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.PowerOnHoursPOH).Single().RawValue.ToString();
                     else
                         properties["PowerOnHours"] = string.Empty; 
                         
                     if (smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.LoadCycleCount).Count() > 0)
-                        properties["LoadCycleCount"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.LoadCycleCount).Single().Value.ToString();
+                        properties["LoadCycleCount"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.LoadCycleCount).Single().RawValue.ToString();
                     else
                         properties["LoadCycleCount"] = string.Empty; 
                         
                     if (smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.ReallocationEventCount).Count() > 0)
-                        properties["Reallocations"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.ReallocationEventCount).Single().Value.ToString();
+                        properties["Reallocations"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.ReallocationEventCount).Single().RawValue.ToString();
                     else
                         properties["Reallocations"] = string.Empty; 
                         
-                    if (smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.ReallocatedSectorsCount).Count() > 0)
-                        properties["PendingReallocationCount"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.ReallocatedSectorsCount).Single().Value.ToString();
+                    // 197: current pending sector count.
+                    if (smartData.Attributes.Where(a => a.AttributeType == (SmartAttributeType)0xC5).Count() > 0)
+                        properties["PendingReallocationCount"] = smartData.Attributes.Where(a => a.AttributeType == (SmartAttributeType)0xC5).Single().RawValue.ToString();
                     else
                         properties["PendingReallocationCount"] = string.Empty; 
                         
                     if (smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.UncorrectableSectorCount).Count() > 0)
-                        properties["OfflineScanUncorrectableErrors"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.UncorrectableSectorCount).Single().Value.ToString();
+                        properties["OfflineScanUncorrectableErrors"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.UncorrectableSectorCount).Single().RawValue.ToString();
                     else
                         properties["OfflineScanUncorrectableErrors"] = string.Empty; 
                         
                     if (smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.UltraDMACRCErrorCount).Count() > 0)
-                        properties["UltraDMACRCErrors"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.UltraDMACRCErrorCount).Single().Value.ToString();
+                        properties["UltraDMACRCErrors"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.UltraDMACRCErrorCount).Single().RawValue.ToString();
                     else
                         properties["UltraDMACRCErrors"] = string.Empty; 
                         
@@ -245,11 +255,11 @@ namespace Business.SystemInfo
                         properties["SMARTMinimumTemperatureLifetime"] = string.Empty; 
                         
                     if (smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.StartStopCount).Count() > 0)
-                        properties["StartStopCount"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.StartStopCount).Single().Value.ToString();
+                        properties["StartStopCount"] = smartData.Attributes.Where(a => a.AttributeType == SmartAttributeType.StartStopCount).Single().RawValue.ToString();
                     else
                         properties["StartStopCount"] = string.Empty;  
                         
-                    // Only the first record is used.
+                    // Only the drive's first record is used.
                     break; 
                 }
             }
@@ -299,6 +309,11 @@ namespace Business.SystemInfo
         public byte Value;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
         public byte[] VendorData;
+
+        /// <summary>
+        /// The count in the raw bytes after the worst value: the low four of the six, little-endian.
+        /// </summary>
+        public UInt32 RawValue { get { return BitConverter.ToUInt32(VendorData, 1); } }
 
         public bool Advisory { get { return (Flags & 0x0001) == 0; } }
         /// <summary>
