@@ -21,7 +21,7 @@ namespace Business
         /// giving one row per logical disk. A disk with no partitions, or a partition with no drive
         /// letter, adds no row.
         /// </summary>
-        public static List<Dictionary<string, string>> GetLogicalDisks()
+        public static List<Dictionary<string, string>> GetLogicalDisks(bool retryNotFound = true)
         {
             List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
             Dictionary<string, string> dic = new Dictionary<string, string>();
@@ -97,9 +97,10 @@ namespace Business
             }
             catch (ManagementException ex)
             {
-                // Only a message containing "Not found" leads to another attempt; any other
-                // ManagementException returns the rows gathered so far plus the error row.
-                if (!ex.Message.Contains("Not found"))
+                // Only a first message containing "Not found" leads to another attempt; a second
+                // one, or any other ManagementException, returns the rows gathered so far plus the
+                // error row.
+                if (!retryNotFound || !ex.Message.Contains("Not found"))
                 {
                     dic.Add("ERRO", ex.Message + " - " + ex.StackTrace);
                     list.Add(dic);
@@ -107,10 +108,8 @@ namespace Business
                 }
                 else
                 {
-                    // The result of the retry is discarded, so this path returns only the rows
-                    // gathered before the exception. Each further "Not found" goes one call
-                    // deeper.
-                    GetLogicalDisks();
+                    // The retry walks every disk again, once.
+                    return GetLogicalDisks(false);
                 }
             }
 
@@ -228,7 +227,7 @@ namespace Business
                 }
 
             }
-            catch (ManagementException ex)
+            catch (Exception ex)
             {
                 dic.Add("ERRO", ex.Message + " - " + ex.StackTrace);
                 list.Add(dic);
@@ -448,8 +447,8 @@ namespace Business
             foreach (Dictionary<string, string> diskVolume in listAllPartitionsFromVolume)
             {
                 diskVolumes = diskVolume;
-                // An "ERRO" row from either list has no "Caption" key, so this indexer would
-                // throw.
+                // An "ERRO" row from either list has no "Caption" key, so this indexer throws
+                // KeyNotFoundException, which GetSystemVolumes turns into its error row.
                 alternativeCaption_caption = diskVolumes["Caption"].ToString();
                 alternativeCaption_deviceId = diskVolumes["DeviceID"].ToString();
                 if (alternativeCaption_caption != caption &&
