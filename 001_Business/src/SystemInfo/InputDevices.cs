@@ -48,9 +48,9 @@ namespace Business.SystemInfo
                 {
                     ManagementObjectSearcher _moc;
 
-                    // A storage device is added once for each disk drive whose PNPDeviceID
-                    // contains its serial number. It is skipped when none match and added more
-                    // than once when several match. An empty serial number matches every drive.
+                    // A storage device is added once if a disk drive's PNPDeviceID contains its
+                    // serial number, and skipped when none does. An empty serial number matches
+                    // every drive.
                     if (_device.DeviceDescription.ToLower().IndexOf("storage") >= 0)
                     {
                         _moc =
@@ -62,6 +62,7 @@ namespace Business.SystemInfo
                             if (Util.GetValue(_mo["PNPDeviceID"]).IndexOf(_device.SerialNumber) >= 0)
                             {
                                 AddDevice(list, _device);
+                                break;
                             }
                         }
                     }
