@@ -496,5 +496,46 @@ namespace BusinessTests
             Assert.AreEqual("args.sh\ntwo words\na\"quote\nback\\slash\\\n", WaitForFile(output));
             Assert.Throws<IndexOutOfRangeException>(() => Call("WMIController", "ExecuteCMD", script));
         }
+
+        /// <summary>The Windows backup task: last run at lastRun, next run in 2099.</summary>
+        private Machine WindowsBackupTask(DateTime lastRun)
+        {
+            return machine.Write("tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.xml",
+                    "<Task><Triggers><TimeTrigger><StartBoundary>2099-01-01T10:00:00</StartBoundary></TimeTrigger></Triggers></Task>")
+                .Write("tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.lastrun", lastRun.ToString("s"));
+        }
+
+        // east of UTC, the last successful Windows backup is shown at its local time.
+        [Test]
+        public void Backup_WindowsBackupStatusInALocalTimeZone_ShowsItsLocalTime()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                DateTime success = DateTime.Now.AddDays(-35);
+                success = success.AddTicks(-(success.Ticks % TimeSpan.TicksPerSecond));
+                WindowsBackupTask(DateTime.Now.AddDays(-40))
+                    .Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status", "LastSuccess", success.ToFileTimeUtc());
+
+                Assert.AreEqual(Format(success), Call("SystemController", "GetBackupInfo").Single()["winLastBackup"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        // the recovery tool's key without an InstallPath value counts as the tool not installed.
+        [Test]
+        public void Backup_RecoveryToolKeyWithoutInstallPath_NotInstalled()
+        {
+            WindowsBackupTask(DateTime.Now.AddDays(-3)).Registry(@"SOFTWARE\Evritra\Rescue and Recovery", "Version", "4.5");
+
+            Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();
+            Assert.AreEqual("false|", backup["rnrInstaled"] + "|" + backup["rnrApp"]);
+        }
     }
 }

@@ -49,10 +49,9 @@ namespace Business.DataAccess
                 // Task times are parsed as "MM/dd/yyyy HH:mm:ss" in en-US; a different format
                 // throws FormatException.
                 DateTime taskLastBackup = DateTime.ParseExact(taskInformation.ElementAt(1).Value, "MM/dd/yyyy HH:mm:ss", newCultureInfo.DateTimeFormat);
-                // The registry value comes back already formatted by Util.GetFormattedDate, and if
-                // reading it failed it holds an exception message, so this parse may throw. The
-                // parsed time is taken as UTC.
-                DateTime registryLastBackup = DateTime.ParseExact(firstBackup, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+                // The registry value comes back already formatted by Util.GetFormattedDate in local
+                // time, as the task time is.
+                DateTime registryLastBackup = DateTime.ParseExact(firstBackup, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
                 if (taskLastBackup > registryLastBackup)
                 {
@@ -182,10 +181,10 @@ namespace Business.DataAccess
             int strPosition = 0;
 
             //Verify the RnR instalation directory
-            DirectoryInfo dirInfo = new DirectoryInfo(instalPath);
-            // A missing or unreadable install folder resets every field, including oneKeyPath, and
-            // returns at once.
-            if (dirInfo.Exists == false)
+            DirectoryInfo dirInfo = instalPath == string.Empty ? null : new DirectoryInfo(instalPath);
+            // A missing InstallPath value, or a missing or unreadable install folder, resets every
+            // field, including oneKeyPath, and returns at once.
+            if (dirInfo == null || dirInfo.Exists == false)
             {
                 windowsInfo = new EvritraBackupInfo();
                 this.SetEmptyLenovoBackupInfo(windowsInfo);
@@ -637,8 +636,7 @@ namespace Business.DataAccess
         {
             try
             {
-                // Returns "" when there is no key or no LastSuccess value, and the exception
-                // message when reading fails.
+                // Returns "" when there is no key, no LastSuccess value, or reading it fails.
                 if (RegistryClass.GetRegistry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status") == null)
                 {
                     return "";
@@ -658,7 +656,7 @@ namespace Business.DataAccess
             }
             catch (Exception e)
             {
-                return e.Message;
+                return "";
             }
         }
 
