@@ -192,7 +192,7 @@ namespace Business
                 string pathOneKey = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
                 // An empty path from GetPathOneKey makes Process.Start throw, which reports
                 // "false" through the catch.
-                Process.Start(pathOneKey);
+                Process.Start(pathOneKey)?.Dispose();
                 backupInfo.Add("Result", "true");
                 return backupInfo;
             }
@@ -529,10 +529,12 @@ namespace Business
                 }
                 else
                 {
-                    // No log file means the status is reported off with no next backup.
+                    // No log file means the status is reported off with no next and no last backup.
+                    backupInfo.Add("rnrApp", current);
                     backupInfo.Add("rnrStatus", @"false");
                     backupInfo["rnrBackupLocation"] = string.Empty;
                     backupInfo.Add("rnrNextBackup", string.Empty);
+                    backupInfo.Add("rnrLastBackup", string.Empty);
                 }
 
                 return backupInfo;
