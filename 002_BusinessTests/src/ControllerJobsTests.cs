@@ -537,5 +537,17 @@ namespace BusinessTests
             Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();
             Assert.AreEqual("false|", backup["rnrInstaled"] + "|" + backup["rnrApp"]);
         }
+
+        // a profile saved with one value unset writes that element empty, not the value before it.
+        [Test]
+        public void SaveProfileInfo_UnsetValueIsWrittenEmpty()
+        {
+            ProfileBusiness profile = new ProfileBusiness();
+            ProfileInfo info = profile.GetInformation();
+            info.AlertStatisticsEvritra = null;
+            profile.SaveProfileInfo(info);
+
+            Assert.AreEqual("1|", new ProfileBusiness().GetProfileValue("AlertProductRegistrationPerformance") + "|" + new ProfileBusiness().GetProfileValue("AlertStatisticsEvritra"));
+        }
     }
 }

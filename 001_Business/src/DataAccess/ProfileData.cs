@@ -102,6 +102,7 @@ namespace Business.DataAccess
             string value = string.Empty;
             foreach (PropertyInfo pInfo in myArrayPropertyInfo)
             {
+                value = string.Empty;
                 if ((pInfo.GetValue(profile, null) is String) ||
                     (pInfo.GetValue(profile, null) is int))
                     value = pInfo.GetValue(profile, null).ToString();
