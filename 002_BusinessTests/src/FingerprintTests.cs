@@ -283,5 +283,29 @@ namespace BusinessTests
         }
 
         #endregion
+
+        #region AuthentecEdgeSoftwarePath
+
+        /// <summary>
+        /// A ThinkPad Edge with an Authentec sensor, first without the TrueSuite key, then with the
+        /// key but no TBA_HOME value: the reader is reported, with no software path.
+        /// </summary>
+        [Test]
+        public void GetInformation_AuthentecEdgeWithoutTrueSuiteValues_NullPath()
+        {
+            using (Machine machine = new Machine())
+            {
+                machine.Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Edge E14</p></instance>")
+                    .Registry(@"SYSTEM\CurrentControlSet\Enum\USB\VID_147E&PID_1000");
+                FingerprintInfo result = new FingerPrintBusiness().GetInformation();
+                Assert.IsTrue(result.HasFingerprint);
+                Assert.IsNull(result.PathSoftware);
+
+                machine.Registry(@"SOFTWARE\Authentec\TrueSuite", "Appname", "TrueSuite.exe");
+                Assert.IsNull(new FingerPrintBusiness().GetInformation().PathSoftware);
+            }
+        }
+
+        #endregion
     }
 }

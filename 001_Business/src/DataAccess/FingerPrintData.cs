@@ -107,9 +107,10 @@ namespace Business.DataAccess
             string path = null;
             string appname = null;
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Authentec\TrueSuite");
-            appname = rk.GetValue("Appname").ToString();
-            path = rk.GetValue("TBA_HOME").ToString();
-            // Null when either value is empty, so callers do not receive a partial path.
+            appname = rk?.GetValue("Appname")?.ToString();
+            path = rk?.GetValue("TBA_HOME")?.ToString();
+            // Null when the key is missing or either value is missing or empty, so callers do not
+            // receive a partial path.
             return new FingerprintInfo { PathSoftware = (String.IsNullOrEmpty(appname) || String.IsNullOrEmpty(path) ? null : Path.Combine(path, appname)) };
         }
     }
