@@ -71,7 +71,7 @@ namespace Business
                 foreach (FirewallInfo item in firewallinfo)
                 {
                     //if you have a certain enabled firewall
-                    if (item.FireWallInstalled.Equals("true"))
+                    if ("true".Equals(item.FireWallInstalled))
                     {
                         if (item.Enabled.Equals("true"))
                         {
@@ -87,7 +87,7 @@ namespace Business
                     }
                     else
                     {
-                        //if it does not have any installed firewall
+                        //if it does not have any installed firewall, or GetAll failed with an error entry
                         info = firewallinfo;
                     }
                 }
@@ -193,7 +193,7 @@ namespace Business
             // null.
             Entity.Alert a = null;
 
-            if (firewall.Enabled.Equals("false"))
+            if ("false".Equals(firewall.Enabled))
             {
                 a = new Entity.Alert();
                 // These are key strings, such as resource and screen names, rather than display

@@ -82,5 +82,16 @@ namespace BusinessTests {
             }
             Assert.IsTrue(found);
         }
+
+        [Test]
+        public void SecurityCenterQueryFails_ReportsTheError() {
+            // A product whose state has a type WMI does not know makes the query fail.
+            machine.Write("wmi.xml", "<wmi><namespace name=\"root\\SecurityCenter2\"><class name=\"FirewallProduct\"><instance>" +
+                "<p name=\"displayName\">Norton</p><p name=\"productState\" type=\"int\">266256</p></instance></class></namespace></wmi>");
+            List<FirewallInfo> result = business.GetInformation();
+            Assert.AreEqual(1, result.Count);
+            StringAssert.Contains("productState", result[0].ERRO);
+            Assert.IsNull(result[0].Alert);
+        }
     }
 }
