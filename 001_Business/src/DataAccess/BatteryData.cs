@@ -411,13 +411,12 @@ namespace Business.DataAccess
             {
                 string batteryHealth = oSmartBattery.GetHealth();
 
-                // The health string is upper-cased before matching, but the "Not installed" test
-                // below is case-sensitive. So "NOT INSTALLED" still goes on to read the battery
-                // details.
+                // The health string is upper-cased before matching, so a missing battery in any
+                // letter case skips the battery details.
                 BatteryStatusEnum typeBatteryStatus = ConvertBatteryCondition(batteryHealth.ToUpper());
                 battery.Condition = typeBatteryStatus;
 
-                if (batteryHealth != "Not installed")
+                if (typeBatteryStatus != BatteryStatusEnum.NotInstalledOrUnRecognized)
                 {
                     string barCode = oSmartBattery.GetBarCode();
                     string batteryName = oSmartBattery.GetName();
