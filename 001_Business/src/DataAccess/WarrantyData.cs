@@ -212,10 +212,10 @@ namespace Business.DataAccess
                 objStreamReader = new StreamReader(objWebResponse.GetResponseStream(), Encoding.GetEncoding(DEFAULT_ENCODING));
                 XML = objStreamReader.ReadToEnd();
 
-                warranty = populateWarrantyProperties(XML);
-
                 if (objStreamReader != null) objStreamReader.Close();
                 if (objWebResponse != null) objWebResponse.Close();
+
+                warranty = populateWarrantyProperties(XML);
                 if (warranty != null)
                 {
                     warranty.statusCode = objHTTPStatus.ToString();
@@ -237,10 +237,10 @@ namespace Business.DataAccess
             if (objXML["wiOutputForm"] != null && objXML["wiOutputForm"]["warrantyInfo"] != null)
             {
                 bool isBattery = false;
-                // serviceInfo must exist. Its children are read in order: each "sdf" decides
+                // serviceInfo may be missing. Its children are read in order: each "sdf" decides
                 // whether the following "wed" is the battery date (its text contains "BAT") or the
                 // machine date. A later wed of the same kind overwrites an earlier one.
-                foreach (XmlNode node in objXML["wiOutputForm"]["warrantyInfo"]["serviceInfo"])
+                foreach (XmlNode node in (System.Collections.IEnumerable)objXML["wiOutputForm"]["warrantyInfo"]["serviceInfo"] ?? new XmlNode[0])
                 {
                     if (node.Name == "sdf")
                     {
@@ -260,8 +260,8 @@ namespace Business.DataAccess
                         warranty.type = node.InnerText;
                 }
 
-                // Every upma entry with a three-character mSDF overwrites the type, even when its
-                // date is not later, so the type ends up as the last such entry's description.
+                // The type is the description of the upma entry with a three-character mSDF whose
+                // end date is kept below.
                 if (objXML["wiOutputForm"]["warrantyInfo"]["upmaList"] != null)
                 {
 
@@ -273,12 +273,14 @@ namespace Business.DataAccess
                             if (mSdf.Length == 3)
                             {
                                 laterDateFound = Util.ConvertToDateDefaultCulture(node["mEndDate"].InnerText);
-                                warranty.type = node["mSDFDesc"].InnerText;
 
-                                // Keeps the latest end date. Example: entries ending one, three
-                                // and two years out leave the three-year date.
+                                // Keeps the latest end date and its type. Example: entries ending
+                                // one, three and two years out leave the three-year date.
                                 if (bestDateFound == null || ((laterDateFound != null) && laterDateFound.Value > bestDateFound.Value))
+                                {
                                     bestDateFound = laterDateFound;
+                                    warranty.type = node["mSDFDesc"].InnerText;
+                                }
                             }
                             else if (mSdf.Contains("BAT"))
                             {
