@@ -85,16 +85,17 @@ namespace Business.DataAccess
                         mAddress = mo["MACAddress"].ToString();
                         if (ipEnabled && mAddress.Equals(objInternetConnection.MacAddress))
                         {
-                            // Each array's first entry is taken; any failure here, including a
-                            // null array or a missing ipEnabled value, is swallowed by the catch
-                            // below and this configuration is skipped.
+                            // Each array's first entry is taken, and a missing gateway is left empty;
+                            // any other failure here, including a null IP array or a missing
+                            // ipEnabled value, is swallowed by the catch below and this
+                            // configuration is skipped.
                             lstIP = ((string[])mo["IPAddress"]);
                             lstSubnet = ((string[])mo["IPSubnet"]);
                             lstGateway = ((string[])mo["DefaultIPGateway"]);
 
                             objInternetConnection.IP = lstIP[0];
                             objInternetConnection.Mask = lstSubnet[0];
-                            objInternetConnection.DefaultGateway = lstGateway[0];
+                            objInternetConnection.DefaultGateway = lstGateway == null ? string.Empty : lstGateway[0];
                             objInternetConnection.DNSDomain = Util.GetValue(mo["DNSDomain"]);
                             objInternetConnection.DHCPServer = Util.GetValue(mo["DHCPServer"]);
                             objInternetConnection.DHCPEnabled = Util.GetValue(mo["DHCPEnabled"]);
