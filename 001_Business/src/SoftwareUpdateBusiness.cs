@@ -112,6 +112,7 @@ namespace Business
                     d.Add("tvsuInstalled", "false");
                     d.Add("tvsuDtLastUpdate", string.Empty);
                     d.Add("tvsuApp", "");
+                    if (registry != null) registry.Close();
                     return d;
                 }
                 d.Add("tvsuInstalled", "true");
@@ -126,6 +127,7 @@ namespace Business
                     d.Add("tvsuDtLastUpdate", "");
                 }
                 d.Add("tvsuApp", path);
+                registry.Close();
                 return d;
             }
             catch (Exception e)
