@@ -498,5 +498,58 @@ namespace BusinessTests
             Call("WMIController", "ExecuteCMD", script);
             Assert.AreEqual("args.sh\n", WaitForFile(output));
         }
+
+        /// <summary>The Windows backup task: last run at lastRun, next run in 2099.</summary>
+        private Machine WindowsBackupTask(DateTime lastRun)
+        {
+            return machine.Write("tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.xml",
+                    "<Task><Triggers><TimeTrigger><StartBoundary>2099-01-01T10:00:00</StartBoundary></TimeTrigger></Triggers></Task>")
+                .Write("tasks/Microsoft/Windows/WindowsBackup/AutomaticBackup.lastrun", lastRun.ToString("s"));
+        }
+
+        // east of UTC, the last successful Windows backup is shown at its local time.
+        [Test]
+        public void Backup_WindowsBackupStatusInALocalTimeZone_ShowsItsLocalTime()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                DateTime success = DateTime.Now.AddDays(-35);
+                success = success.AddTicks(-(success.Ticks % TimeSpan.TicksPerSecond));
+                WindowsBackupTask(DateTime.Now.AddDays(-40))
+                    .Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\Status", "LastSuccess", success.ToFileTimeUtc());
+
+                Assert.AreEqual(Format(success), Call("SystemController", "GetBackupInfo").Single()["winLastBackup"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        // the recovery tool's key without an InstallPath value counts as the tool not installed.
+        [Test]
+        public void Backup_RecoveryToolKeyWithoutInstallPath_NotInstalled()
+        {
+            WindowsBackupTask(DateTime.Now.AddDays(-3)).Registry(@"SOFTWARE\Evritra\Rescue and Recovery", "Version", "4.5");
+
+            Dictionary<string, string> backup = Call("SystemController", "GetBackupInfo").Single();
+            Assert.AreEqual("false|", backup["rnrInstaled"] + "|" + backup["rnrApp"]);
+        }
+
+        // a profile saved with one value unset writes that element empty, not the value before it.
+        [Test]
+        public void SaveProfileInfo_UnsetValueIsWrittenEmpty()
+        {
+            ProfileBusiness profile = new ProfileBusiness();
+            ProfileInfo info = profile.GetInformation();
+            info.AlertStatisticsEvritra = null;
+            profile.SaveProfileInfo(info);
+
+            Assert.AreEqual("1|", new ProfileBusiness().GetProfileValue("AlertProductRegistrationPerformance") + "|" + new ProfileBusiness().GetProfileValue("AlertStatisticsEvritra"));
+        }
     }
 }
