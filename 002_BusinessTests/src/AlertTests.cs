@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Win32;
 using NUnit.Framework;
 using Business;
+using Business.Alert;
 using RenvoVel;
 
 namespace BusinessTests
@@ -57,6 +59,20 @@ namespace BusinessTests
             Dictionary<string, string> alert = GetOnlyAlert("WarrantyPerformance");
             Assert.AreEqual("Critical", alert["Type"]);
             Assert.AreEqual("WarrantyBoxExpires,20", alert["Description"]);
+        }
+
+        [Test]
+        public void AlertFile_WrittenTwiceThenReadBack()
+        {
+            Entity.Alert alert = new Entity.Alert { Id = "MemoryPerfomance", Category = "MemoryPerformance", Title = "AlertMemoryTitle",
+                Description = "AlertMemory5x", Type = "NonCritical", Module = "memoryScreen", Menu = "system", ImgToken = "memoryAlert", Visible = true, RemindMeType = -1 };
+            AlertFileWriter.CreateAlertFile(new List<Entity.Alert> { alert, null });
+            AlertFileWriter.CreateAlertFile(new List<Entity.Alert> { alert });
+
+            Entity.Alert read = AlertFileWriter.GetAlertList().Single();
+            Assert.AreEqual("MemoryPerfomance MemoryPerformance AlertMemoryTitle AlertMemory5x NonCritical memoryScreen system memoryAlert False True -1",
+                string.Join(" ", read.Id, read.Category, read.Title, read.Description, read.Type, read.Module, read.Menu, read.ImgToken, read.Ignored, read.Visible, read.RemindMeType));
+            Assert.AreEqual("AlertMemory5x", AlertFileWriter.GetAlert("MemoryPerfomance").Description);
         }
     }
 }

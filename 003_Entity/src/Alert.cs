@@ -1,7 +1,7 @@
 namespace Entity
 {
     /// <summary>
-    /// One alert; every public property is also an attribute of alerts.xml.
+    /// One alert; every public property is also a child element of each alert in alerts.xml.
     /// </summary>
     public class Alert
     {

@@ -48,12 +48,9 @@ namespace Business.Alert
         /// </summary>
         public static void CreateAlertFile(List<Entity.Alert> lstAlerts)
         {
-            // Must run after xmlDocument is assigned, because CreateAlert builds elements from
-            // that document; here it uses the previous document, and on the very first call
-            // xmlDocument is still null.
-            List<XmlElement> notificationsNodes = ConvertToNodes(lstAlerts);
-
             xmlDocument = new XmlDocument();
+            // After the new document is assigned, because CreateAlert builds elements from it.
+            List<XmlElement> notificationsNodes = ConvertToNodes(lstAlerts);
             XmlDeclaration xmldecl = xmlDocument.CreateXmlDeclaration("1.0", "utf-8", string.Empty);
             // DocumentElement is still null on a new document, so the declaration simply becomes
             // the first node.
@@ -78,8 +75,9 @@ namespace Business.Alert
         }
 
         /// <summary>
-        /// Each public property of Alert becomes an attribute named by its lower-cased name, with
-        /// null written as an empty string.
+        /// Each public property of Alert becomes a child element named by the property with a
+        /// lower-case first letter (as the readers look it up), with null written as an empty
+        /// string and a boolean as 0 or 1.
         /// </summary>
         public static XmlElement CreateAlert(Entity.Alert alert)
         {
@@ -93,9 +91,9 @@ namespace Business.Alert
                     value = prop.GetValue(alert, null).ToString();
                 else
                     value = "";
-                // Attributes are lower-cased, so "imgToken" is written as "imgtoken", while
-                // readers look up child elements with their original casing.
-                child.SetAttributeNode(prop.Name.ToLower(), value);
+                if (prop.GetValue(alert, null) is bool)
+                    value = Convert.ToInt32(prop.GetValue(alert, null)).ToString();
+                child.AppendChild(xmlDocument.CreateElement(char.ToLower(prop.Name[0]) + prop.Name.Substring(1))).InnerText = value;
 
             }
 
