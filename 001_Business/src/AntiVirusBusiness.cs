@@ -64,8 +64,9 @@ namespace Business {
 
             AntiVirus att = null;
 
-            // Every branch assigns the item, so without an installed, enabled and up-to-date entry
-            // the last entry in the list is kept. Values are compared as exact lowercase strings.
+            // Without an installed, enabled and up-to-date entry, an enabled one is kept first, then
+            // an up-to-date one, and a product not installed only when nothing else is listed.
+            // Values are compared as exact lowercase strings.
             foreach (var item in antivirusData) {
                 if (item.AntivirusInstalled.Equals("true")) {
                     if (item.ScanningStatusEnabled.Equals("true") && item.UpToDateStatus.Equals("true")) {
@@ -76,10 +77,10 @@ namespace Business {
                             att = item;
                         else if (att == null || (att.ScanningStatusEnabled.Equals("false") && item.UpToDateStatus.Equals("true")))
                             att = item;
-                        else
+                        else if (att.AntivirusInstalled.Equals("false"))
                             att = item;
                     }
-                } else {
+                } else if (att == null) {
                     att = item;
                 }
             }
