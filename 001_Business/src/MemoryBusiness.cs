@@ -21,20 +21,20 @@ namespace Business
         public const long MAXIMUM_MEMORY_VALUE_32_BITS = 4294967296;    //Memory maximum value for 32 bits
         #region Properties
         /// <summary>
-        /// Milliseconds since local midnight, computed once when the type is first used, so it
-        /// grows stale in a long-running process. Example: at 01:00:00.000 it is "3600000".
+        /// Milliseconds since local midnight, computed again on every read. Example: at
+        /// 01:00:00.000 it is "3600000".
         /// </summary>
-        public static string TimeFromPresentDay = (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond ).ToString();
+        public static string TimeFromPresentDay { get { return (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond ).ToString(); } }
         /// <summary>
         /// Milliseconds from yesterday 00:00 to now: one day (86400000) plus the time elapsed
         /// today. At 01:00 this is "90000000".
         /// </summary>
-        public static string TimeFromYesterDay00h =  (86400000 + DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromYesterDay00h { get { return (86400000 + DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString(); } }
         /// <summary>
         /// Milliseconds from yesterday 24:00 (today 00:00) to now, the near end of yesterday's
         /// window. At 01:30 this is "5400000".
         /// </summary>
-        public static string TimeFromYesterDay24h = (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromYesterDay24h { get { return (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString(); } }
         #endregion
         #region Constructors
         /// <summary>

@@ -14,19 +14,19 @@ namespace Business
         public const int SampleIntervalAlert = 15;
         public const int MinutesWarning = 180;
         /// <summary>
-        /// These values are computed once, when the class is first used, and do not move forward
-        /// afterwards. Example: at 01:00:00.000 this is 3600000 ms.
+        /// These values are computed again on every read, so they move forward with the clock.
+        /// Example: at 01:00:00.000 this is 3600000 ms.
         /// </summary>
-        public static string TimeFromPresentDay = (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromPresentDay { get { return (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString(); } }
         /// <summary>
         /// Milliseconds back to midnight yesterday. At 01:00 this is 86400000 + 3600000 = 90000000.
         /// </summary>
-        public static string TimeFromYesterDay00h = (24 * 60 * 60 * 1000 + DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromYesterDay00h { get { return (24 * 60 * 60 * 1000 + DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString(); } }
         /// <summary>
         /// Milliseconds back to midnight today, the near end of yesterday. At 01:00:30 this is
         /// 3630000.
         /// </summary>
-        public static string TimeFromYesterDay24h = (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromYesterDay24h { get { return (DateTime.Now.Hour * 60 * 60 * 1000 + DateTime.Now.Minute * 60 * 1000 + DateTime.Now.Second * 1000 + DateTime.Now.Millisecond).ToString(); } }
 
         [Obsolete("Still being used by system info. After refactoring of system info this whole class can be deleted.")]
         public static List<Dictionary<string, string>> GetMaxMemory()

@@ -6,6 +6,9 @@ using System;
 using Entity;
 using Moq;
 using System.Linq;
+using System.Threading;
+using Business.DataAccess;
+using RenvoVel;
 
 namespace BusinessTests
 {
@@ -163,6 +166,27 @@ namespace BusinessTests
             Assert.AreEqual(result.Alert.Type, "NonCritical");
             Assert.IsNotNullOrEmpty(result.Alert.Description);
             Assert.AreEqual(result.Alert.Description, "AlertMemory5x,AlertMemoryInterval");
+        }
+
+        /// <summary>
+        /// Five memory events one second after yesterday's midnight are found by a query made two
+        /// seconds after the window was first read, through each of the three readers.
+        /// </summary>
+        [Test]
+        public void MemoryEvents_WindowFollowsTheClock()
+        {
+            Assert.IsNotEmpty(MemoryData.TimeFromYesterDay00h + MemoryBusiness.TimeFromYesterDay00h + MemoryPerformanceBusiness.TimeFromYesterDay00h);
+            Thread.Sleep(2000);
+            Func<int, DateTime, string, string> pla = (id, time, data) => "<Event xmlns='http://schemas.microsoft.com/win/2004/08/events/event'><System><Provider Name='PLA'/><EventID>" + id +
+                "</EventID><TimeCreated SystemTime='" + time.ToUniversalTime().ToString("o") + "'/><Execution ProcessID='4242' ThreadID='7'/></System>" + data + "</Event>";
+            string alert = pla(2031, DateTime.Today.AddDays(-1).AddSeconds(1), "<EventData><Data>\\Memory\\% Committed Bytes In Use</Data><Data>95</Data></EventData>");
+            machine.Write("eventlog/Microsoft-Windows-Diagnosis-Pla%4Operational.xml", "<Events>" +
+                pla(1003, DateTime.Today.AddDays(-2), "<UserData><DataCollectorSetStart><Name>LORRILIA Memory</Name></DataCollectorSetStart></UserData>") +
+                string.Concat(Enumerable.Repeat(alert, 5)) + "</Events>");
+
+            Assert.AreEqual("AlertMemory5x", business.GetInformation().Alert.Description);
+            Assert.AreEqual(5, business.GetEventAlertsMemory().Count);
+            Assert.AreEqual("AlertMemory5x", Lib.InvokeMethod("RenvoVel", "AlertController", "GetAlert", new object[] { "MemoryPerformance" }).Single()["Description"]);
         }
     }
 }

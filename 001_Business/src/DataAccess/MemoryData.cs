@@ -14,12 +14,12 @@ namespace Business.DataAccess
     public class MemoryData : Data, IMemoryData
     {
         /// <summary>
-        /// Both window bounds are fixed once, when the type is first initialized, and reused by
-        /// every later query. This one is the milliseconds since yesterday's midnight: at
-        /// 09:30:00.000 it is 86400000 + 34200000 = 120600000.
+        /// Both window bounds are computed again on every read, so each query covers yesterday.
+        /// This one is the milliseconds since yesterday's midnight: at 09:30:00.000 it is
+        /// 86400000 + 34200000 = 120600000.
         /// </summary>
-        public static string TimeFromYesterDay00h = (86400000 + (DateTime.Now.Hour * 60 * 60 * 1000) + (DateTime.Now.Minute * 60 * 1000) + (DateTime.Now.Second * 1000) + DateTime.Now.Millisecond).ToString();
-        public static string TimeFromYesterDay24h = ((DateTime.Now.Hour * 60 * 60 * 1000) + (DateTime.Now.Minute * 60 * 1000) + (DateTime.Now.Second * 1000) + DateTime.Now.Millisecond).ToString();
+        public static string TimeFromYesterDay00h { get { return (86400000 + (DateTime.Now.Hour * 60 * 60 * 1000) + (DateTime.Now.Minute * 60 * 1000) + (DateTime.Now.Second * 1000) + DateTime.Now.Millisecond).ToString(); } }
+        public static string TimeFromYesterDay24h { get { return ((DateTime.Now.Hour * 60 * 60 * 1000) + (DateTime.Now.Minute * 60 * 1000) + (DateTime.Now.Second * 1000) + DateTime.Now.Millisecond).ToString(); } }
 
         /// <summary>
         /// Multiplies the MaxMemoryCapacity value from RunCmd3's output by 1024, so
