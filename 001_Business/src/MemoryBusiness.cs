@@ -190,9 +190,9 @@ namespace Business
             int j = 0;
             foreach (string i in lstResult)
             {
-                // DateTime is immutable and this result is discarded, so the comparison base is
-                // the previous event time, not that time plus 15 s.
-                lastAlertEventDate.AddSeconds(MemoryBusiness.SampleIntervalAlert);
+                // The comparison base is the previous event time plus 15 s, when the next event
+                // is expected.
+                lastAlertEventDate = lastAlertEventDate.AddSeconds(MemoryBusiness.SampleIntervalAlert);
                 // The first event is measured from now, so with past timestamps it is negative and
                 // always counted.
                 deltaSeconds = Convert.ToDateTime(i) - lastAlertEventDate;

@@ -27,22 +27,24 @@ namespace Business.Alert
 
             foreach (Dictionary<string, string> _event in _listEventMemoryAlerts)
             {
-                // DateTime is immutable and the result of AddSeconds is discarded, so _cDate stays
-                // unchanged here.
-                _cDate.AddSeconds(15);
+                // The next event is expected 15 seconds after the previous one.
+                _cDate = _cDate.AddSeconds(15);
 
                 // The fourth entry of each event dictionary is read as its timestamp. This depends
                 // on the order of the dictionary's entries.
                 _ts = Convert.ToDateTime(_event.ElementAt<KeyValuePair<string, string>>(3).Value.ToString()) - _cDate;
 
-                // Events within 15 seconds of the previous one extend the current run. A run is
-                // recorded as the maximum only when a later event breaks it, and the counter is
-                // not reset after a run ends.
+                // Events within 15 seconds of the expected time extend the current run; a later
+                // event starts a new run. The longest run, the last one included, is recorded.
                 if (_ts.TotalSeconds <= 15)
                 {
                     _countSeq++;
                 }
-                else if (_countSeq > _maxCountSeq)
+                else
+                {
+                    _countSeq = 1;
+                }
+                if (_countSeq > _maxCountSeq)
                 {
                     _maxCountSeq = _countSeq;
                 }
