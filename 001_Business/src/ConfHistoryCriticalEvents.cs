@@ -119,10 +119,9 @@ namespace Business
                 SaveNewList(lstCurrentCriticalEvents, lstLastCriticalEvents, lstCash);
             }
 
-            // Every entry in lstCash, including events that are only in the old snapshot, is
-            // appended to the saved history, so rerunning before the snapshot changes can add
-            // duplicates.
-            List<CriticalEventsLOG> listlog = GetProgramCriticalEvents(lstCurrentCriticalEvents, lstLastCriticalEvents, lstCash.ToList());
+            // Only the new events are appended to the saved history; events that are only in the
+            // old snapshot have left the event log and were logged when they first appeared.
+            List<CriticalEventsLOG> listlog = GetProgramCriticalEvents(lstCurrentCriticalEvents, lstLastCriticalEvents, lstCash.Except(lstLastCriticalEvents).ToList());
 
             SaveListLog(listlog);
 

@@ -191,6 +191,20 @@ namespace BusinessTests
         }
 
         [Test]
+        public void CriticalEvents_LeavingTheLogAreNotLoggedAgain()
+        {
+            Func<int, string, string> error = (day, message) => Instance("Logfile", "Application", "SourceName", "Application Error", "TimeGenerated", May(day), "Message", message);
+            using (Machine m = Fresh(new Machine().Wmi("Win32_NTLogEvent", error(1, "a crashed") + error(3, "b crashed"))))
+            {
+                Call("GetConfHistoryForcedData");
+                m.Wmi("Win32_NTLogEvent", error(3, "b crashed"));
+                Call("GetConfHistoryForcedData");
+                Assert.AreEqual("1 0 1 2", Counts(d => Call("GetCriticalEventsDataByDay", d, "5", "2024", "0"),
+                    () => Call("GetCriticalEventsDataByMonth", "5", "2024")));
+            }
+        }
+
+        [Test]
         public void Summary_CountsEachTypeByDayAndForcedDataRefreshesIt()
         {
             string device = Instance("Name", "Mouse", "DeviceID", "USB\\1", "InstallDate", May(1));
