@@ -4,6 +4,7 @@ using Microsoft.Win32;
 using NUnit.Framework;
 using System;
 using System.IO;
+using System.Linq;
 using System.Management;
 
 namespace BusinessTests
@@ -60,6 +61,16 @@ namespace BusinessTests
                     }
                 }
             }
+        }
+
+        [Test]
+        public void GetInformation_CommentsInTheMenuFile_Skipped()
+        {
+            machine.Write("custom/Custom.xml", "<menu><!-- tabs --><tab id=\"tools\" label=\"$(Tools)\"><!-- items --><item id=\"web\" type=\"url\" command=\"http://localhost/\"/></tab></menu>");
+
+            var menu = business.GetInformation().customMenu;
+            Assert.False(menu.HasErrors);
+            Assert.AreEqual("tools:web", string.Join("|", menu.Tabs.Select(t => t.Id + ":" + string.Join(",", t.MenuItems.Select(i => i.Id)))));
         }
 
         [Test]

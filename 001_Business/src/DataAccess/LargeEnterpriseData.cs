@@ -215,7 +215,7 @@ namespace Business.DataAccess {
                     if (!File.Exists(customMenuInfo.LogoPath)) customMenuInfo.LogoPath = "";
 
                     // Read tab information (first level of nodes)
-                    foreach (XmlElement xmlElementMenu in xmlDocumentMenu["menu"]) {
+                    foreach (XmlElement xmlElementMenu in xmlDocumentMenu["menu"].OfType<XmlElement>()) {
                         Entity.CustomMenuTabInfo customMenuTabInfo = new Entity.CustomMenuTabInfo();
                         customMenuTabInfo.Id = GetAttributeValue(xmlElementMenu, "id");
                         // Labels and tooltips come out empty unless written as $(id).
@@ -228,7 +228,7 @@ namespace Business.DataAccess {
                         customMenuInfo.Tabs.Add(customMenuTabInfo);
 
                         // Read menu items inside the tab information node
-                        foreach (XmlElement xmlElementMenuItem in xmlElementMenu) {
+                        foreach (XmlElement xmlElementMenuItem in xmlElementMenu.OfType<XmlElement>()) {
                             Entity.CustomMenuItemInfo customMenuItemInfo = new Entity.CustomMenuItemInfo();
                             customMenuItemInfo.Id = GetAttributeValue(xmlElementMenuItem, "id");
                             customMenuItemInfo.Label = GetTranslatedAttributeValue(xmlElementMenuItem, "label", xmlDocumentResources);
