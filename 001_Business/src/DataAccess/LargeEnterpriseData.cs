@@ -29,6 +29,7 @@ namespace Business.DataAccess {
             reg = baseReg.OpenSubKey(path);
             if (reg != null) {
                 object valor = reg.GetValue("CustomFolder");
+                reg.Close();
                 if (valor != null) retorno = valor.ToString();
             }
             return retorno;
@@ -83,6 +84,7 @@ namespace Business.DataAccess {
             RegistryKey reg = baseReg.OpenSubKey(path + "\\" + group);
             if (reg != null) {
                 object valor = reg.GetValue(key);
+                reg.Close();
                 if (valor != null)
                     return Convert.ToBoolean((int)valor);
             }
