@@ -18,9 +18,8 @@ namespace Business {
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT CommandLine FROM  Win32_Process WHERE Caption = \"" + safeName + "\"");
 
             foreach (ManagementObject queryObj in searcher.Get()) {
-                // CommandLine can be null for processes the caller may not inspect, and ToString
-                // then throws.
-                results.Add(queryObj["CommandLine"].ToString());
+                // CommandLine is null for processes the caller may not inspect; those give "".
+                results.Add(Util.Util.GetValue(queryObj["CommandLine"]));
             }
 
             return results;

@@ -496,5 +496,19 @@ namespace BusinessTests
             Assert.AreEqual("args.sh\ntwo words\na\"quote\nback\\slash\\\n", WaitForFile(output));
             Assert.Throws<IndexOutOfRangeException>(() => Call("WMIController", "ExecuteCMD", script));
         }
+
+        // a front end whose command line cannot be read does not stop the scan for the others.
+        [Test]
+        public void RunHardwareScan_ProcessWithoutCommandLineSkipped()
+        {
+            string program = Path.Combine(machine.Folder, "LORRILIA.exe");
+            WriteScript(program, program + ".txt");
+            machine.Registry(APP_PATHS + "LORRILIA.exe", "Path", machine.Folder);
+            machine.Wmi("Win32_Process", "<instance><p name=\"Caption\">LORRILIA.exe</p></instance>" +
+                "<instance><p name=\"Caption\">LORRILIA.exe</p><p name=\"CommandLine\">LORRILIA.exe -l en</p></instance>");
+            Call("DiagController", "RunHardwareScan");
+
+            Assert.AreEqual("LORRILIA.exe\n-diag\nHWScan\n", WaitForFile(program + ".txt"));
+        }
     }
 }
