@@ -1,7 +1,9 @@
 using NUnit.Framework;
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 
 namespace BusinessTests
 {
@@ -63,5 +65,26 @@ namespace BusinessTests
                 Assert.IsTrue(server.WaitForExit(20000));
             }
         }
+
+        [Test, Timeout(60000)]
+        public void FailedCommand_AnswersErrorThenReturn_AndEndOfInputRelaysNothingMore()
+        {
+            using (Process server = StartServer())
+                try
+                {
+                    server.StandardInput.WriteLine("WMI NoSuchController Run");
+                    server.StandardInput.Close();
+                    string error = server.StandardOutput.ReadLine();
+                    StringAssert.StartsWith("ERRO:::", error);
+                    StringAssert.Contains("NoSuchController", Encoding.UTF8.GetString(Convert.FromBase64String(error.Substring(7))));
+                    Assert.AreEqual("RETURN", server.StandardOutput.ReadLine());
+                    Assert.IsFalse(server.StandardOutput.ReadLineAsync().Wait(3000));
+                }
+                finally
+                {
+                    server.Kill();
+                }
+        }
+
     }
 }

@@ -151,6 +151,9 @@ namespace LORRILIAServiceDiag
             while (true)
             {
                 var command = Console.ReadLine();
+                // End of input: nothing more to relay; answers still arrive on the relay thread.
+                if (command == null)
+                    break;
                 proxy.WriteLine(command);
 
                 if (command == "EXIT")
@@ -294,6 +297,8 @@ namespace LORRILIAServiceDiag
                         {
                             ErrorHandler.getInstance().handle(ex);
                             Console.WriteLine("ERRO:::" + ex.Message);
+                            // The server gets the failure as an answer, so it does not wait for one.
+                            SendFormattedOutput(new List<Dictionary<string, string>> { new Dictionary<string, string> { { "ERRO", ex.Message } } }, true);
                         }
                     }
                 }
