@@ -260,5 +260,19 @@ namespace BusinessTests
                 StringAssert.EndsWith("RETURN", all.TrimEnd());
             }
         }
+
+        [Test]
+        public void CheckupStartDiag_ClientConnectingLate_GetsTheLinesWrittenBefore()
+        {
+            int port = int.Parse(Call("CheckupController", "StartDiag", "-Mstorage -T1.2.1")[0]["Result"]);
+            Thread.Sleep(3000);
+            using (TcpClient client = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 20000 })
+            using (StreamReader reader = new StreamReader(client.GetStream()))
+            {
+                Assert.AreEqual("START:::storage:::1.2.1", reader.ReadLine());
+                Call("DiagController", "StopDiag");
+                StringAssert.Contains("RESULT:::storage:::1.2.1:::CANCELLED", reader.ReadToEnd());
+            }
+        }
     }
 }

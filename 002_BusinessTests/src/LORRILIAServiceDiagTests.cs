@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 
 namespace BusinessTests
 {
@@ -86,5 +87,26 @@ namespace BusinessTests
                 }
         }
 
+        // The battery job relays through a client program missing from the install folder: that
+        // relay is closed before any client connected, and the client running the job answers on.
+        [Test, Timeout(60000)]
+        public void BatteryJobWithoutItsClientProgram_NextCommandIsAnswered()
+        {
+            using (Machine machine = new Machine().Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>"))
+            using (Process server = StartServer())
+                try
+                {
+                    machine.Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe", "Path", machine.Folder);
+                    server.StandardInput.WriteLine("WMI WMIController GetBatteryData");
+                    StringAssert.StartsWith("ERRO:::", ReadUntil(server.StandardOutput, "ERRO:::"));
+                    Thread.Sleep(1000);
+                    server.StandardInput.WriteLine("WMI NoSuchController Run");
+                    StringAssert.StartsWith("ERRO:::", ReadUntil(server.StandardOutput, "ERRO:::"));
+                }
+                finally
+                {
+                    server.Kill();
+                }
+        }
     }
 }

@@ -92,7 +92,20 @@ public class SocketProxy : IDisposable
         {
             Logger.getInstance().info("Serve waiting client connection");
             // Only one peer is accepted per ServerStart.
-            client = server.AcceptTcpClient();
+            try
+            {
+                client = server.AcceptTcpClient();
+            }
+            catch (SocketException)
+            {
+                // ServerStop before any client connected ends the blocked wait.
+                return;
+            }
+            catch (InvalidOperationException)
+            {
+                // ServerStop came even before the wait began.
+                return;
+            }
             Logger.getInstance().info("Client connected.");
             // Replay and the swap to the socket writer share memStreamLock with WriteLine, so each
             // racing line is either buffered before the replay or sent after it.
@@ -110,6 +123,8 @@ public class SocketProxy : IDisposable
                     s = memReader.ReadLine();
                     cliWriter.WriteLine(s);
                 }
+                // Sent now: no later line may come to flush the replay.
+                cliWriter.Flush();
                 // The socket writer is published only after the replay, so newer lines follow the
                 // buffered ones.
                 writer = cliWriter;
@@ -193,8 +208,9 @@ public class SocketProxy : IDisposable
         else
         {
             // Before ServerStart, or before ClientConnect in client mode, memWriter is null and
-            // the line is dropped.
-            if (memWriter != null)
+            // the line is dropped. The accept thread publishes writer before it clears memWriter,
+            // so a line racing the swap still finds one of them.
+            if (memWriter != null || writer != null)
             {
                 lock (memStreamLock)
                 {
