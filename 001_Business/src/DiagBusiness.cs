@@ -218,8 +218,10 @@ namespace Business
 
             cliProcess.Start();
             
-            // Output is read asynchronously so the redirected pipe cannot fill and stall the tool.
+            // Output and errors are read asynchronously so neither redirected pipe can fill and
+            // stall the tool.
             cliProcess.BeginOutputReadLine();
+            cliProcess.BeginErrorReadLine();
         }
 
         /// <summary>
@@ -262,6 +264,8 @@ namespace Business
             cliProcess.OutputDataReceived += new DataReceivedEventHandler(cliProcess_OutputDataReceived);
             cliProcess.Start();
             cliProcess.BeginOutputReadLine();
+            // The error stream is drained too, so a full pipe cannot stall the tool.
+            cliProcess.BeginErrorReadLine();
             // Blocks the caller until the tool exits.
             cliProcess.WaitForExit();
         }

@@ -262,6 +262,24 @@ namespace BusinessTests
         }
 
         [Test]
+        public void RunDiag_AndCheckupStartDiag_ToolWritingMuchToItsErrorStream_StillEnd()
+        {
+            foreach (string platform in new[] { "x64", "x86" })
+            {
+                string cli = Path.Combine(machine.Folder, "App", "ldiag", platform, "cli.exe");
+                Directory.CreateDirectory(Path.GetDirectoryName(cli));
+                File.WriteAllText(cli, "#!/bin/sh\nhead -c 300000 /dev/zero >&2\necho FINISHED:::PASSED\n");
+                Process.Start("chmod", "+x \"" + cli + "\"").WaitForExit();
+            }
+            machine.Registry(APP_PATHS, "Path", machine.Folder);
+            StringAssert.Contains("FINISHED:::PASSED", RunDiag("-Mmemory", output => { }));
+            int port = int.Parse(Call("CheckupController", "StartDiag", "-Mmemory")[0]["Result"]);
+            using (TcpClient client = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 30000 })
+            using (StreamReader reader = new StreamReader(client.GetStream()))
+                StringAssert.EndsWith("FINISHED:::PASSED\nRETURN", reader.ReadToEnd().Replace("\r", "").TrimEnd());
+        }
+
+        [Test]
         public void CheckupStartDiag_ClientConnectingLate_GetsTheLinesWrittenBefore()
         {
             int port = int.Parse(Call("CheckupController", "StartDiag", "-Mstorage -T1.2.1")[0]["Result"]);
