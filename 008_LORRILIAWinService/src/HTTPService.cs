@@ -28,7 +28,9 @@ namespace LORRILIAWinService
         protected override void OnStop()
         {
             this.keepServiceRunning = false;
-            this.listener.Close();
+            // The listener is not there yet when the stop comes before the listener thread made it.
+            if (this.listener != null)
+                this.listener.Close();
         }
         public void StartListener()
         {
@@ -54,11 +56,17 @@ namespace LORRILIAWinService
                     // one.
                     new Thread(new HTTPWrapper(context).ProcessRequest).Start();
                 }
-                OnStop();
+                Stop();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                // Closing the listener in OnStop ends the loop here too; any other failure is
+                // recorded and stops the service, which no longer serves requests.
+                if (this.keepServiceRunning)
+                {
+                    ErrorHandler.getInstance().handle(ex);
+                    Stop();
+                }
             }
         }
         public int GetAvailablePort()
