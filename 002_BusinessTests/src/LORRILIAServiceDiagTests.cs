@@ -1,7 +1,10 @@
 using NUnit.Framework;
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Threading;
 
 namespace BusinessTests
 {
@@ -62,6 +65,48 @@ namespace BusinessTests
                 server.StandardInput.WriteLine("EXIT");
                 Assert.IsTrue(server.WaitForExit(20000));
             }
+        }
+
+        [Test, Timeout(60000)]
+        public void FailedCommand_AnswersErrorThenReturn_AndEndOfInputRelaysNothingMore()
+        {
+            using (Process server = StartServer())
+                try
+                {
+                    server.StandardInput.WriteLine("WMI NoSuchController Run");
+                    server.StandardInput.Close();
+                    string error = server.StandardOutput.ReadLine();
+                    StringAssert.StartsWith("ERRO:::", error);
+                    StringAssert.Contains("NoSuchController", Encoding.UTF8.GetString(Convert.FromBase64String(error.Substring(7))));
+                    Assert.AreEqual("RETURN", server.StandardOutput.ReadLine());
+                    Assert.IsFalse(server.StandardOutput.ReadLineAsync().Wait(3000));
+                }
+                finally
+                {
+                    server.Kill();
+                }
+        }
+
+        // The battery job relays through a client program missing from the install folder: that
+        // relay is closed before any client connected, and the client running the job answers on.
+        [Test, Timeout(60000)]
+        public void BatteryJobWithoutItsClientProgram_NextCommandIsAnswered()
+        {
+            using (Machine machine = new Machine().Wmi("Win32_ComputerSystemProduct", "<instance><p name=\"Version\">ThinkPad Series 5</p></instance>"))
+            using (Process server = StartServer())
+                try
+                {
+                    machine.Registry(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe", "Path", machine.Folder);
+                    server.StandardInput.WriteLine("WMI WMIController GetBatteryData");
+                    StringAssert.StartsWith("ERRO:::", ReadUntil(server.StandardOutput, "ERRO:::"));
+                    Thread.Sleep(1000);
+                    server.StandardInput.WriteLine("WMI NoSuchController Run");
+                    StringAssert.StartsWith("ERRO:::", ReadUntil(server.StandardOutput, "ERRO:::"));
+                }
+                finally
+                {
+                    server.Kill();
+                }
         }
     }
 }
