@@ -7,24 +7,16 @@ namespace EventViewer
     {
         public static EventLogReader getEvent(string pathEvent, string queryString)
         {
-            try
+            // A null or empty filter becomes "*", which matches every event in the log.
+            if (queryString == null || queryString == "")
             {
-                // A null or empty filter becomes "*", which matches every event in the log.
-                if (queryString == null || queryString == "")
-                {
-                    queryString = "*";
-                }
-                EventLogQuery eventsQuery = new EventLogQuery(pathEvent, PathType.LogName, queryString);
+                queryString = "*";
+            }
+            EventLogQuery eventsQuery = new EventLogQuery(pathEvent, PathType.LogName, queryString);
 
-                // The caller owns the returned reader and must dispose it.
-                EventLogReader logReader = new EventLogReader(eventsQuery);
-                return logReader;
-            }
-            catch (EventLogException e)
-            {
-               
-                throw e;
-            }
+            // The caller owns the returned reader and must dispose it.
+            EventLogReader logReader = new EventLogReader(eventsQuery);
+            return logReader;
         }
 
 
