@@ -15,8 +15,7 @@ namespace EventViewer
             EventLogQuery eventsQuery = new EventLogQuery(pathEvent, PathType.LogName, queryString);
 
             // The caller owns the returned reader and must dispose it.
-            EventLogReader logReader = new EventLogReader(eventsQuery);
-            return logReader;
+            return new EventLogReader(eventsQuery);
         }
 
 
