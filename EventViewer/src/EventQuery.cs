@@ -37,9 +37,6 @@ namespace EventViewer
             {
                 return Err.Message.ToString();
             }
-            finally
-            {
-            }
         }
     }
 }
