@@ -35,7 +35,7 @@ namespace EventViewer
             }
             catch (System.Exception Err)
             {
-                return Err.Message.ToString();
+                return Err.Message;
             }
         }
     }
