@@ -117,11 +117,9 @@ public class SocketProxy : IDisposable
                 // The buffer writer leaves the position at the end, so rewind to replay every
                 // buffered line.
                 memStream.Position = 0;
-                string s;
                 while (!memReader.EndOfStream)
                 {
-                    s = memReader.ReadLine();
-                    cliWriter.WriteLine(s);
+                    cliWriter.WriteLine(memReader.ReadLine());
                 }
                 // Sent now: no later line may come to flush the replay.
                 cliWriter.Flush();
