@@ -180,21 +180,21 @@ namespace BusinessTests
         public void GetInformation_AuthentecThink_ValidInformation()
         {
             //arrange
-            var valEdge = new Mock<IFingerPrintData>();
+            var dataMoq = new Mock<IFingerPrintData>();
             FingerprintInfo fing = null;
             FingerprintInfo finW = null;
             FingerprintInfo finG = null;
             var finE = new FingerprintInfo();
             finE.HasFingerprint = true;
             finE.PathSoftware = "software";
-            valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.IsThinkPad()).Returns(true);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
-            valEdge.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(finE);
-            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(finG);
-            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(fing);
-            valEdge.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(finW);
-            this.business = new FingerPrintBusiness(valEdge.Object);
+            dataMoq.Setup(m => m.IsEdge()).Returns(false);
+            dataMoq.Setup(m => m.IsThinkPad()).Returns(true);
+            dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
+            dataMoq.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(finE);
+            dataMoq.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(finG);
+            dataMoq.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(fing);
+            dataMoq.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(finW);
+            this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
             var result = this.business.GetInformation();
@@ -217,11 +217,11 @@ namespace BusinessTests
         public void GetInformation_IdeaNoSensor_HasFingerprintFalse()
         {
             //arrange
-            var valEdge = new Mock<IFingerPrintData>();
-            valEdge.Setup(m => m.IsThinkPad()).Returns(false);
-            valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.No_Sensor);
-            this.business = new FingerPrintBusiness(valEdge.Object);
+            var dataMoq = new Mock<IFingerPrintData>();
+            dataMoq.Setup(m => m.IsThinkPad()).Returns(false);
+            dataMoq.Setup(m => m.IsEdge()).Returns(false);
+            dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.No_Sensor);
+            this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
             var result = this.business.GetInformation();
@@ -242,11 +242,11 @@ namespace BusinessTests
         public void GetInformation_IdeaAuthentec_HasFingerprintFalse()
         {
             //arrange
-            var valEdge = new Mock<IFingerPrintData>();
-            valEdge.Setup(m => m.IsThinkPad()).Returns(false);
-            valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
-            this.business = new FingerPrintBusiness(valEdge.Object);
+            var dataMoq = new Mock<IFingerPrintData>();
+            dataMoq.Setup(m => m.IsThinkPad()).Returns(false);
+            dataMoq.Setup(m => m.IsEdge()).Returns(false);
+            dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
+            this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
             var result = this.business.GetInformation();
@@ -266,11 +266,11 @@ namespace BusinessTests
         public void GetInformation_IdeaValidity_HasFingerprintFalse()
         {
             //arrange
-            var valEdge = new Mock<IFingerPrintData>();
-            valEdge.Setup(m => m.IsThinkPad()).Returns(false);
-            valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
-            this.business = new FingerPrintBusiness(valEdge.Object);
+            var dataMoq = new Mock<IFingerPrintData>();
+            dataMoq.Setup(m => m.IsThinkPad()).Returns(false);
+            dataMoq.Setup(m => m.IsEdge()).Returns(false);
+            dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
+            this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
             var result = this.business.GetInformation();
