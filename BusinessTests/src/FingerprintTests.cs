@@ -144,18 +144,18 @@ namespace BusinessTests
             var valEdge = new Mock<IFingerPrintData>();
             // These nulls make any wrong getter hand back null, which would fail the NotNull or
             // HasFingerprint checks below.
-            FingerprintInfo fing = null;
-            FingerprintInfo finV = null;
-            FingerprintInfo finG = null;
-            var finE = new FingerprintInfo();
-            finE.HasFingerprint = true;
-            finE.PathSoftware = "software";
+            FingerprintInfo thinkAuthentec = null;
+            FingerprintInfo edgeAuthentec = null;
+            FingerprintInfo thinkValidity = null;
+            var edgeValidity = new FingerprintInfo();
+            edgeValidity.HasFingerprint = true;
+            edgeValidity.PathSoftware = "software";
             valEdge.Setup(m => m.IsEdge()).Returns(true);
             valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
-            valEdge.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(fing);
-            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(finV);
-            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(finG);
-            valEdge.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(finE);
+            valEdge.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(thinkAuthentec);
+            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(edgeAuthentec);
+            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(thinkValidity);
+            valEdge.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(edgeValidity);
             this.business = new FingerPrintBusiness(valEdge.Object);
 
             //act
@@ -181,19 +181,19 @@ namespace BusinessTests
         {
             //arrange
             var dataMoq = new Mock<IFingerPrintData>();
-            FingerprintInfo fing = null;
-            FingerprintInfo finW = null;
-            FingerprintInfo finG = null;
-            var finE = new FingerprintInfo();
-            finE.HasFingerprint = true;
-            finE.PathSoftware = "software";
+            FingerprintInfo thinkValidity = null;
+            FingerprintInfo edgeValidity = null;
+            FingerprintInfo edgeAuthentec = null;
+            var thinkAuthentec = new FingerprintInfo();
+            thinkAuthentec.HasFingerprint = true;
+            thinkAuthentec.PathSoftware = "software";
             dataMoq.Setup(m => m.IsEdge()).Returns(false);
             dataMoq.Setup(m => m.IsThinkPad()).Returns(true);
             dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
-            dataMoq.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(finE);
-            dataMoq.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(finG);
-            dataMoq.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(fing);
-            dataMoq.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(finW);
+            dataMoq.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(thinkAuthentec);
+            dataMoq.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(edgeAuthentec);
+            dataMoq.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(thinkValidity);
+            dataMoq.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(edgeValidity);
             this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
