@@ -47,7 +47,7 @@ namespace BusinessTests
 
         #endregion
 
-        #region ValidityEdge
+        #region AuthentecEdge
 
         [Test]
         public void GetInformation_AuthentecEdge_ValidInformation()
