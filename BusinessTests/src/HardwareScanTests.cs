@@ -183,11 +183,11 @@ namespace BusinessTests {
             Assert.IsNotNull(result);
             Assert.IsNotEmpty(result);
 
-            foreach (DiagnosticTest device in result) {
-                Assert.IsNotNull(device);
-                Assert.False(string.IsNullOrEmpty(device.Id), "Diagnostic test's ID must not be blank.");
-                Assert.False(string.IsNullOrEmpty(device.Name), "Diagnostic test's name must not be blank.");
-                Assert.False(string.IsNullOrEmpty(device.Token), "Diagnostic test's token must not be blank.");
+            foreach (DiagnosticTest test in result) {
+                Assert.IsNotNull(test);
+                Assert.False(string.IsNullOrEmpty(test.Id), "Diagnostic test's ID must not be blank.");
+                Assert.False(string.IsNullOrEmpty(test.Name), "Diagnostic test's name must not be blank.");
+                Assert.False(string.IsNullOrEmpty(test.Token), "Diagnostic test's token must not be blank.");
             }
         }
     }
