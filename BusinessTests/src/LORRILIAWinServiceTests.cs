@@ -59,12 +59,12 @@ namespace BusinessTests
                     XmlDocument xml = new XmlDocument();
                     xml.Load(filePath);
                     // The service writes its port into PortSettings/ServicePort.
-                    string xmlPath= xml["PortSettings"]["ServicePort"].InnerText;             
-                    if (!string.IsNullOrEmpty(xmlPath))
+                    string servicePort= xml["PortSettings"]["ServicePort"].InnerText;             
+                    if (!string.IsNullOrEmpty(servicePort))
                     {
                         // Throws on non-numeric text, which the catch also swallows, leaving port
                         // zero.
-                        lorriliaPort = Convert.ToInt32(xmlPath);
+                        lorriliaPort = Convert.ToInt32(servicePort);
                     }
                 }
                 catch (Exception)
