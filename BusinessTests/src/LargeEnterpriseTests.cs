@@ -78,16 +78,16 @@ namespace BusinessTests
         {
             // Flags form a bit mask tested one enum value at a time; 12884901888 is 3 × 2^32, so
             // only bits 32 and 33 are set.
-            long wgetInfoFlags = 12884901888;
-            Assert.True(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.Support_ShowSupport));
-            Assert.True(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.Support_ShowWarranty));
+            long flags = 12884901888;
+            Assert.True(business.IsFlagEnabled(flags, CustomFlagsEnum.Support_ShowSupport));
+            Assert.True(business.IsFlagEnabled(flags, CustomFlagsEnum.Support_ShowWarranty));
 
             // 9216 is 8192 + 1024, so only bits 10 and 13 are set; any flag outside these must
             // report false.
-            wgetInfoFlags = 9216;
-            Assert.True(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.System_ShowSoftwareUpdateAlert_SA));
-            Assert.True(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.System_ShowSystem));
-            Assert.False(business.IsFlagEnabled(wgetInfoFlags, CustomFlagsEnum.System_ShowSystemInformation));
+            flags = 9216;
+            Assert.True(business.IsFlagEnabled(flags, CustomFlagsEnum.System_ShowSoftwareUpdateAlert_SA));
+            Assert.True(business.IsFlagEnabled(flags, CustomFlagsEnum.System_ShowSystem));
+            Assert.False(business.IsFlagEnabled(flags, CustomFlagsEnum.System_ShowSystemInformation));
         }
     }
 }
