@@ -140,9 +140,9 @@ namespace BusinessTests
             dataMock.Setup(d => d.GetThinkBatteryInfo(false)).Returns(batteryList);
             dataMock.Setup(d => d.GetThinkBatteryInfo(true)).Returns(batteryList);
            
-            var bkk = new BatteryBusiness(dataMock.Object);
+            var batteryBusiness = new BatteryBusiness(dataMock.Object);
 
-            var b_status = bkk.GetInformation();
+            var b_status = batteryBusiness.GetInformation();
             Assert.NotNull(b_status);
             Assert.True(b_status.Count == 2);
 
