@@ -7,7 +7,7 @@ namespace BusinessTests
     /// </summary>
     public class Assert : NUnit.Framework.Assert
     {
-        public static void IsNullOrEmpty(string a) { That(a, Is.Null.Or.Empty); }
-        public static void IsNotNullOrEmpty(string a) { That(a, Is.Not.Null.And.Not.Empty); }
+        public static void IsNullOrEmpty(string actual) { That(actual, Is.Null.Or.Empty); }
+        public static void IsNotNullOrEmpty(string actual) { That(actual, Is.Not.Null.And.Not.Empty); }
     }
 }
