@@ -47,7 +47,7 @@ namespace BusinessTests
 
         #endregion
 
-        #region ValidityEdge
+        #region AuthentecEdge
 
         [Test]
         public void GetInformation_AuthentecEdge_ValidInformation()
@@ -144,18 +144,18 @@ namespace BusinessTests
             var valEdge = new Mock<IFingerPrintData>();
             // These nulls make any wrong getter hand back null, which would fail the NotNull or
             // HasFingerprint checks below.
-            FingerprintInfo fing = null;
-            FingerprintInfo finV = null;
-            FingerprintInfo finG = null;
-            var finE = new FingerprintInfo();
-            finE.HasFingerprint = true;
-            finE.PathSoftware = "software";
+            FingerprintInfo thinkAuthentec = null;
+            FingerprintInfo edgeAuthentec = null;
+            FingerprintInfo thinkValidity = null;
+            var edgeValidity = new FingerprintInfo();
+            edgeValidity.HasFingerprint = true;
+            edgeValidity.PathSoftware = "software";
             valEdge.Setup(m => m.IsEdge()).Returns(true);
             valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
-            valEdge.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(fing);
-            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(finV);
-            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(finG);
-            valEdge.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(finE);
+            valEdge.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(thinkAuthentec);
+            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(edgeAuthentec);
+            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(thinkValidity);
+            valEdge.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(edgeValidity);
             this.business = new FingerPrintBusiness(valEdge.Object);
 
             //act
@@ -180,21 +180,21 @@ namespace BusinessTests
         public void GetInformation_AuthentecThink_ValidInformation()
         {
             //arrange
-            var valEdge = new Mock<IFingerPrintData>();
-            FingerprintInfo fing = null;
-            FingerprintInfo finW = null;
-            FingerprintInfo finG = null;
-            var finE = new FingerprintInfo();
-            finE.HasFingerprint = true;
-            finE.PathSoftware = "software";
-            valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.IsThinkPad()).Returns(true);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
-            valEdge.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(finE);
-            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(finG);
-            valEdge.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(fing);
-            valEdge.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(finW);
-            this.business = new FingerPrintBusiness(valEdge.Object);
+            var dataMoq = new Mock<IFingerPrintData>();
+            FingerprintInfo thinkValidity = null;
+            FingerprintInfo edgeValidity = null;
+            FingerprintInfo edgeAuthentec = null;
+            var thinkAuthentec = new FingerprintInfo();
+            thinkAuthentec.HasFingerprint = true;
+            thinkAuthentec.PathSoftware = "software";
+            dataMoq.Setup(m => m.IsEdge()).Returns(false);
+            dataMoq.Setup(m => m.IsThinkPad()).Returns(true);
+            dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
+            dataMoq.Setup(m => m.GetFingerPrintForThinkAuthentec()).Returns(thinkAuthentec);
+            dataMoq.Setup(m => m.GetFingerPrintSoftwarePathForEdgeAuthentec()).Returns(edgeAuthentec);
+            dataMoq.Setup(m => m.GetFingerPrintSoftwarePathForThinkValidity()).Returns(thinkValidity);
+            dataMoq.Setup(m => m.GetFingerPrintForEdgeValidity()).Returns(edgeValidity);
+            this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
             var result = this.business.GetInformation();
@@ -217,11 +217,11 @@ namespace BusinessTests
         public void GetInformation_IdeaNoSensor_HasFingerprintFalse()
         {
             //arrange
-            var valEdge = new Mock<IFingerPrintData>();
-            valEdge.Setup(m => m.IsThinkPad()).Returns(false);
-            valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.No_Sensor);
-            this.business = new FingerPrintBusiness(valEdge.Object);
+            var dataMoq = new Mock<IFingerPrintData>();
+            dataMoq.Setup(m => m.IsThinkPad()).Returns(false);
+            dataMoq.Setup(m => m.IsEdge()).Returns(false);
+            dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.No_Sensor);
+            this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
             var result = this.business.GetInformation();
@@ -242,11 +242,11 @@ namespace BusinessTests
         public void GetInformation_IdeaAuthentec_HasFingerprintFalse()
         {
             //arrange
-            var valEdge = new Mock<IFingerPrintData>();
-            valEdge.Setup(m => m.IsThinkPad()).Returns(false);
-            valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
-            this.business = new FingerPrintBusiness(valEdge.Object);
+            var dataMoq = new Mock<IFingerPrintData>();
+            dataMoq.Setup(m => m.IsThinkPad()).Returns(false);
+            dataMoq.Setup(m => m.IsEdge()).Returns(false);
+            dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Authentec);
+            this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
             var result = this.business.GetInformation();
@@ -266,11 +266,11 @@ namespace BusinessTests
         public void GetInformation_IdeaValidity_HasFingerprintFalse()
         {
             //arrange
-            var valEdge = new Mock<IFingerPrintData>();
-            valEdge.Setup(m => m.IsThinkPad()).Returns(false);
-            valEdge.Setup(m => m.IsEdge()).Returns(false);
-            valEdge.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
-            this.business = new FingerPrintBusiness(valEdge.Object);
+            var dataMoq = new Mock<IFingerPrintData>();
+            dataMoq.Setup(m => m.IsThinkPad()).Returns(false);
+            dataMoq.Setup(m => m.IsEdge()).Returns(false);
+            dataMoq.Setup(m => m.GetSensor()).Returns(FingerPrintSensorEnum.Validity);
+            this.business = new FingerPrintBusiness(dataMoq.Object);
 
             //act
             var result = this.business.GetInformation();
