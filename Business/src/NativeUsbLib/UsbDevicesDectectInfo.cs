@@ -1,6 +1,0 @@
-namespace NativeUsbLib {
-    using System.Management;
-    using System.Runtime.CompilerServices;
-
-
-}
