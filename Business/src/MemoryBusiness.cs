@@ -171,9 +171,6 @@ namespace Business
                 // query will fail and report it.
                 return ex.Message;
             }
-            finally
-            {
-            }
         }
 
 
