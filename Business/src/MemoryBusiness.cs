@@ -160,7 +160,7 @@ namespace Business
                     // Caps the expression at 21 terms (i = 0..20) so the query string stays
                     // bounded.
                     if (i <= 20)
-                        eventId = eventId + ((eventId.Length > 0) ? " or " : "") + "@ProcessID=" + dict.ElementAt(1).Value.ToString();
+                        eventId = eventId + ((eventId.Length > 0) ? " or " : "") + "@ProcessID=" + dict.ElementAt(1).Value;
                     i++;
                 }
                 return eventId;

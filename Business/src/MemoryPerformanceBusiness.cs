@@ -45,7 +45,7 @@ namespace Business
                 for (int i = 0; i < promptData.Length; i++)
                 {
                     // A limit of 2 keeps any later colons in the value part.
-                    string[] values = promptData[i].ToString().Split(separatePromp, 2);
+                    string[] values = promptData[i].Split(separatePromp, 2);
                     if (values[0].Replace("\r", "").Length > 0)
                     {
                         // Matches only keys with no leading or trailing spaces.
@@ -159,7 +159,7 @@ namespace Business
                     else {
                         query += (query.Length > 0 ? " or " : "") +
                             "@ProcessID=" +
-                            dicDates.ElementAt(1).Value.ToString();
+                            dicDates.ElementAt(1).Value;
                         sampleInterval++;
                     }
                 }

@@ -45,7 +45,7 @@ namespace Business
                 PasswordInfo obj = new PasswordInfo();
                 // Keeps the text after the first backslash of the account name. With no backslash,
                 // IndexOf gives -1 and the whole name is kept.
-                obj.FullName = WindowsIdentity.GetCurrent().Name.ToString().Substring(WindowsIdentity.GetCurrent().Name.ToString().IndexOf(@"\") + 1);
+                obj.FullName = WindowsIdentity.GetCurrent().Name.Substring(WindowsIdentity.GetCurrent().Name.IndexOf(@"\") + 1);
                 obj.PasswordRequired = isPasswordRequired.ToString();
                 obj.ActiveResumeLogon = askForPasswordAfterResume.ToString();
                 obj.ActiveResumeScreen = isScreenSaverActive.ToString();
@@ -68,7 +68,7 @@ namespace Business
                 bool returnValue;
                 // Tries to log on as the current user with an empty password. Success means the
                 // account has no password.
-                returnValue = PasswordData.LogonUser(WindowsIdentity.GetCurrent().Name.ToString().Substring(WindowsIdentity.GetCurrent().Name.ToString().IndexOf(@"\") + 1), null, "", 2, 0, out tokenHandel);
+                returnValue = PasswordData.LogonUser(WindowsIdentity.GetCurrent().Name.Substring(WindowsIdentity.GetCurrent().Name.IndexOf(@"\") + 1), null, "", 2, 0, out tokenHandel);
                 // Must be read right after LogonUser, before any other call can overwrite the last
                 // error.
                 int error = Marshal.GetLastWin32Error();
