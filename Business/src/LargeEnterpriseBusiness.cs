@@ -146,8 +146,7 @@ namespace Business
                     {
                         foreach (CustomFlagsEnum children in item.Value)
                         {
-                            CustomFlagsEnum children_ref = children;
-                            this.SetFlag(ref flags, children_ref, false);
+                            this.SetFlag(ref flags, children, false);
                         }
 
                         // When the tab is enforced by policy, its children are marked as enforced
@@ -157,8 +156,7 @@ namespace Business
                         {
                             foreach (CustomFlagsEnum children in item.Value)
                             {
-                                CustomFlagsEnum children_ref = children;
-                                this.SetFlag(ref policies, children_ref, true);
+                                this.SetFlag(ref policies, children, true);
                             }
                         }
                     }

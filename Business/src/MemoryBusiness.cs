@@ -96,8 +96,7 @@ namespace Business
 
             char[] delimiters = { '\n', '\r' };
             // Splitting on both '\n' and '\r' leaves an empty entry between each CRLF pair.
-            string[] eventSplit = cmdProperties.Split(delimiters);
-            return eventSplit;
+            return cmdProperties.Split(delimiters);
         }
 
         /// <summary>

@@ -41,8 +41,7 @@ namespace Business
         public override List<StorageDeviceInfo> GetInformation()
         {
             List<SystemVolumeInfo> systemVolumes = GetSystemVolumes();
-            List<StorageDeviceInfo> storage = GetStorageDevices(systemVolumes);
-            return storage;
+            return GetStorageDevices(systemVolumes);
         }
 
         /// <summary>
@@ -212,9 +211,8 @@ namespace Business
             List<SystemVolumeInfo> lstVolumes = new List<SystemVolumeInfo>();
             try
             {
-                foreach (SystemVolumeInfo item in bk.GetVolumes())
+                foreach (SystemVolumeInfo volume in bk.GetVolumes())
                 {
-                    SystemVolumeInfo volume = item;
                     lstVolumes.Add(volume);
                     if (volume.SystemVolume == "True")
                     {
@@ -224,9 +222,8 @@ namespace Business
 
                 if (result.Count > 0)
                 {
-                    foreach (SystemVolumeInfo item in result)
+                    foreach (SystemVolumeInfo volume in result)
                     {
-                        SystemVolumeInfo volume = item;
                         volume.CaptionToCompareDisk = GetCaptionFromSameDeviceVolume(volume.Caption,
                             volume.DeviceID, lstVolumes.ToList(), volume.DriveType);
                     }

@@ -124,10 +124,9 @@ namespace Business.SystemInfo
                 // media.
                 Decimal size = decimal.Parse(Util.Util.GetValue(result["Size"]));
                 Decimal hdSize = size / 1000 / 1000 / 1000;
-                string Size = hdSize.ToString("n0");
 
               
-                properties["MarketedSize"] = Size + "GB";
+                properties["MarketedSize"] = hdSize.ToString("n0") + "GB";
                 properties["CacheSize"] = Util.Util.GetValue(string.Empty);
                 properties["PhysicalSectorSize"] = Util.Util.GetValue(string.Empty);
                 properties["LogicalSectorSize"] = Util.Util.GetValue(string.Empty);
