@@ -165,7 +165,6 @@ namespace Business
             List<Entity.Alert> alerts = new List<Entity.Alert>();
             Entity.Alert alertWU = null;
             Entity.Alert alertTVSU = null;
-            var cul = new System.Globalization.CultureInfo("en-US");
 
             if (result != null)
             {

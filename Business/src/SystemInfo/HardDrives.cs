@@ -62,7 +62,6 @@ namespace Business.SystemInfo
         private static void GetInformationPartitions(List<Dictionary<string, string>> list, double sizeHardDrive, Dictionary<string, string> properties, int index, int disk_index)
         {
             List<Dictionary<string, string>> logicalDisks = new List<Dictionary<string, string>>();           
-            List<Dictionary<string, string>> list1 = new List<Dictionary<string, string>>();
 
             // Re-queries all logical disks on each call, so the cost grows with partitions times
             // volumes.
