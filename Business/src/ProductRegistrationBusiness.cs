@@ -52,16 +52,16 @@ namespace Business
         public override bool IsValid()
         {
             string cultureUI = System.Globalization.CultureInfo.CurrentUICulture.ToString();
-            var isValidOnThisCulture = false;
+            var isHiddenOnThisCulture = false;
             switch (cultureUI)
             {
                 case "zh-CN":
                 case "zh-HK":
                 case "zh-TW":
-                    isValidOnThisCulture = true;
+                    isHiddenOnThisCulture = true;
                     break;
             }
-            return !isValidOnThisCulture && base.IsValid();
+            return !isHiddenOnThisCulture && base.IsValid();
         }
 
         public override Entity.Alert GetMainAlert(List<Entity.Alert> alerts)
