@@ -26,7 +26,7 @@ namespace Business.SystemInfo
 
             string query = "SELECT * FROM Win32_DiskPartition WHERE BootPartition = 'False' ";
             ManagementObjectSearcher objSearcher = new ManagementObjectSearcher("root\\CIMV2", query);
-            string oldCaption = string.Empty;
+            string diskIndex = string.Empty;
 
             foreach (ManagementObject result in objSearcher.Get())
             {
@@ -35,18 +35,18 @@ namespace Business.SystemInfo
                 // Disk details are added only to the first partition of each disk in result order.
                 // Later partitions of the same disk get volume fields only, so a consumer must not
                 // expect "Identification" on every entry.
-                if (oldCaption != Util.Util.GetValue(result["DiskIndex"]))
+                if (diskIndex != Util.Util.GetValue(result["DiskIndex"]))
                 {
-                    oldCaption = Util.Util.GetValue(result["DiskIndex"]);
+                    diskIndex = Util.Util.GetValue(result["DiskIndex"]);
                     // sizeHardDrive is passed by value, so the sums built in the callees never
                     // come back here and it stays 0.
-                    GetInformationHD(sizeHardDrive, properties, oldCaption);                 
+                    GetInformationHD(sizeHardDrive, properties, diskIndex);                 
                 }
                 string index = Util.Util.GetValue(result["Index"]);
 
                 // int.Parse throws FormatException if DiskIndex or Index is empty or not numeric.
                 // Nothing here catches it, so one such partition aborts the whole list.
-                GetInformationPartitions(hardDrive, sizeHardDrive, properties, int.Parse(index), int.Parse(oldCaption));
+                GetInformationPartitions(hardDrive, sizeHardDrive, properties, int.Parse(index), int.Parse(diskIndex));
                 // Every entry ends with this marker, one per non-boot partition, whether or not a
                 // volume matched.
                 properties["DIV"] = "DIV";
@@ -97,11 +97,11 @@ namespace Business.SystemInfo
         /// Fills disk-level fields from Win32_DiskDrive, limited to InterfaceType 'IDE'. Disks with
         /// any other interface type produce no disk fields.
         /// </summary>
-        private static void GetInformationHD(long sizeHardDrive, Dictionary<string, string> properties, string caption)
+        private static void GetInformationHD(long sizeHardDrive, Dictionary<string, string> properties, string diskIndex)
         {
             // The index is escaped before it is spliced in, so quotes or backslashes in the value
             // cannot end the WQL string literal.
-            string query = "SELECT * FROM Win32_DiskDrive WHERE InterfaceType='IDE' and Index = '" + EscapeWqlValue(caption) + "'";
+            string query = "SELECT * FROM Win32_DiskDrive WHERE InterfaceType='IDE' and Index = '" + EscapeWqlValue(diskIndex) + "'";
             ManagementObjectSearcher objSearcher = new ManagementObjectSearcher("root\\CIMV2", query);
             ManagementObjectCollection results = objSearcher.Get();
 
