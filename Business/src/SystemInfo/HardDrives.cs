@@ -165,11 +165,11 @@ namespace Business.SystemInfo
         {
             try
             {
-                string query2 = " SELECT * FROM MSStorageDriver_ATAPISmartData ";
-                ManagementObjectSearcher objSearcher2 = new ManagementObjectSearcher("root\\WMI", query2);
-                ManagementObjectCollection results2 = objSearcher2.Get();
+                string query = " SELECT * FROM MSStorageDriver_ATAPISmartData ";
+                ManagementObjectSearcher objSearcher = new ManagementObjectSearcher("root\\WMI", query);
+                ManagementObjectCollection results = objSearcher.Get();
 
-                foreach (ManagementObject result in results2)
+                foreach (ManagementObject result in results)
                 {
                     // A drive's record is named by its PNPDeviceID followed by "_0", in any case.
                     if (!Util.Util.GetValue(result["InstanceName"]).StartsWith(pnpDeviceId + "_", StringComparison.OrdinalIgnoreCase))
