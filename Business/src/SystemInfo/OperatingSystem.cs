@@ -63,10 +63,10 @@ namespace Business.SystemInfo {
 
             searcher = new ManagementObjectSearcher("root\\CIMV2", strQuery);
 
-            ManagementObjectCollection query1 = searcher.Get();
+            ManagementObjectCollection results = searcher.Get();
 
             //Foreach object in the operating system, add necessary information to the os collection.
-            foreach (ManagementObject mbo in query1) {
+            foreach (ManagementObject mbo in results) {
                 Dictionary<string, string> os = new Dictionary<string, string>();
 
                 //Get OS object's properties and start filling in the dictionary.
@@ -145,10 +145,10 @@ namespace Business.SystemInfo {
 
                 searcher = new ManagementObjectSearcher("root\\CIMV2", strQuery);
 
-                ManagementObjectCollection query1 = searcher.Get();
+                ManagementObjectCollection results = searcher.Get();
 
                 //Foreach object in the operating system, add necessary information to the os collection.
-                foreach (ManagementObject winSatObject in query1) {
+                foreach (ManagementObject winSatObject in results) {
                     // Any exception leaves the keys not yet written unset. An undefined state
                     // number prints as the number itself, and underscores become spaces, e.g.
                     // Incoherent With Hardware.
