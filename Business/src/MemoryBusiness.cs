@@ -183,22 +183,22 @@ namespace Business
             List<string> lstResult = bk.GetEventAlertsMemory().ToList();
             DateTime lastAlertEventDate = DateTime.Now;
             TimeSpan deltaSeconds;
-            int j = 0;
-            foreach (string i in lstResult)
+            int closeEventCount = 0;
+            foreach (string eventDate in lstResult)
             {
                 // The comparison base is the previous event time plus 15 s, when the next event
                 // is expected.
                 lastAlertEventDate = lastAlertEventDate.AddSeconds(MemoryBusiness.SampleIntervalAlert);
                 // The first event is measured from now, so with past timestamps it is negative and
                 // always counted.
-                deltaSeconds = Convert.ToDateTime(i) - lastAlertEventDate;
+                deltaSeconds = Convert.ToDateTime(eventDate) - lastAlertEventDate;
                 if (deltaSeconds.TotalSeconds <= MemoryBusiness.SampleIntervalAlert)
                 {
-                    j++;
+                    closeEventCount++;
                 }
-                lastAlertEventDate = Convert.ToDateTime(i);
+                lastAlertEventDate = Convert.ToDateTime(eventDate);
             }
-            // The count threshold uses every event; j only changes the description.
+            // The count threshold uses every event; closeEventCount only changes the description.
             if (lstResult.Count >= 5)
             {
                 alert = new Entity.Alert();
@@ -217,7 +217,7 @@ namespace Business
                 // Overwrites the empty description set above; descriptions are comma-separated
                 // resource keys.
                 alert.Description = "AlertMemory5x";
-                if (j >= 12)
+                if (closeEventCount >= 12)
                 {
                     alert.Description += ",AlertMemoryInterval";
                 }
