@@ -37,11 +37,11 @@ namespace Business
 
             try
             {
-                string r = InitialValuesBusiness.RunCmd3();
+                string cmdProperties = InitialValuesBusiness.RunCmd3();
 
                 char[] splitter = { '\n', '\r' };
                 char[] separatePromp = { ':' };
-                string[] promptData = r.Split(splitter);
+                string[] promptData = cmdProperties.Split(splitter);
                 for (int i = 0; i < promptData.Length; i++)
                 {
                     // A limit of 2 keeps any later colons in the value part.
@@ -127,7 +127,7 @@ namespace Business
         {
             Dictionary<string, string> dictionaryCriteria = new Dictionary<string, string>();
             string query = "";
-            int sampleInterval = 0;
+            int processIdCount = 0;
             try
             {
                 dictionaryCriteria.Add("Properties[0]", NameAlert);
@@ -155,12 +155,12 @@ namespace Business
                 foreach (Dictionary<string, string> dicDates in lstDataCollectorSet)
                 {
                     // The check comes before the increment, so up to 21 IDs are added.
-                    if (sampleInterval > 20) break;
+                    if (processIdCount > 20) break;
                     else {
                         query += (query.Length > 0 ? " or " : "") +
                             "@ProcessID=" +
                             dicDates.ElementAt(1).Value;
-                        sampleInterval++;
+                        processIdCount++;
                     }
                 }
                 return query;
