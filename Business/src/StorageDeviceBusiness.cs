@@ -294,7 +294,7 @@ namespace Business
 
         private void GetLogicalDisksFromSystemVolume(StorageDeviceInfo disk, List<SystemVolumeInfo> systemVolumes)
         {
-            foreach (SystemVolumeInfo storageDevice in systemVolumes)
+            foreach (SystemVolumeInfo systemVolume in systemVolumes)
             {
                 // Adding to the list being enumerated is allowed only because the break follows
                 // right after.
@@ -302,9 +302,9 @@ namespace Business
                 {
                     // The check uses a substring Contains, not equality, against the volume's
                     // caption.
-                    if (storageDevice.CaptionToCompareDisk.Contains(LogicalDisk.Caption))
+                    if (systemVolume.CaptionToCompareDisk.Contains(LogicalDisk.Caption))
                     {
-                        disk.LogicalDisks.Add(SystemVolumeToLogicalDisk(storageDevice));
+                        disk.LogicalDisks.Add(SystemVolumeToLogicalDisk(systemVolume));
                         break;
                     }
                 }
