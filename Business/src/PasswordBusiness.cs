@@ -42,15 +42,15 @@ namespace Business
                 bool isScreenSaverActive = bk.GetScreenSaverActive();
                 bool isPasswordRequired = PasswordRequired;
 
-                PasswordInfo obj = new PasswordInfo();
+                PasswordInfo passwordInfo = new PasswordInfo();
                 // Keeps the text after the first backslash of the account name. With no backslash,
                 // IndexOf gives -1 and the whole name is kept.
-                obj.FullName = WindowsIdentity.GetCurrent().Name.Substring(WindowsIdentity.GetCurrent().Name.IndexOf(@"\") + 1);
-                obj.PasswordRequired = isPasswordRequired.ToString();
-                obj.ActiveResumeLogon = askForPasswordAfterResume.ToString();
-                obj.ActiveResumeScreen = isScreenSaverActive.ToString();
+                passwordInfo.FullName = WindowsIdentity.GetCurrent().Name.Substring(WindowsIdentity.GetCurrent().Name.IndexOf(@"\") + 1);
+                passwordInfo.PasswordRequired = isPasswordRequired.ToString();
+                passwordInfo.ActiveResumeLogon = askForPasswordAfterResume.ToString();
+                passwordInfo.ActiveResumeScreen = isScreenSaverActive.ToString();
 
-                listReturn.Add(obj);
+                listReturn.Add(passwordInfo);
             }
             catch (ManagementException)
             {
