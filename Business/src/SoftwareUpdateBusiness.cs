@@ -89,7 +89,7 @@ namespace Business
         public static Dictionary<string, string> GetTVSUInformation()
         {
             DateTime lastDateResult;
-            Dictionary<String, String> d = new Dictionary<string, string>();
+            Dictionary<String, String> tvsuInfo = new Dictionary<string, string>();
             try
             {
                 // An empty path means the App Paths entry was missing under both registry views.
@@ -109,33 +109,33 @@ namespace Business
                 // checking.
                 if (path == "" || registry == null)
                 {
-                    d.Add("tvsuInstalled", "false");
-                    d.Add("tvsuDtLastUpdate", string.Empty);
-                    d.Add("tvsuApp", "");
+                    tvsuInfo.Add("tvsuInstalled", "false");
+                    tvsuInfo.Add("tvsuDtLastUpdate", string.Empty);
+                    tvsuInfo.Add("tvsuApp", "");
                     if (registry != null) registry.Close();
-                    return d;
+                    return tvsuInfo;
                 }
-                d.Add("tvsuInstalled", "true");
+                tvsuInfo.Add("tvsuInstalled", "true");
                 // An empty value is stored as an empty date instead of being parsed.
                 if (Util.GetValue(registry.GetValue("LastCheckForUpdatesDateTime")) != "")
                 {
                     lastDateResult = Convert.ToDateTime(Util.GetValue(registry.GetValue("LastCheckForUpdatesDateTime")));
-                    d.Add("tvsuDtLastUpdate", Util.GetFormattedDate(lastDateResult));
+                    tvsuInfo.Add("tvsuDtLastUpdate", Util.GetFormattedDate(lastDateResult));
                 }
                 else
                 {
-                    d.Add("tvsuDtLastUpdate", "");
+                    tvsuInfo.Add("tvsuDtLastUpdate", "");
                 }
-                d.Add("tvsuApp", path);
+                tvsuInfo.Add("tvsuApp", path);
                 registry.Close();
-                return d;
+                return tvsuInfo;
             }
             catch (Exception e)
             {
                 // On any failure the dictionary holds the keys added so far plus "ERRO", so
                 // callers must check for that key.
-                d.Add("ERRO", e.Message + " - " + e.StackTrace);
-                return d;
+                tvsuInfo.Add("ERRO", e.Message + " - " + e.StackTrace);
+                return tvsuInfo;
             }
         }
 
