@@ -109,8 +109,6 @@ namespace Business
             Dictionary<string, string> result = new Dictionary<string, string>();
             try
             {
-                PerformanceMonitor.Alerts alerts = new PerformanceMonitor.Alerts();
-
                 // Reads Diagnosis-PLA event 2031 raised within the computed window, limited to the
                 // process ids of the "LORRILIA Memory" collector set. timediff counts milliseconds back
                 // from now, so {2} is the older bound and {3} the newer one.

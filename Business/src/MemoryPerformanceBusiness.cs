@@ -90,7 +90,6 @@ namespace Business
             
             try
             {
-                PerformanceMonitor.Alerts alerts = new PerformanceMonitor.Alerts();
                 // Selects event 2031 created inside the time window and executed by one of the
                 // processes that GetEventId lists.
                 lstResults = EventAlert.GetEventAlert("Microsoft-Windows-Diagnosis-Pla/Operational",
