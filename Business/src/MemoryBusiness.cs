@@ -96,8 +96,7 @@ namespace Business
 
             char[] delimiters = { '\n', '\r' };
             // Splitting on both '\n' and '\r' leaves an empty entry between each CRLF pair.
-            string[] eventSplit = cmdProperties.Split(delimiters);
-            return eventSplit;
+            return cmdProperties.Split(delimiters);
         }
 
         /// <summary>
@@ -110,8 +109,6 @@ namespace Business
             Dictionary<string, string> result = new Dictionary<string, string>();
             try
             {
-                PerformanceMonitor.Alerts alerts = new PerformanceMonitor.Alerts();
-
                 // Reads Diagnosis-PLA event 2031 raised within the computed window, limited to the
                 // process ids of the "LORRILIA Memory" collector set. timediff counts milliseconds back
                 // from now, so {2} is the older bound and {3} the newer one.
@@ -160,7 +157,7 @@ namespace Business
                     // Caps the expression at 21 terms (i = 0..20) so the query string stays
                     // bounded.
                     if (i <= 20)
-                        eventId = eventId + ((eventId.Length > 0) ? " or " : "") + "@ProcessID=" + dict.ElementAt(1).Value.ToString();
+                        eventId = eventId + ((eventId.Length > 0) ? " or " : "") + "@ProcessID=" + dict.ElementAt(1).Value;
                     i++;
                 }
                 return eventId;
@@ -170,9 +167,6 @@ namespace Business
                 // On error the message text is returned in place of an XPath filter, so the outer
                 // query will fail and report it.
                 return ex.Message;
-            }
-            finally
-            {
             }
         }
 
@@ -187,22 +181,22 @@ namespace Business
             List<string> lstResult = bk.GetEventAlertsMemory().ToList();
             DateTime lastAlertEventDate = DateTime.Now;
             TimeSpan deltaSeconds;
-            int j = 0;
-            foreach (string i in lstResult)
+            int closeEventCount = 0;
+            foreach (string eventDate in lstResult)
             {
                 // The comparison base is the previous event time plus 15 s, when the next event
                 // is expected.
                 lastAlertEventDate = lastAlertEventDate.AddSeconds(MemoryBusiness.SampleIntervalAlert);
                 // The first event is measured from now, so with past timestamps it is negative and
                 // always counted.
-                deltaSeconds = Convert.ToDateTime(i) - lastAlertEventDate;
+                deltaSeconds = Convert.ToDateTime(eventDate) - lastAlertEventDate;
                 if (deltaSeconds.TotalSeconds <= MemoryBusiness.SampleIntervalAlert)
                 {
-                    j++;
+                    closeEventCount++;
                 }
-                lastAlertEventDate = Convert.ToDateTime(i);
+                lastAlertEventDate = Convert.ToDateTime(eventDate);
             }
-            // The count threshold uses every event; j only changes the description.
+            // The count threshold uses every event; closeEventCount only changes the description.
             if (lstResult.Count >= 5)
             {
                 alert = new Entity.Alert();
@@ -221,7 +215,7 @@ namespace Business
                 // Overwrites the empty description set above; descriptions are comma-separated
                 // resource keys.
                 alert.Description = "AlertMemory5x";
-                if (j >= 12)
+                if (closeEventCount >= 12)
                 {
                     alert.Description += ",AlertMemoryInterval";
                 }

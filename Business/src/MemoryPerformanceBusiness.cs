@@ -37,15 +37,15 @@ namespace Business
 
             try
             {
-                string r = InitialValuesBusiness.RunCmd3();
+                string cmdProperties = InitialValuesBusiness.RunCmd3();
 
                 char[] splitter = { '\n', '\r' };
                 char[] separatePromp = { ':' };
-                string[] promptData = r.Split(splitter);
+                string[] promptData = cmdProperties.Split(splitter);
                 for (int i = 0; i < promptData.Length; i++)
                 {
                     // A limit of 2 keeps any later colons in the value part.
-                    string[] values = promptData[i].ToString().Split(separatePromp, 2);
+                    string[] values = promptData[i].Split(separatePromp, 2);
                     if (values[0].Replace("\r", "").Length > 0)
                     {
                         // Matches only keys with no leading or trailing spaces.
@@ -90,7 +90,6 @@ namespace Business
             
             try
             {
-                PerformanceMonitor.Alerts alerts = new PerformanceMonitor.Alerts();
                 // Selects event 2031 created inside the time window and executed by one of the
                 // processes that GetEventId lists.
                 lstResults = EventAlert.GetEventAlert("Microsoft-Windows-Diagnosis-Pla/Operational",
@@ -127,7 +126,7 @@ namespace Business
         {
             Dictionary<string, string> dictionaryCriteria = new Dictionary<string, string>();
             string query = "";
-            int sampleInterval = 0;
+            int processIdCount = 0;
             try
             {
                 dictionaryCriteria.Add("Properties[0]", NameAlert);
@@ -155,12 +154,12 @@ namespace Business
                 foreach (Dictionary<string, string> dicDates in lstDataCollectorSet)
                 {
                     // The check comes before the increment, so up to 21 IDs are added.
-                    if (sampleInterval > 20) break;
+                    if (processIdCount > 20) break;
                     else {
                         query += (query.Length > 0 ? " or " : "") +
                             "@ProcessID=" +
-                            dicDates.ElementAt(1).Value.ToString();
-                        sampleInterval++;
+                            dicDates.ElementAt(1).Value;
+                        processIdCount++;
                     }
                 }
                 return query;

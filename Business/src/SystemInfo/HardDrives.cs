@@ -26,7 +26,7 @@ namespace Business.SystemInfo
 
             string query = "SELECT * FROM Win32_DiskPartition WHERE BootPartition = 'False' ";
             ManagementObjectSearcher objSearcher = new ManagementObjectSearcher("root\\CIMV2", query);
-            string oldCaption = string.Empty;
+            string diskIndex = string.Empty;
 
             foreach (ManagementObject result in objSearcher.Get())
             {
@@ -35,18 +35,18 @@ namespace Business.SystemInfo
                 // Disk details are added only to the first partition of each disk in result order.
                 // Later partitions of the same disk get volume fields only, so a consumer must not
                 // expect "Identification" on every entry.
-                if (oldCaption != Util.Util.GetValue(result["DiskIndex"]))
+                if (diskIndex != Util.Util.GetValue(result["DiskIndex"]))
                 {
-                    oldCaption = Util.Util.GetValue(result["DiskIndex"]);
+                    diskIndex = Util.Util.GetValue(result["DiskIndex"]);
                     // sizeHardDrive is passed by value, so the sums built in the callees never
                     // come back here and it stays 0.
-                    GetInformationHD(sizeHardDrive, properties, oldCaption);                 
+                    GetInformationHD(sizeHardDrive, properties, diskIndex);                 
                 }
                 string index = Util.Util.GetValue(result["Index"]);
 
                 // int.Parse throws FormatException if DiskIndex or Index is empty or not numeric.
                 // Nothing here catches it, so one such partition aborts the whole list.
-                GetInformationPartitions(hardDrive, sizeHardDrive, properties, int.Parse(index), int.Parse(oldCaption));
+                GetInformationPartitions(hardDrive, sizeHardDrive, properties, int.Parse(index), int.Parse(diskIndex));
                 // Every entry ends with this marker, one per non-boot partition, whether or not a
                 // volume matched.
                 properties["DIV"] = "DIV";
@@ -62,7 +62,6 @@ namespace Business.SystemInfo
         private static void GetInformationPartitions(List<Dictionary<string, string>> list, double sizeHardDrive, Dictionary<string, string> properties, int index, int disk_index)
         {
             List<Dictionary<string, string>> logicalDisks = new List<Dictionary<string, string>>();           
-            List<Dictionary<string, string>> list1 = new List<Dictionary<string, string>>();
 
             // Re-queries all logical disks on each call, so the cost grows with partitions times
             // volumes.
@@ -98,11 +97,11 @@ namespace Business.SystemInfo
         /// Fills disk-level fields from Win32_DiskDrive, limited to InterfaceType 'IDE'. Disks with
         /// any other interface type produce no disk fields.
         /// </summary>
-        private static void GetInformationHD(long sizeHardDrive, Dictionary<string, string> properties, string caption)
+        private static void GetInformationHD(long sizeHardDrive, Dictionary<string, string> properties, string diskIndex)
         {
             // The index is escaped before it is spliced in, so quotes or backslashes in the value
             // cannot end the WQL string literal.
-            string query = "SELECT * FROM Win32_DiskDrive WHERE InterfaceType='IDE' and Index = '" + EscapeWqlValue(caption) + "'";
+            string query = "SELECT * FROM Win32_DiskDrive WHERE InterfaceType='IDE' and Index = '" + EscapeWqlValue(diskIndex) + "'";
             ManagementObjectSearcher objSearcher = new ManagementObjectSearcher("root\\CIMV2", query);
             ManagementObjectCollection results = objSearcher.Get();
 
@@ -124,10 +123,9 @@ namespace Business.SystemInfo
                 // media.
                 Decimal size = decimal.Parse(Util.Util.GetValue(result["Size"]));
                 Decimal hdSize = size / 1000 / 1000 / 1000;
-                string Size = hdSize.ToString("n0");
 
               
-                properties["MarketedSize"] = Size + "GB";
+                properties["MarketedSize"] = hdSize.ToString("n0") + "GB";
                 properties["CacheSize"] = Util.Util.GetValue(string.Empty);
                 properties["PhysicalSectorSize"] = Util.Util.GetValue(string.Empty);
                 properties["LogicalSectorSize"] = Util.Util.GetValue(string.Empty);
@@ -167,11 +165,11 @@ namespace Business.SystemInfo
         {
             try
             {
-                string query2 = " SELECT * FROM MSStorageDriver_ATAPISmartData ";
-                ManagementObjectSearcher objSearcher2 = new ManagementObjectSearcher("root\\WMI", query2);
-                ManagementObjectCollection results2 = objSearcher2.Get();
+                string query = " SELECT * FROM MSStorageDriver_ATAPISmartData ";
+                ManagementObjectSearcher objSearcher = new ManagementObjectSearcher("root\\WMI", query);
+                ManagementObjectCollection results = objSearcher.Get();
 
-                foreach (ManagementObject result in results2)
+                foreach (ManagementObject result in results)
                 {
                     // A drive's record is named by its PNPDeviceID followed by "_0", in any case.
                     if (!Util.Util.GetValue(result["InstanceName"]).StartsWith(pnpDeviceId + "_", StringComparison.OrdinalIgnoreCase))
