@@ -28,8 +28,8 @@ namespace RenvoVel
         [LogAspectAttribute]
         public int StartDiag(string selectedModuleTokens)
         {            
-            var dmBusiness = new DiagBusiness();
-            return dmBusiness.StartDiag(selectedModuleTokens);
+            var diagBusiness = new DiagBusiness();
+            return diagBusiness.StartDiag(selectedModuleTokens);
         }
 
     }
