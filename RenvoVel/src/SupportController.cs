@@ -23,9 +23,7 @@ namespace RenvoVel
 
             // Convert.ToBoolean takes only "True" or "False" in any case and throws
             // FormatException on other text; null gives false.
-            WarrantyInfo warrantyInfo = warranty.GetInformation(Convert.ToBoolean(isRefresh));
-
-            return warrantyInfo;
+            return warranty.GetInformation(Convert.ToBoolean(isRefresh));
         }
 
         /// <summary>
@@ -35,8 +33,7 @@ namespace RenvoVel
         public ProductRegistrationInfo GetProductRegistrationInfo()
         {
             ProductRegistrationBusiness productRegistration = new ProductRegistrationBusiness();
-            ProductRegistrationInfo productRegistrationInfo = productRegistration.GetInformation();
-            return productRegistrationInfo;
+            return productRegistration.GetInformation();
         }
         /// <summary>
         /// Same as GetProductRegistrationInfo, but the forced flag is set before fetching.
@@ -47,8 +44,7 @@ namespace RenvoVel
             ProductRegistrationBusiness productRegistration = new ProductRegistrationBusiness();
             // Must be set before GetInformation, which reads it on this fresh instance.
             productRegistration.forced = true;
-            ProductRegistrationInfo productRegistrationInfo = productRegistration.GetInformation();
-            return productRegistrationInfo;
+            return productRegistration.GetInformation();
         }
     }
 }
