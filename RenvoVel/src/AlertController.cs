@@ -25,10 +25,9 @@ namespace RenvoVel
                 // An unknown category gives a null type, so CreateInstance throws and the caller
                 // gets the error entry rather than an empty list.
                 Type businessType = GetBusinessType(alertCategoryType);
-                var tmp = Activator.CreateInstance(businessType);
                 // Every mapped type must derive from AlertBusiness, or this cast throws and ends
                 // in the catch below.
-                var businessObj = (Business.Alert.AlertBusiness)tmp;
+                var businessObj = (Business.Alert.AlertBusiness)Activator.CreateInstance(businessType);
 
                 return Util.ConvertToListDictionary(businessObj.Alerts);
 
