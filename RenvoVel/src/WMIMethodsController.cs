@@ -41,9 +41,9 @@ namespace RenvoVel
                     {
                         // Always has an entry at index 0; on WMI failure that entry holds only
                         // "ERRO", which ends the listing as any other WMI failure does.
-                        Dictionary<string, string> fooData = DefragAnalyzer(DeviceID)[0];
+                        Dictionary<string, string> analysis = DefragAnalyzer(DeviceID)[0];
                         string erro;
-                        if (fooData.TryGetValue("ERRO", out erro))
+                        if (analysis.TryGetValue("ERRO", out erro))
                         {
                             dicVolumes.Add("ERRO", erro);
                             lstVolumes.Add(dicVolumes);
@@ -52,7 +52,7 @@ namespace RenvoVel
 
                         // Only volumes with an exact "False" are kept; any other string, including
                         // an empty value, drops the volume.
-                        if (fooData["DefragRecommended"] == "False")
+                        if (analysis["DefragRecommended"] == "False")
                         {
                             lstVolumes.Add(dicVolumes);
                         }
