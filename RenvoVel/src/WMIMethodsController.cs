@@ -27,7 +27,7 @@ namespace RenvoVel
                     dicVolumes.Add("BootVolume", Util.GetValue(mngObj["BootVolume"]));
                     dicVolumes.Add("DeviceID", Util.GetValue(mngObj["DeviceID"]));
                     dicVolumes.Add("DriveType", Util.GetValue(mngObj["DriveType"]));
-                    dicVolumes.Add("FileSystem", Util.GetValue(Util.GetValue(mngObj["FileSystem"])));
+                    dicVolumes.Add("FileSystem", Util.GetValue(mngObj["FileSystem"]));
                     dicVolumes.Add("FreeSpace", Util.GetValue(mngObj["FreeSpace"]));
                     dicVolumes.Add("Capacity", Util.GetValue(mngObj["Capacity"]));
                     dicVolumes.Add("Label", Util.GetValue(mngObj["Label"]));
@@ -36,7 +36,7 @@ namespace RenvoVel
 
                     // DeviceID is the volume GUID path, which DefragAnalyzer uses as the WMI
                     // object key.
-                    string DeviceID = Util.GetValue(mngObj["DeviceID"]).ToString();
+                    string DeviceID = Util.GetValue(mngObj["DeviceID"]);
                     if (DeviceID != string.Empty)
                     {
                         // Always has an entry at index 0; on WMI failure that entry holds only
