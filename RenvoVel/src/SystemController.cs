@@ -9,9 +9,6 @@ using Business;
 using System.Threading;
 using Business.Aspect;
 using Business.DataAccess.Interfaces;
-using Int32 = System.Int32;
-using Boolean = System.Boolean;
-using Single = System.Single;
 using Business.Alert;
 
 namespace RenvoVel
