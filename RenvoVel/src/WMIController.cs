@@ -501,20 +501,13 @@ namespace RenvoVel
         public static void CreateShortcut()
         {
 
-            try
-            {
-                IWshRuntimeLibrary.WshShellClass wsh = new IWshRuntimeLibrary.WshShellClass();
-                String shortcutpath = Environment.GetFolderPath(
-                                      Environment.SpecialFolder.Desktop) + "\\Evritra Solution Center.lnk";
-                IWshRuntimeLibrary.IWshShortcut shortcut =
-                            (IWshRuntimeLibrary.IWshShortcut)wsh.CreateShortcut(shortcutpath);
-                shortcut.TargetPath = GetAppPath();
-                shortcut.Save();
-            }
-            catch (Exception exc)
-            {
-                throw exc;
-            }
+            IWshRuntimeLibrary.WshShellClass wsh = new IWshRuntimeLibrary.WshShellClass();
+            String shortcutpath = Environment.GetFolderPath(
+                                  Environment.SpecialFolder.Desktop) + "\\Evritra Solution Center.lnk";
+            IWshRuntimeLibrary.IWshShortcut shortcut =
+                        (IWshRuntimeLibrary.IWshShortcut)wsh.CreateShortcut(shortcutpath);
+            shortcut.TargetPath = GetAppPath();
+            shortcut.Save();
         }
 
 
