@@ -272,7 +272,7 @@ namespace RenvoVel
                     antiPhysicalMemory.Add("Capacity", Util.GetValue(mngtObj["Capacity"]));
                     antiPhysicalMemory.Add("Manufacturer", Util.GetValue(mngtObj["Manufacturer"]));
                     antiPhysicalMemory.Add("MemoryType", Util.GetValue(mngtObj["MemoryType"]));
-                    antiPhysicalMemory.Add("Speed", Util.GetValue((object)Util.GetValue( mngtObj["Speed"])));
+                    antiPhysicalMemory.Add("Speed", Util.GetValue(mngtObj["Speed"]));
                     antiPhysicalMemory.Add(DIV, DIV);
                     
                     dataTable.Add(antiPhysicalMemory);
@@ -1091,7 +1091,7 @@ namespace RenvoVel
                     iniciou = true;
                     for (int i = 0; i < Valores.Length; i++)
                     {
-                        string[] valor = Valores[i].ToString().Split(spliter2, 2);
+                        string[] valor = Valores[i].Split(spliter2, 2);
                         if (valor[0] == DIV) {
                             antiAntivirusTable.Add(DIV, DIV);
                             dataTable.Add(antiAntivirusTable);
@@ -1328,7 +1328,7 @@ namespace RenvoVel
             try
             {
 
-                dataTable = PrinterFolderSharedBusiness.PropertiesPrint(@"\\" + Environment.MachineName.ToString() + "\\" + ShareName);
+                dataTable = PrinterFolderSharedBusiness.PropertiesPrint(@"\\" + Environment.MachineName + "\\" + ShareName);
                 return dataTable;
             }
             catch (Exception ex)
