@@ -520,9 +520,7 @@ namespace RenvoVel
             string keyName = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe";
 
             Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyName);
-            String value = key.GetValue(null).ToString();
-
-            return value;
+            return key.GetValue(null).ToString();
         }
 
 
