@@ -126,7 +126,7 @@ namespace RenvoVel
         {
             ScheduleFrequency frequencyEnum = (ScheduleFrequency)Convert.ToInt32(frequency);
             
-            if ( (int)frequencyEnum >= 0 && (int)frequencyEnum <= 3)
+            if (frequencyEnum >= ScheduleFrequency.DAILY && frequencyEnum <= ScheduleFrequency.MONTHLY)
                 TaskSchdlr.Task.CreateHWSchedule(frequencyEnum, startDateTime);
             else
                 throw new Exception(ENUM_OUT_OF_RANGE);
@@ -147,7 +147,7 @@ namespace RenvoVel
             ScheduleFrequency frequencyEnum = (ScheduleFrequency)Convert.ToInt32(frequency);
             string path = SoftwareUpdateBusiness.PathTVSU();
 
-            if ((int)frequencyEnum >= 0 && (int)frequencyEnum <= 3)
+            if (frequencyEnum >= ScheduleFrequency.DAILY && frequencyEnum <= ScheduleFrequency.MONTHLY)
                 TaskSchdlr.Task.CreateTVSUSchedule(frequencyEnum, startDateTime, path);
             else
                 throw new Exception(ENUM_OUT_OF_RANGE);
