@@ -1499,12 +1499,12 @@ namespace RenvoVel
             string[] filtro = { ":::" };
             string[] letras = parameters.Split(filtro, StringSplitOptions.RemoveEmptyEntries);
 
-            string p1 = letras.Length > 1 ? QuoteArgument(letras[1]) : string.Empty;
+            string arguments = letras.Length > 1 ? QuoteArgument(letras[1]) : string.Empty;
 
             for (int i = 2; i < letras.Length; i++ )
-                p1 = p1 + " " + QuoteArgument(letras[i]);
+                arguments = arguments + " " + QuoteArgument(letras[i]);
 
-            Process.Start(new ProcessStartInfo(letras[0], p1) { UseShellExecute = false, RedirectStandardInput = false, RedirectStandardOutput = false, CreateNoWindow = true });
+            Process.Start(new ProcessStartInfo(letras[0], arguments) { UseShellExecute = false, RedirectStandardInput = false, RedirectStandardOutput = false, CreateNoWindow = true });
 
         }
 
