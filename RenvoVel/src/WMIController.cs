@@ -51,9 +51,9 @@ namespace RenvoVel
 
             try
             {
-                ManagementObjectSearcher antiSearch = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT SerialNumber, SMBIOSBIOSVersion FROM Win32_BIOS");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT SerialNumber, SMBIOSBIOSVersion FROM Win32_BIOS");
 
-                foreach (ManagementObject mngtObj in antiSearch.Get())
+                foreach (ManagementObject mngtObj in searcher.Get())
                 {
                     antiBIOSTable.Add(SERIAL_NUMBER, Util.GetValue(mngtObj[SERIAL_NUMBER]));
                     antiBIOSTable.Add(SMBIOS_BIOS_VERSION, Util.GetValue(mngtObj[SMBIOS_BIOS_VERSION]));
@@ -264,9 +264,9 @@ namespace RenvoVel
 
             try
             {
-                ManagementObjectSearcher antiSearch = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT BankLabel, Capacity, Manufacturer, MemoryType, Speed FROM Win32_PhysicalMemory");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT BankLabel, Capacity, Manufacturer, MemoryType, Speed FROM Win32_PhysicalMemory");
 
-                foreach (ManagementObject mngtObj in antiSearch.Get())
+                foreach (ManagementObject mngtObj in searcher.Get())
                 {
                     antiPhysicalMemory.Add("BankLabel", Util.GetValue(mngtObj["BankLabel"]));
                     antiPhysicalMemory.Add("Capacity", Util.GetValue(mngtObj["Capacity"]));
@@ -299,9 +299,9 @@ namespace RenvoVel
 
             try
             {
-                ManagementObjectSearcher antiSearch = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT MaxCapacity, MemoryDevices FROM Win32_PhysicalMemoryArray");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT MaxCapacity, MemoryDevices FROM Win32_PhysicalMemoryArray");
 
-                foreach (ManagementObject mngtObj in antiSearch.Get())
+                foreach (ManagementObject mngtObj in searcher.Get())
                 {
                     antiPhysicalMemoryArray.Add("MaxCapacity", Util.GetValue(mngtObj["MaxCapacity"]));
                     antiPhysicalMemoryArray.Add("MemoryDevices", Util.GetValue(mngtObj["MemoryDevices"]));
