@@ -260,7 +260,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetPhysicalMemories()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPhysicalMemory = new Dictionary<string, string>();
+            Dictionary<string, string> physicalMemoryTable = new Dictionary<string, string>();
 
             try
             {
@@ -268,23 +268,23 @@ namespace RenvoVel
 
                 foreach (ManagementObject mngtObj in searcher.Get())
                 {
-                    antiPhysicalMemory.Add("BankLabel", Util.GetValue(mngtObj["BankLabel"]));
-                    antiPhysicalMemory.Add("Capacity", Util.GetValue(mngtObj["Capacity"]));
-                    antiPhysicalMemory.Add("Manufacturer", Util.GetValue(mngtObj["Manufacturer"]));
-                    antiPhysicalMemory.Add("MemoryType", Util.GetValue(mngtObj["MemoryType"]));
-                    antiPhysicalMemory.Add("Speed", Util.GetValue(mngtObj["Speed"]));
-                    antiPhysicalMemory.Add(DIV, DIV);
+                    physicalMemoryTable.Add("BankLabel", Util.GetValue(mngtObj["BankLabel"]));
+                    physicalMemoryTable.Add("Capacity", Util.GetValue(mngtObj["Capacity"]));
+                    physicalMemoryTable.Add("Manufacturer", Util.GetValue(mngtObj["Manufacturer"]));
+                    physicalMemoryTable.Add("MemoryType", Util.GetValue(mngtObj["MemoryType"]));
+                    physicalMemoryTable.Add("Speed", Util.GetValue(mngtObj["Speed"]));
+                    physicalMemoryTable.Add(DIV, DIV);
                     
-                    dataTable.Add(antiPhysicalMemory);
-                    antiPhysicalMemory = new Dictionary<string, string>();
+                    dataTable.Add(physicalMemoryTable);
+                    physicalMemoryTable = new Dictionary<string, string>();
                 }
 
                 return dataTable;
             }
             catch (ManagementException ex)
             {
-                antiPhysicalMemory.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPhysicalMemory);
+                physicalMemoryTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(physicalMemoryTable);
 
                 return dataTable;
             }
