@@ -295,7 +295,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetPhysicalMemoryArrays()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPhysicalMemoryArray = new Dictionary<string, string>();
+            Dictionary<string, string> physicalMemoryArrayTable = new Dictionary<string, string>();
 
             try
             {
@@ -303,20 +303,20 @@ namespace RenvoVel
 
                 foreach (ManagementObject mngtObj in searcher.Get())
                 {
-                    antiPhysicalMemoryArray.Add("MaxCapacity", Util.GetValue(mngtObj["MaxCapacity"]));
-                    antiPhysicalMemoryArray.Add("MemoryDevices", Util.GetValue(mngtObj["MemoryDevices"]));
-                    antiPhysicalMemoryArray.Add(DIV, DIV);
+                    physicalMemoryArrayTable.Add("MaxCapacity", Util.GetValue(mngtObj["MaxCapacity"]));
+                    physicalMemoryArrayTable.Add("MemoryDevices", Util.GetValue(mngtObj["MemoryDevices"]));
+                    physicalMemoryArrayTable.Add(DIV, DIV);
                     
-                    dataTable.Add(antiPhysicalMemoryArray);
-                    antiPhysicalMemoryArray = new Dictionary<string, string>();
+                    dataTable.Add(physicalMemoryArrayTable);
+                    physicalMemoryArrayTable = new Dictionary<string, string>();
                 }
 
                 return dataTable;
             }
             catch (ManagementException ex)
             {
-                antiPhysicalMemoryArray.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPhysicalMemoryArray);
+                physicalMemoryArrayTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(physicalMemoryArrayTable);
 
                 return dataTable;
             }
