@@ -419,18 +419,18 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RemoveTask(String TaskName, String Folder)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiSoftwareTable = new Dictionary<string, string>();
+            Dictionary<string, string> resultTable = new Dictionary<string, string>();
 
             try
             {
-                antiSoftwareTable.Add("RemoveTask", Task.RemoveTask(TaskName, Folder).ToString());
-                dataTable.Add(antiSoftwareTable); 
+                resultTable.Add("RemoveTask", Task.RemoveTask(TaskName, Folder).ToString());
+                dataTable.Add(resultTable); 
                 return dataTable;
             }
             catch (Exception ex)
             {
-                antiSoftwareTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiSoftwareTable);
+                resultTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(resultTable);
 
                 return dataTable;
             }
@@ -458,18 +458,18 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> isTaskRunning(String TaskName, String Folder)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiSoftwareTable = new Dictionary<string, string>();
+            Dictionary<string, string> resultTable = new Dictionary<string, string>();
 
             try
             {
-                antiSoftwareTable.Add("isTaskRunning", Task.isTaskRunning(TaskName, Folder).ToString());
-                dataTable.Add(antiSoftwareTable);
+                resultTable.Add("isTaskRunning", Task.isTaskRunning(TaskName, Folder).ToString());
+                dataTable.Add(resultTable);
                 return dataTable;
             }
             catch (Exception ex)
             {
-                antiSoftwareTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiSoftwareTable);
+                resultTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(resultTable);
 
                 return dataTable;
             }
