@@ -204,7 +204,7 @@ namespace RenvoVel
         public static void CreateSimpleTapXML()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiDataTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -212,7 +212,7 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiDataTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
             }
         }
         #endregion
@@ -395,7 +395,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RunOKR()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiDataTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -404,8 +404,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiDataTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiDataTable);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
