@@ -341,24 +341,24 @@ namespace LORRILIAServiceDiag
         /// <param name="encoded">if set to <c>true</c> [encoded].</param>
         static void SendFormattedOutput(List<Dictionary<string, string>> result, bool encoded)
         {
-            var out_files = new StringBuilder();
+            var output = new StringBuilder();
 
             if (result != null)
             {
                 foreach (var part in result)
                 {
-                    foreach (var file_content in part)
+                    foreach (var entry in part)
                     {
                         if (encoded)
-                            out_files.AppendLine(String.Format("{0}:::{1}", file_content.Key, Util.ConvertToBase64(Util.GetStringEncode(file_content.Value))));
+                            output.AppendLine(String.Format("{0}:::{1}", entry.Key, Util.ConvertToBase64(Util.GetStringEncode(entry.Value))));
                         else
-                            out_files.AppendLine(String.Format("{0}:::{1}", file_content.Key, file_content.Value));                            
+                            output.AppendLine(String.Format("{0}:::{1}", entry.Key, entry.Value));                            
                     }
                 }
             }
-            out_files.AppendLine("RETURN");
+            output.AppendLine("RETURN");
 
-            var data_sent = out_files.ToString();
+            var data_sent = output.ToString();
 
             proxy.WriteLine(data_sent);
         }
