@@ -358,9 +358,7 @@ namespace LORRILIAServiceDiag
             }
             output.AppendLine("RETURN");
 
-            var data_sent = output.ToString();
-
-            proxy.WriteLine(data_sent);
+            proxy.WriteLine(output.ToString());
         }
     }
 }
