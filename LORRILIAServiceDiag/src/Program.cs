@@ -324,7 +324,7 @@ namespace LORRILIAServiceDiag
             var methodName = args[2];
 
 
-            List<object> methodArgs = new List<object>();;
+            List<object> methodArgs = new List<object>();
             for (int i = 3; i < args.Length; i++)
             {
                 methodArgs.Add(args[i]);
