@@ -1070,7 +1070,7 @@ namespace RenvoVel
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
             List<Dictionary<string, string>> aux = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiAntivirusTable = new Dictionary<string, string>();
+            Dictionary<string, string> batteryTable = new Dictionary<string, string>();
 
             try
             {
@@ -1091,13 +1091,13 @@ namespace RenvoVel
                     {
                         string[] valor = Valores[i].Split(spliter2, 2);
                         if (valor[0] == DIV) {
-                            antiAntivirusTable.Add(DIV, DIV);
-                            dataTable.Add(antiAntivirusTable);
-                            antiAntivirusTable = new Dictionary<string, string>();
+                            batteryTable.Add(DIV, DIV);
+                            dataTable.Add(batteryTable);
+                            batteryTable = new Dictionary<string, string>();
                         }
                         else if (iniciou && valor[0].Replace("\r", "").Length > 0)
                         {
-                            antiAntivirusTable.Add(valor[0], valor[1].Replace("\r", "").Replace(":", "") ?? "");
+                            batteryTable.Add(valor[0], valor[1].Replace("\r", "").Replace(":", "") ?? "");
                         }
 
                         if (Valores[i].IndexOf("GetBatteryData32") >= 0)
@@ -1113,8 +1113,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiAntivirusTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiAntivirusTable);
+                batteryTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(batteryTable);
 
                 return dataTable;
             }
@@ -1153,7 +1153,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetBatteryData32()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiAntivirusTable = new Dictionary<string, string>();
+            Dictionary<string, string> batteryTable = new Dictionary<string, string>();
             List<Dictionary<string, string>> aux = new List<Dictionary<string, string>>();
 
             try
@@ -1168,23 +1168,23 @@ namespace RenvoVel
                     // no pm validation installed
                     if (!BatteryBusiness.IsInstalledPM())
                     {
-                        antiAntivirusTable.Add("BatterySoftwareInstaled", FALSE);
-                        antiAntivirusTable.Add("ID", "-1");
-                        antiAntivirusTable.Add("BarCodingNumber", String.Empty);
-                        antiAntivirusTable.Add("BatteryNo", String.Empty);
-                        antiAntivirusTable.Add("Condition", String.Empty);
-                        antiAntivirusTable.Add("DesignCapacity", String.Empty);
-                        antiAntivirusTable.Add("FullChargeCapacity", String.Empty);
-                        antiAntivirusTable.Add("DeviceName", String.Empty);
-                        antiAntivirusTable.Add("AtualCharge", String.Empty);
-                        antiAntivirusTable.Add("Capacity", String.Empty);
-                        antiAntivirusTable.Add("Warranty", String.Empty);
-                        antiAntivirusTable.Add("ValidWarranty", FALSE);
-                        antiAntivirusTable.Add("OriginalBattery", FALSE);
-                        antiAntivirusTable.Add(DIV, DIV);
+                        batteryTable.Add("BatterySoftwareInstaled", FALSE);
+                        batteryTable.Add("ID", "-1");
+                        batteryTable.Add("BarCodingNumber", String.Empty);
+                        batteryTable.Add("BatteryNo", String.Empty);
+                        batteryTable.Add("Condition", String.Empty);
+                        batteryTable.Add("DesignCapacity", String.Empty);
+                        batteryTable.Add("FullChargeCapacity", String.Empty);
+                        batteryTable.Add("DeviceName", String.Empty);
+                        batteryTable.Add("AtualCharge", String.Empty);
+                        batteryTable.Add("Capacity", String.Empty);
+                        batteryTable.Add("Warranty", String.Empty);
+                        batteryTable.Add("ValidWarranty", FALSE);
+                        batteryTable.Add("OriginalBattery", FALSE);
+                        batteryTable.Add(DIV, DIV);
 
                         // CREATE TABLE TO SEND RESULT
-                        dataTable.Add(antiAntivirusTable);
+                        dataTable.Add(batteryTable);
                         // END TABLE
                     }
                     // pm validation installed
@@ -1197,8 +1197,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiAntivirusTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiAntivirusTable);
+                batteryTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(batteryTable);
 
                 return dataTable;
             }
@@ -1212,7 +1212,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetAntivirusesData()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiAntivirusTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1221,8 +1221,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiAntivirusTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiAntivirusTable);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1235,7 +1235,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> CreateAlertMemory()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiAntivirusTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1244,8 +1244,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiAntivirusTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiAntivirusTable);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
