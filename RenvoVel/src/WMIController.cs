@@ -51,9 +51,9 @@ namespace RenvoVel
 
             try
             {
-                ManagementObjectSearcher antiSearch = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT SerialNumber, SMBIOSBIOSVersion FROM Win32_BIOS");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT SerialNumber, SMBIOSBIOSVersion FROM Win32_BIOS");
 
-                foreach (ManagementObject mngtObj in antiSearch.Get())
+                foreach (ManagementObject mngtObj in searcher.Get())
                 {
                     antiBIOSTable.Add(SERIAL_NUMBER, Util.GetValue(mngtObj[SERIAL_NUMBER]));
                     antiBIOSTable.Add(SMBIOS_BIOS_VERSION, Util.GetValue(mngtObj[SMBIOS_BIOS_VERSION]));
@@ -126,7 +126,7 @@ namespace RenvoVel
         {
             ScheduleFrequency frequencyEnum = (ScheduleFrequency)Convert.ToInt32(frequency);
             
-            if ( (int)frequencyEnum >= 0 && (int)frequencyEnum <= 3)
+            if (frequencyEnum >= ScheduleFrequency.DAILY && frequencyEnum <= ScheduleFrequency.MONTHLY)
                 TaskSchdlr.Task.CreateHWSchedule(frequencyEnum, startDateTime);
             else
                 throw new Exception(ENUM_OUT_OF_RANGE);
@@ -147,7 +147,7 @@ namespace RenvoVel
             ScheduleFrequency frequencyEnum = (ScheduleFrequency)Convert.ToInt32(frequency);
             string path = SoftwareUpdateBusiness.PathTVSU();
 
-            if ((int)frequencyEnum >= 0 && (int)frequencyEnum <= 3)
+            if (frequencyEnum >= ScheduleFrequency.DAILY && frequencyEnum <= ScheduleFrequency.MONTHLY)
                 TaskSchdlr.Task.CreateTVSUSchedule(frequencyEnum, startDateTime, path);
             else
                 throw new Exception(ENUM_OUT_OF_RANGE);
@@ -204,7 +204,7 @@ namespace RenvoVel
         public static void CreateSimpleTapXML()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiDataTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -212,7 +212,7 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiDataTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
             }
         }
         #endregion
@@ -260,31 +260,31 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetPhysicalMemories()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPhysicalMemory = new Dictionary<string, string>();
+            Dictionary<string, string> physicalMemoryTable = new Dictionary<string, string>();
 
             try
             {
-                ManagementObjectSearcher antiSearch = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT BankLabel, Capacity, Manufacturer, MemoryType, Speed FROM Win32_PhysicalMemory");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT BankLabel, Capacity, Manufacturer, MemoryType, Speed FROM Win32_PhysicalMemory");
 
-                foreach (ManagementObject mngtObj in antiSearch.Get())
+                foreach (ManagementObject mngtObj in searcher.Get())
                 {
-                    antiPhysicalMemory.Add("BankLabel", Util.GetValue(mngtObj["BankLabel"]));
-                    antiPhysicalMemory.Add("Capacity", Util.GetValue(mngtObj["Capacity"]));
-                    antiPhysicalMemory.Add("Manufacturer", Util.GetValue(mngtObj["Manufacturer"]));
-                    antiPhysicalMemory.Add("MemoryType", Util.GetValue(mngtObj["MemoryType"]));
-                    antiPhysicalMemory.Add("Speed", Util.GetValue((object)Util.GetValue( mngtObj["Speed"])));
-                    antiPhysicalMemory.Add(DIV, DIV);
+                    physicalMemoryTable.Add("BankLabel", Util.GetValue(mngtObj["BankLabel"]));
+                    physicalMemoryTable.Add("Capacity", Util.GetValue(mngtObj["Capacity"]));
+                    physicalMemoryTable.Add("Manufacturer", Util.GetValue(mngtObj["Manufacturer"]));
+                    physicalMemoryTable.Add("MemoryType", Util.GetValue(mngtObj["MemoryType"]));
+                    physicalMemoryTable.Add("Speed", Util.GetValue(mngtObj["Speed"]));
+                    physicalMemoryTable.Add(DIV, DIV);
                     
-                    dataTable.Add(antiPhysicalMemory);
-                    antiPhysicalMemory = new Dictionary<string, string>();
+                    dataTable.Add(physicalMemoryTable);
+                    physicalMemoryTable = new Dictionary<string, string>();
                 }
 
                 return dataTable;
             }
             catch (ManagementException ex)
             {
-                antiPhysicalMemory.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPhysicalMemory);
+                physicalMemoryTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(physicalMemoryTable);
 
                 return dataTable;
             }
@@ -295,28 +295,28 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetPhysicalMemoryArrays()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPhysicalMemoryArray = new Dictionary<string, string>();
+            Dictionary<string, string> physicalMemoryArrayTable = new Dictionary<string, string>();
 
             try
             {
-                ManagementObjectSearcher antiSearch = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT MaxCapacity, MemoryDevices FROM Win32_PhysicalMemoryArray");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher(WMI_ROOT_PATH, "SELECT MaxCapacity, MemoryDevices FROM Win32_PhysicalMemoryArray");
 
-                foreach (ManagementObject mngtObj in antiSearch.Get())
+                foreach (ManagementObject mngtObj in searcher.Get())
                 {
-                    antiPhysicalMemoryArray.Add("MaxCapacity", Util.GetValue(mngtObj["MaxCapacity"]));
-                    antiPhysicalMemoryArray.Add("MemoryDevices", Util.GetValue(mngtObj["MemoryDevices"]));
-                    antiPhysicalMemoryArray.Add(DIV, DIV);
+                    physicalMemoryArrayTable.Add("MaxCapacity", Util.GetValue(mngtObj["MaxCapacity"]));
+                    physicalMemoryArrayTable.Add("MemoryDevices", Util.GetValue(mngtObj["MemoryDevices"]));
+                    physicalMemoryArrayTable.Add(DIV, DIV);
                     
-                    dataTable.Add(antiPhysicalMemoryArray);
-                    antiPhysicalMemoryArray = new Dictionary<string, string>();
+                    dataTable.Add(physicalMemoryArrayTable);
+                    physicalMemoryArrayTable = new Dictionary<string, string>();
                 }
 
                 return dataTable;
             }
             catch (ManagementException ex)
             {
-                antiPhysicalMemoryArray.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPhysicalMemoryArray);
+                physicalMemoryArrayTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(physicalMemoryArrayTable);
 
                 return dataTable;
             }
@@ -395,7 +395,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RunOKR()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiDataTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -404,8 +404,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiDataTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiDataTable);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -419,18 +419,18 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RemoveTask(String TaskName, String Folder)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiSoftwareTable = new Dictionary<string, string>();
+            Dictionary<string, string> resultTable = new Dictionary<string, string>();
 
             try
             {
-                antiSoftwareTable.Add("RemoveTask", Task.RemoveTask(TaskName, Folder).ToString());
-                dataTable.Add(antiSoftwareTable); 
+                resultTable.Add("RemoveTask", Task.RemoveTask(TaskName, Folder).ToString());
+                dataTable.Add(resultTable); 
                 return dataTable;
             }
             catch (Exception ex)
             {
-                antiSoftwareTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiSoftwareTable);
+                resultTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(resultTable);
 
                 return dataTable;
             }
@@ -458,18 +458,18 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> isTaskRunning(String TaskName, String Folder)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiSoftwareTable = new Dictionary<string, string>();
+            Dictionary<string, string> resultTable = new Dictionary<string, string>();
 
             try
             {
-                antiSoftwareTable.Add("isTaskRunning", Task.isTaskRunning(TaskName, Folder).ToString());
-                dataTable.Add(antiSoftwareTable);
+                resultTable.Add("isTaskRunning", Task.isTaskRunning(TaskName, Folder).ToString());
+                dataTable.Add(resultTable);
                 return dataTable;
             }
             catch (Exception ex)
             {
-                antiSoftwareTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiSoftwareTable);
+                resultTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(resultTable);
 
                 return dataTable;
             }
@@ -501,20 +501,13 @@ namespace RenvoVel
         public static void CreateShortcut()
         {
 
-            try
-            {
-                IWshRuntimeLibrary.WshShellClass wsh = new IWshRuntimeLibrary.WshShellClass();
-                String shortcutpath = Environment.GetFolderPath(
-                                      Environment.SpecialFolder.Desktop) + "\\Evritra Solution Center.lnk";
-                IWshRuntimeLibrary.IWshShortcut shortcut =
-                            (IWshRuntimeLibrary.IWshShortcut)wsh.CreateShortcut(shortcutpath);
-                shortcut.TargetPath = GetAppPath();
-                shortcut.Save();
-            }
-            catch (Exception exc)
-            {
-                throw exc;
-            }
+            IWshRuntimeLibrary.WshShellClass wsh = new IWshRuntimeLibrary.WshShellClass();
+            String shortcutpath = Environment.GetFolderPath(
+                                  Environment.SpecialFolder.Desktop) + "\\Evritra Solution Center.lnk";
+            IWshRuntimeLibrary.IWshShortcut shortcut =
+                        (IWshRuntimeLibrary.IWshShortcut)wsh.CreateShortcut(shortcutpath);
+            shortcut.TargetPath = GetAppPath();
+            shortcut.Save();
         }
 
 
@@ -527,9 +520,7 @@ namespace RenvoVel
             string keyName = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe";
 
             Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyName);
-            String value = key.GetValue(null).ToString();
-
-            return value;
+            return key.GetValue(null).ToString();
         }
 
 
@@ -1079,7 +1070,7 @@ namespace RenvoVel
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
             List<Dictionary<string, string>> aux = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiAntivirusTable = new Dictionary<string, string>();
+            Dictionary<string, string> batteryTable = new Dictionary<string, string>();
 
             try
             {
@@ -1098,15 +1089,15 @@ namespace RenvoVel
                     iniciou = true;
                     for (int i = 0; i < Valores.Length; i++)
                     {
-                        string[] valor = Valores[i].ToString().Split(spliter2, 2);
+                        string[] valor = Valores[i].Split(spliter2, 2);
                         if (valor[0] == DIV) {
-                            antiAntivirusTable.Add(DIV, DIV);
-                            dataTable.Add(antiAntivirusTable);
-                            antiAntivirusTable = new Dictionary<string, string>();
+                            batteryTable.Add(DIV, DIV);
+                            dataTable.Add(batteryTable);
+                            batteryTable = new Dictionary<string, string>();
                         }
                         else if (iniciou && valor[0].Replace("\r", "").Length > 0)
                         {
-                            antiAntivirusTable.Add(valor[0], valor[1].Replace("\r", "").Replace(":", "") ?? "");
+                            batteryTable.Add(valor[0], valor[1].Replace("\r", "").Replace(":", "") ?? "");
                         }
 
                         if (Valores[i].IndexOf("GetBatteryData32") >= 0)
@@ -1122,8 +1113,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiAntivirusTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiAntivirusTable);
+                batteryTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(batteryTable);
 
                 return dataTable;
             }
@@ -1162,7 +1153,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetBatteryData32()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiAntivirusTable = new Dictionary<string, string>();
+            Dictionary<string, string> batteryTable = new Dictionary<string, string>();
             List<Dictionary<string, string>> aux = new List<Dictionary<string, string>>();
 
             try
@@ -1177,23 +1168,23 @@ namespace RenvoVel
                     // no pm validation installed
                     if (!BatteryBusiness.IsInstalledPM())
                     {
-                        antiAntivirusTable.Add("BatterySoftwareInstaled", FALSE);
-                        antiAntivirusTable.Add("ID", "-1");
-                        antiAntivirusTable.Add("BarCodingNumber", String.Empty);
-                        antiAntivirusTable.Add("BatteryNo", String.Empty);
-                        antiAntivirusTable.Add("Condition", String.Empty);
-                        antiAntivirusTable.Add("DesignCapacity", String.Empty);
-                        antiAntivirusTable.Add("FullChargeCapacity", String.Empty);
-                        antiAntivirusTable.Add("DeviceName", String.Empty);
-                        antiAntivirusTable.Add("AtualCharge", String.Empty);
-                        antiAntivirusTable.Add("Capacity", String.Empty);
-                        antiAntivirusTable.Add("Warranty", String.Empty);
-                        antiAntivirusTable.Add("ValidWarranty", FALSE);
-                        antiAntivirusTable.Add("OriginalBattery", FALSE);
-                        antiAntivirusTable.Add(DIV, DIV);
+                        batteryTable.Add("BatterySoftwareInstaled", FALSE);
+                        batteryTable.Add("ID", "-1");
+                        batteryTable.Add("BarCodingNumber", String.Empty);
+                        batteryTable.Add("BatteryNo", String.Empty);
+                        batteryTable.Add("Condition", String.Empty);
+                        batteryTable.Add("DesignCapacity", String.Empty);
+                        batteryTable.Add("FullChargeCapacity", String.Empty);
+                        batteryTable.Add("DeviceName", String.Empty);
+                        batteryTable.Add("AtualCharge", String.Empty);
+                        batteryTable.Add("Capacity", String.Empty);
+                        batteryTable.Add("Warranty", String.Empty);
+                        batteryTable.Add("ValidWarranty", FALSE);
+                        batteryTable.Add("OriginalBattery", FALSE);
+                        batteryTable.Add(DIV, DIV);
 
                         // CREATE TABLE TO SEND RESULT
-                        dataTable.Add(antiAntivirusTable);
+                        dataTable.Add(batteryTable);
                         // END TABLE
                     }
                     // pm validation installed
@@ -1206,8 +1197,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiAntivirusTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiAntivirusTable);
+                batteryTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(batteryTable);
 
                 return dataTable;
             }
@@ -1221,7 +1212,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetAntivirusesData()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiAntivirusTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1230,8 +1221,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiAntivirusTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiAntivirusTable);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1244,7 +1235,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> CreateAlertMemory()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiAntivirusTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1253,8 +1244,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiAntivirusTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiAntivirusTable);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1335,7 +1326,7 @@ namespace RenvoVel
             try
             {
 
-                dataTable = PrinterFolderSharedBusiness.PropertiesPrint(@"\\" + Environment.MachineName.ToString() + "\\" + ShareName);
+                dataTable = PrinterFolderSharedBusiness.PropertiesPrint(@"\\" + Environment.MachineName + "\\" + ShareName);
                 return dataTable;
             }
             catch (Exception ex)
@@ -1508,12 +1499,12 @@ namespace RenvoVel
             string[] filtro = { ":::" };
             string[] letras = parameters.Split(filtro, StringSplitOptions.RemoveEmptyEntries);
 
-            string p1 = letras.Length > 1 ? QuoteArgument(letras[1]) : string.Empty;
+            string arguments = letras.Length > 1 ? QuoteArgument(letras[1]) : string.Empty;
 
             for (int i = 2; i < letras.Length; i++ )
-                p1 = p1 + " " + QuoteArgument(letras[i]);
+                arguments = arguments + " " + QuoteArgument(letras[i]);
 
-            Process.Start(new ProcessStartInfo(letras[0], p1) { UseShellExecute = false, RedirectStandardInput = false, RedirectStandardOutput = false, CreateNoWindow = true });
+            Process.Start(new ProcessStartInfo(letras[0], arguments) { UseShellExecute = false, RedirectStandardInput = false, RedirectStandardOutput = false, CreateNoWindow = true });
 
         }
 

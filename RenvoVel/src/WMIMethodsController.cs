@@ -27,7 +27,7 @@ namespace RenvoVel
                     dicVolumes.Add("BootVolume", Util.GetValue(mngObj["BootVolume"]));
                     dicVolumes.Add("DeviceID", Util.GetValue(mngObj["DeviceID"]));
                     dicVolumes.Add("DriveType", Util.GetValue(mngObj["DriveType"]));
-                    dicVolumes.Add("FileSystem", Util.GetValue(Util.GetValue(mngObj["FileSystem"])));
+                    dicVolumes.Add("FileSystem", Util.GetValue(mngObj["FileSystem"]));
                     dicVolumes.Add("FreeSpace", Util.GetValue(mngObj["FreeSpace"]));
                     dicVolumes.Add("Capacity", Util.GetValue(mngObj["Capacity"]));
                     dicVolumes.Add("Label", Util.GetValue(mngObj["Label"]));
@@ -36,14 +36,14 @@ namespace RenvoVel
 
                     // DeviceID is the volume GUID path, which DefragAnalyzer uses as the WMI
                     // object key.
-                    string DeviceID = Util.GetValue(mngObj["DeviceID"]).ToString();
+                    string DeviceID = Util.GetValue(mngObj["DeviceID"]);
                     if (DeviceID != string.Empty)
                     {
                         // Always has an entry at index 0; on WMI failure that entry holds only
                         // "ERRO", which ends the listing as any other WMI failure does.
-                        Dictionary<string, string> fooData = DefragAnalyzer(DeviceID)[0];
+                        Dictionary<string, string> analysis = DefragAnalyzer(DeviceID)[0];
                         string erro;
-                        if (fooData.TryGetValue("ERRO", out erro))
+                        if (analysis.TryGetValue("ERRO", out erro))
                         {
                             dicVolumes.Add("ERRO", erro);
                             lstVolumes.Add(dicVolumes);
@@ -52,7 +52,7 @@ namespace RenvoVel
 
                         // Only volumes with an exact "False" are kept; any other string, including
                         // an empty value, drops the volume.
-                        if (fooData["DefragRecommended"] == "False")
+                        if (analysis["DefragRecommended"] == "False")
                         {
                             lstVolumes.Add(dicVolumes);
                         }
