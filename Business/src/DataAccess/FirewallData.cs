@@ -10,18 +10,11 @@ namespace Business.DataAccess
     {
         public bool FireWallEnabled()
         {
-            try
-            {
-                // The variable is named "domain" but reads StandardProfile; both it and
-                // PublicProfile must be "1" for the result to be true.
-                bool domainProfile = GetRegistry(@"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\StandardProfile", "EnableFirewall") == "1";
-                bool publicProfile = GetRegistry(@"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\PublicProfile", "EnableFirewall") == "1";
-                return publicProfile && domainProfile;
-            }
-            catch (Exception err)
-            {
-                throw err;
-            }
+            // The variable is named "domain" but reads StandardProfile; both it and
+            // PublicProfile must be "1" for the result to be true.
+            bool domainProfile = GetRegistry(@"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\StandardProfile", "EnableFirewall") == "1";
+            bool publicProfile = GetRegistry(@"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\PublicProfile", "EnableFirewall") == "1";
+            return publicProfile && domainProfile;
         }
 
         private INetFwMgr GetFirewallManager(string CLSID)
