@@ -10,11 +10,10 @@ namespace Business.DataAccess
     {
         public bool FireWallEnabled()
         {
-            // The variable is named "domain" but reads StandardProfile; both it and
-            // PublicProfile must be "1" for the result to be true.
-            bool domainProfile = GetRegistry(@"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\StandardProfile", "EnableFirewall") == "1";
+            // Both StandardProfile and PublicProfile must be "1" for the result to be true.
+            bool standardProfile = GetRegistry(@"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\StandardProfile", "EnableFirewall") == "1";
             bool publicProfile = GetRegistry(@"SYSTEM\CurrentControlSet\services\SharedAccess\Parameters\FirewallPolicy\PublicProfile", "EnableFirewall") == "1";
-            return publicProfile && domainProfile;
+            return publicProfile && standardProfile;
         }
 
         private INetFwMgr GetFirewallManager(string CLSID)
