@@ -37,7 +37,7 @@ namespace Business.DataAccess
             var newCultureInfo = new CultureInfo("en-US") ;
             var taskInformation = Task.GetTaskInformation(@"\Microsoft\Windows\WindowsBackup", "AutomaticBackup");
             // The first task entry is the enabled state, compared as lowercase "true".
-            var taskStateanbled = (taskInformation.ElementAt(0).Value).ToString();
+            var taskStateanbled = taskInformation.ElementAt(0).Value;
             string firstBackup = IsFirstWindowsBackup();
 
             if (taskStateanbled.ToLower() == true.ToString().ToLower()) windowsInfo.winStatus = true.ToString().ToLower();
@@ -67,7 +67,7 @@ namespace Business.DataAccess
             // The task is read a second time; the third entry is its next run time.
             taskInformation = Task.GetTaskInformation(@"\Microsoft\Windows\WindowsBackup", "AutomaticBackup");
             if (windowsInfo.winStatus == true.ToString().ToLower())
-                windowsInfo.winNextBackup = ((taskInformation.ElementAt(2).Value).ToString()).Replace("-", "/");
+                windowsInfo.winNextBackup = taskInformation.ElementAt(2).Value.Replace("-", "/");
 
             return windowsInfo;
         }
@@ -220,7 +220,7 @@ namespace Business.DataAccess
                 // the marker is absent or at position 0 the current time is kept.
                 if (pos1 > 0)
                 {
-                    cmTime = Convert.ToDateTime(lastUpdate.Substring(pos1 + 5, 19).ToString(), newCultureInfo);
+                    cmTime = Convert.ToDateTime(lastUpdate.Substring(pos1 + 5, 19), newCultureInfo);
                 }
 
                 //Verifying if the RnR has daily, weekly or monthly backup scheduled
@@ -242,7 +242,7 @@ namespace Business.DataAccess
                     // Takes a single character after "day=" as the weekday number, matched against
                     // DayOfWeek where Sunday is 0.
                     string dayWeek = lastUpdate.Substring(lastUpdate.IndexOf("day=") + 4, 1);
-                    while (cm1 < DateTime.Now || (int)cm1.DayOfWeek != Convert.ToInt16(dayWeek.ToString()))
+                    while (cm1 < DateTime.Now || (int)cm1.DayOfWeek != Convert.ToInt16(dayWeek))
                     {
                         cm1 = cm1.AddDays(1.0);
                     }
@@ -263,7 +263,7 @@ namespace Business.DataAccess
 
                     // Walks forward day by day until both in the future and on the wanted day of
                     // month.
-                    while (cm1 < DateTime.Now || cm1.Day != Convert.ToInt16(monthDay.ToString()))
+                    while (cm1 < DateTime.Now || cm1.Day != Convert.ToInt16(monthDay))
                     {
                         cm1 = cm1.AddDays(1.0);
                     }
@@ -276,7 +276,7 @@ namespace Business.DataAccess
                 // backup. The value is converted before this null check.
                 if (TaskInformation.ElementAt(2).Value != null && nfTime.Year > 1950)
                 {
-                    windowsInfo.rnrNextBackup = (TaskInformation.ElementAt(2).Value).ToString().Replace("-", "/");
+                    windowsInfo.rnrNextBackup = TaskInformation.ElementAt(2).Value.Replace("-", "/");
                 }
                 else
                 {

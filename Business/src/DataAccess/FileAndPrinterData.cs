@@ -18,7 +18,7 @@ namespace Business.DataAccess
             // excluded by name.
             const string QueryPattern = "SELECT * FROM Win32_Share WHERE Type = 0 and Name <> 'Print$'";
 
-            var fileWmiQuery = new ManagementObjectSearcher(@"root\CIMV2", QueryPattern.ToString());
+            var fileWmiQuery = new ManagementObjectSearcher(@"root\CIMV2", QueryPattern);
 
             foreach (ManagementObject share in fileWmiQuery.Get())
             {
@@ -39,7 +39,7 @@ namespace Business.DataAccess
 
             const string QueryPattern = "SELECT * FROM Win32_Share WHERE Type = 1";
 
-            var fileWmiQuery = new ManagementObjectSearcher(@"root\CIMV2", QueryPattern.ToString());
+            var fileWmiQuery = new ManagementObjectSearcher(@"root\CIMV2", QueryPattern);
 
             foreach (ManagementObject share in fileWmiQuery.Get())
             {

@@ -35,7 +35,7 @@ namespace Business.DataAccess
                 // A limit of two parts keeps any further colons inside the value, and those are
                 // then stripped. A matching line must carry a numeric value, or Convert.ToInt64
                 // throws.
-                string[] lineArray = s.ToString().Split(charSeparators, 2);
+                string[] lineArray = s.Split(charSeparators, 2);
                 if (lineArray[0].Replace("\r", "").Length > 0)
                     if (lineArray[0] == "MaxMemoryCapacity")
                         return (Convert.ToInt64(lineArray[1].Replace("\r", "").Replace(":", "")) * 1024L);
