@@ -201,7 +201,7 @@ namespace Business.DataAccess
                 if (windowsInfo.rnrCanceled == string.Empty)
                 {
                     // i is never changed here, so this always yields "0".
-                    windowsInfo.rnrCanceled = ((int)i / 2).ToString();
+                    windowsInfo.rnrCanceled = (i / 2).ToString();
                 }
 
                 if (instalPath == string.Empty)

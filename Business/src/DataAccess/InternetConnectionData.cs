@@ -139,7 +139,7 @@ namespace Business.DataAccess
                     // Only the first signed driver returned for the device is used.
                     foreach (ManagementObject driver in signedDrivers)
                     {
-                        mo = (ManagementObject)driver;
+                        mo = driver;
                         objInternetConnection.DriverProvider = Util.GetValue(mo["DriverProviderName"]);
                         objInternetConnection.DriverVersion = Util.GetValue(mo["DriverVersion"]);
                         break;

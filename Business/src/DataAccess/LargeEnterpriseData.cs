@@ -108,20 +108,20 @@ namespace Business.DataAccess {
             bool? tem = ReadRegValues(Registry.LocalMachine, path + "Policies\\Evritra\\Evritra Solution Center\\", flagName);
             if (tem != null) {
                 isPolicy = true;
-                return (bool)tem;
+                return tem;
             }
 
             // Read in HCU GPO
             tem = ReadRegValues(Registry.CurrentUser, path + "Policies\\Evritra\\Evritra Solution Center\\", flagName);
             if (tem != null) {
                 isPolicy = true;
-                return (bool)tem;
+                return tem;
             }
 
             // Read in HKLM
             tem = ReadRegValues(Registry.LocalMachine, path + "Evritra\\Evritra Solution Center\\", flagName);
             if (tem != null)
-                return (bool)tem;
+                return tem;
 
             // Read in HCU
             return ReadRegValues(Registry.CurrentUser, path + "Evritra\\Evritra Solution Center\\", flagName);
