@@ -101,8 +101,7 @@ namespace Business.DataAccess
             char[] separators = new char[] { '\n', '\r' };
             // Splitting on both characters turns each "\r\n" into an empty entry, so "a\r\nb"
             // gives ["a", "", "b"]. Callers must skip the empty entries.
-            string[] cmdLines = data.Split(separators);
-            return cmdLines;
+            return data.Split(separators);
         }
 
         private IEnumerable<PhysicalMemoryArrayInfo> PopulatePhysicalMemoryArrayListFromWMIQuery(ManagementObjectSearcher searcher)

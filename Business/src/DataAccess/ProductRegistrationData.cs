@@ -68,7 +68,6 @@ namespace Business.DataAccess
         private WebResponse GetOnlineRegisterResponse(string serialNumber)
         {
             string url = "";
-            WebResponse response;
             WebRequest request = null;
 
             url = GetWebAdress();
@@ -76,9 +75,8 @@ namespace Business.DataAccess
             request = WebRequest.Create(string.Format(url, serialNumber));
             // The timeout is in milliseconds, which gives 30 seconds before GetResponse throws.
             request.Timeout = 30000;
-            response = request.GetResponse();
 
-            return response;
+            return request.GetResponse();
         }
 
         /// <summary>
@@ -95,8 +93,7 @@ namespace Business.DataAccess
             int Desc;
             // Only the return value is used. The connection flags in Desc are discarded, and the
             // reserved argument has to be 0.
-            bool xReturn = InternetGetConnectedState(out Desc, 0);
-            return xReturn;
+            return InternetGetConnectedState(out Desc, 0);
         }
 
         public bool MetroAppInstaled()
@@ -125,19 +122,16 @@ namespace Business.DataAccess
 
         private string GetWebAdress()
         {
-            string url;
             try
             {
                 SettingsData settings = new SettingsData();
                 // The setting is expected to contain a {0} placeholder for the serial number. If
                 // reading it fails, an empty address is returned instead.
-                url = settings.GetSettingsValue("ProductRegistrationServerAdress");
-                return url;
+                return settings.GetSettingsValue("ProductRegistrationServerAdress");
             }
             catch (Exception)
             {
-                url = "";
-                return url;
+                return "";
             }
         }
     }
