@@ -149,18 +149,18 @@ namespace Business.DataAccess
         {
             // The doubled braces are string.Format escapes and come out as the single braces that
             // WQL ASSOCIATORS OF syntax needs.
-            string strQuery2 = @"ASSOCIATORS OF {{Win32_DiskDrive.DeviceID='{0}'}} WHERE AssocClass = Win32_DiskDriveToDiskPartition";
-            ObjectQuery objectQuery2 = new ObjectQuery(string.Format(strQuery2, diskId));
-            return new ManagementObjectSearcher(objectQuery2);
+            string strQuery = @"ASSOCIATORS OF {{Win32_DiskDrive.DeviceID='{0}'}} WHERE AssocClass = Win32_DiskDriveToDiskPartition";
+            ObjectQuery objectQuery = new ObjectQuery(string.Format(strQuery, diskId));
+            return new ManagementObjectSearcher(objectQuery);
         }
 
         private ManagementObjectSearcher QueryLogicalDisk(string partitionId)
         {
             // The partition DeviceID comes from the previous query and is inserted into the quotes
             // unchanged.
-            string strQuery2 = @"ASSOCIATORS OF {{Win32_DiskPartition.DeviceID='{0}'}} WHERE AssocClass = Win32_LogicalDiskToPartition";
-            ObjectQuery objectQuery2 = new ObjectQuery(string.Format(strQuery2, partitionId));
-            return new ManagementObjectSearcher(objectQuery2);
+            string strQuery = @"ASSOCIATORS OF {{Win32_DiskPartition.DeviceID='{0}'}} WHERE AssocClass = Win32_LogicalDiskToPartition";
+            ObjectQuery objectQuery = new ObjectQuery(string.Format(strQuery, partitionId));
+            return new ManagementObjectSearcher(objectQuery);
         }
 
         private ManagementObjectSearcher QuerySystemVolume()
