@@ -38,20 +38,20 @@ namespace Business.DataAccess
             var taskInformation = Task.GetTaskInformation(@"\Microsoft\Windows\WindowsBackup", "AutomaticBackup");
             // The first task entry is the enabled state, compared as lowercase "true".
             var taskStateanbled = taskInformation.ElementAt(0).Value;
-            string firstBackup = IsFirstWindowsBackup();
+            string lastSuccess = GetLastSuccessfulWindowsBackup();
 
             if (taskStateanbled.ToLower() == true.ToString().ToLower()) windowsInfo.winStatus = true.ToString().ToLower();
 
             // The last backup is only set when the registry holds a LastSuccess value; then the
             // later of the task's last run and that registry time is shown.
-            if (!string.IsNullOrEmpty(firstBackup))
+            if (!string.IsNullOrEmpty(lastSuccess))
             {
                 // Task times are parsed as "MM/dd/yyyy HH:mm:ss" in en-US; a different format
                 // throws FormatException.
                 DateTime taskLastBackup = DateTime.ParseExact(taskInformation.ElementAt(1).Value, "MM/dd/yyyy HH:mm:ss", newCultureInfo.DateTimeFormat);
                 // The registry value comes back already formatted by Util.GetFormattedDate in local
                 // time, as the task time is.
-                DateTime registryLastBackup = DateTime.ParseExact(firstBackup, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
+                DateTime registryLastBackup = DateTime.ParseExact(lastSuccess, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
                 if (taskLastBackup > registryLastBackup)
                 {
@@ -632,7 +632,7 @@ namespace Business.DataAccess
             else return false;
         }
 
-        private string IsFirstWindowsBackup()
+        private string GetLastSuccessfulWindowsBackup()
         {
             try
             {
