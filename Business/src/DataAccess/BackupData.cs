@@ -81,7 +81,7 @@ namespace Business.DataAccess
             var listTablesIni = new List<Dictionary<string, string>>();
             int i = 0;
             var newCultureInfo = new CultureInfo("en-US"); //Create a CultureInfo class for using correct date format
-            EvritraBackupInfo windowsInfo = new EvritraBackupInfo();
+            EvritraBackupInfo backupInfo = new EvritraBackupInfo();
             Dictionary<string, string> TaskInformation;
 
             #region Get Rescue and Recovery Informations and put in a EvritraBackupInfo object
@@ -106,27 +106,27 @@ namespace Business.DataAccess
                     pathInstall = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
                 }
 
-                windowsInfo.oneKeyPath = pathInstall;
+                backupInfo.oneKeyPath = pathInstall;
                 // No OneKey path means neither tool is present, so all fields are set empty.
-                if (windowsInfo.oneKeyPath.Length == 0)
+                if (backupInfo.oneKeyPath.Length == 0)
                 {
-                    this.SetEmptyLenovoBackupInfo(windowsInfo);
+                    this.SetEmptyLenovoBackupInfo(backupInfo);
                 }
                 else
                 {
-                    this.SetLenovoBackupInfoFromRegistry(newCultureInfo, windowsInfo);
+                    this.SetLenovoBackupInfoFromRegistry(newCultureInfo, backupInfo);
                 }
 
-                return windowsInfo;
+                return backupInfo;
             }
             else
             {
                 //If we get here it's because Rescue and Recovery is instaled
-                windowsInfo.rnrInstaled = true.ToString().ToLower();
+                backupInfo.rnrInstaled = true.ToString().ToLower();
             }
 
             //Save Onekey information
-            windowsInfo.oneKeyPath = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
+            backupInfo.oneKeyPath = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
 
             // Get some values from registry keys
             string instalPath = string.Empty;
@@ -148,12 +148,12 @@ namespace Business.DataAccess
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
             {
                 //Registry Key regRegValues may not exist, because its not commonly created in the registry.
-                windowsInfo.rnrCanceled = string.Empty;
+                backupInfo.rnrCanceled = string.Empty;
             }
             else
             {
                 RegistryKey regRegValues = RegistryClass.GetRegistry(regKeyBackup);
-                windowsInfo.rnrCanceled = regRegValues.GetValue("BackupsCanceled") == null ? "0" : regRegValues.GetValue("BackupsCanceled").ToString();
+                backupInfo.rnrCanceled = regRegValues.GetValue("BackupsCanceled") == null ? "0" : regRegValues.GetValue("BackupsCanceled").ToString();
             }
 
             // Get backup location in Windows Registry and send what we find to the function SetRnRBackupLocation
@@ -164,11 +164,11 @@ namespace Business.DataAccess
             }
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
             {
-                windowsInfo.rnrBackupLocation = string.Empty;
+                backupInfo.rnrBackupLocation = string.Empty;
             }
             else
             {
-                this.SetRnRBackupLocation(windowsInfo, regKeyBackup);
+                this.SetRnRBackupLocation(backupInfo, regKeyBackup);
             }
 
             string lastRunning = "";
@@ -186,22 +186,22 @@ namespace Business.DataAccess
             // field, including oneKeyPath, and returns at once.
             if (dirInfo == null || dirInfo.Exists == false)
             {
-                windowsInfo = new EvritraBackupInfo();
-                this.SetEmptyLenovoBackupInfo(windowsInfo);
+                backupInfo = new EvritraBackupInfo();
+                this.SetEmptyLenovoBackupInfo(backupInfo);
 
-                return windowsInfo;
+                return backupInfo;
             }
 
-            windowsInfo.rnrApp = instalPath;
+            backupInfo.rnrApp = instalPath;
             if (File.Exists(@"C:\swshare\rr.log"))
             {
                 ReadLogFileAndSetStrings(ref lastBackup, ref lastUpdate, ref lastRunning, ref lastApp, ref bkpCancelled, ref oldLastBackup, ref strPosition, ref lastBackupLocation);
 
 
-                if (windowsInfo.rnrCanceled == string.Empty)
+                if (backupInfo.rnrCanceled == string.Empty)
                 {
                     // i is never changed here, so this always yields "0".
-                    windowsInfo.rnrCanceled = (i / 2).ToString();
+                    backupInfo.rnrCanceled = (i / 2).ToString();
                 }
 
                 if (instalPath == string.Empty)
@@ -212,7 +212,7 @@ namespace Business.DataAccess
                     // is taken from lastApp, not lastRunning.
                     instalPath = lastApp.Substring(pos + 25, strPosition - (pos + 25));
                 }
-                windowsInfo.rnrStatus = ((lastRunning.IndexOf("disable") < 0)).ToString().ToLower();
+                backupInfo.rnrStatus = ((lastRunning.IndexOf("disable") < 0)).ToString().ToLower();
 
                 int pos1 = lastUpdate.IndexOf("time=");
                 DateTime cmTime = DateTime.Now;
@@ -276,11 +276,11 @@ namespace Business.DataAccess
                 // backup. The value is converted before this null check.
                 if (TaskInformation.ElementAt(2).Value != null && nfTime.Year > 1950)
                 {
-                    windowsInfo.rnrNextBackup = TaskInformation.ElementAt(2).Value.Replace("-", "/");
+                    backupInfo.rnrNextBackup = TaskInformation.ElementAt(2).Value.Replace("-", "/");
                 }
                 else
                 {
-                    windowsInfo.rnrNextBackup = string.Empty;
+                    backupInfo.rnrNextBackup = string.Empty;
                 }
 
                 //Verifying last backup
@@ -296,7 +296,7 @@ namespace Business.DataAccess
                 }
                 if (RegistryClass.GetRegistry(regKeyBackup) == null)
                 {
-                    windowsInfo.rnrLastBackup = string.Empty;
+                    backupInfo.rnrLastBackup = string.Empty;
                 }
                 else
                 {
@@ -348,24 +348,24 @@ namespace Business.DataAccess
                     // nothing was found, gives an empty last backup.
                     if (cmlastBckp1 <= DateTime.Today.AddDays(-18250))
                     {
-                        windowsInfo.rnrLastBackup = string.Empty;
+                        backupInfo.rnrLastBackup = string.Empty;
                     }
                     else
                     {
 
-                        windowsInfo.rnrLastBackup = Util.GetFormattedDate(cmlastBckp1).Replace(".", "/");
+                        backupInfo.rnrLastBackup = Util.GetFormattedDate(cmlastBckp1).Replace(".", "/");
                     }
                 }
             }
             else
             {
-                windowsInfo.rnrStatus = false.ToString().ToLower();
-                windowsInfo.rnrBackupLocation = string.Empty;
-                windowsInfo.rnrNextBackup = string.Empty;
+                backupInfo.rnrStatus = false.ToString().ToLower();
+                backupInfo.rnrBackupLocation = string.Empty;
+                backupInfo.rnrNextBackup = string.Empty;
             }
 
 
-            return windowsInfo;
+            return backupInfo;
 
             #endregion
         }
