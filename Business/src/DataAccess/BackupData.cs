@@ -214,27 +214,27 @@ namespace Business.DataAccess
                 }
                 backupInfo.rnrStatus = ((lastRunning.IndexOf("disable") < 0)).ToString().ToLower();
 
-                int pos1 = lastUpdate.IndexOf("time=");
+                int posTime = lastUpdate.IndexOf("time=");
                 DateTime cmTime = DateTime.Now;
                 // Reads the 19 characters after "time=", an "MM/dd/yyyy HH:mm:ss"-length stamp; if
                 // the marker is absent or at position 0 the current time is kept.
-                if (pos1 > 0)
+                if (posTime > 0)
                 {
-                    cmTime = Convert.ToDateTime(lastUpdate.Substring(pos1 + 5, 19), newCultureInfo);
+                    cmTime = Convert.ToDateTime(lastUpdate.Substring(posTime + 5, 19), newCultureInfo);
                 }
 
                 //Verifying if the RnR has daily, weekly or monthly backup scheduled
-                DateTime cm1 = DateTime.Now;
+                DateTime nextRun = DateTime.Now;
                 // Moves today's date to the time of day taken from the task update line, keeping
                 // today's date as the starting point for the search below.
-                cm1 = cm1.AddHours(cmTime.Hour - cm1.Hour).AddMinutes(cmTime.Minute - cm1.Minute).AddSeconds(cmTime.Second - cm1.Second);
+                nextRun = nextRun.AddHours(cmTime.Hour - nextRun.Hour).AddMinutes(cmTime.Minute - nextRun.Minute).AddSeconds(cmTime.Second - nextRun.Second);
                 if (lastUpdate.IndexOf("triggertype=daily") > 0)
                 {
                     // Steps one day at a time until the scheduled time is in the future, giving
                     // the next daily run.
-                    while (cm1 < DateTime.Now)
+                    while (nextRun < DateTime.Now)
                     {
-                        cm1 = cm1.AddDays(1.0);
+                        nextRun = nextRun.AddDays(1.0);
                     }
                 }
                 if (lastUpdate.IndexOf("triggertype=weekly") > 0)
@@ -242,9 +242,9 @@ namespace Business.DataAccess
                     // Takes a single character after "day=" as the weekday number, matched against
                     // DayOfWeek where Sunday is 0.
                     string dayWeek = lastUpdate.Substring(lastUpdate.IndexOf("day=") + 4, 1);
-                    while (cm1 < DateTime.Now || (int)cm1.DayOfWeek != Convert.ToInt16(dayWeek))
+                    while (nextRun < DateTime.Now || (int)nextRun.DayOfWeek != Convert.ToInt16(dayWeek))
                     {
-                        cm1 = cm1.AddDays(1.0);
+                        nextRun = nextRun.AddDays(1.0);
                     }
                 }
                 if (lastUpdate.IndexOf("triggertype=monthly") > 0)
@@ -263,9 +263,9 @@ namespace Business.DataAccess
 
                     // Walks forward day by day until both in the future and on the wanted day of
                     // month.
-                    while (cm1 < DateTime.Now || cm1.Day != Convert.ToInt16(monthDay))
+                    while (nextRun < DateTime.Now || nextRun.Day != Convert.ToInt16(monthDay))
                     {
-                        cm1 = cm1.AddDays(1.0);
+                        nextRun = nextRun.AddDays(1.0);
                     }
                 }
 
@@ -285,7 +285,7 @@ namespace Business.DataAccess
 
                 //Verifying last backup
                 DateTime cmlastBckp = DateTime.MinValue;
-                DateTime cmlastBckp1 = DateTime.MinValue;
+                DateTime backupDate = DateTime.MinValue;
 
                 // Get backups list in Windows Registry
 
@@ -320,22 +320,22 @@ namespace Business.DataAccess
                                         {
                                             // DisplayDate is read as day/month order; an
                                             // unparseable value counts as no backup.
-                                            cmlastBckp1 = Convert.ToDateTime(regValues.GetValue("DisplayDate"), new CultureInfo("en-GB"));
+                                            backupDate = Convert.ToDateTime(regValues.GetValue("DisplayDate"), new CultureInfo("en-GB"));
                                         }
                                         catch
                                         {
-                                            cmlastBckp1 = DateTime.MinValue;
+                                            backupDate = DateTime.MinValue;
                                         }
 
                                         // Keeps the latest date across Local, Optical, USB and
                                         // Network in both variables.
-                                        if (cmlastBckp > cmlastBckp1)
+                                        if (cmlastBckp > backupDate)
                                         {
-                                            cmlastBckp1 = cmlastBckp;
+                                            backupDate = cmlastBckp;
                                         }
                                         else
                                         {
-                                            cmlastBckp = cmlastBckp1;
+                                            cmlastBckp = backupDate;
                                         }
                                     }
                                 }
@@ -346,14 +346,14 @@ namespace Business.DataAccess
 
                     // 18250 days is about 50 years; a date that old, including MinValue when
                     // nothing was found, gives an empty last backup.
-                    if (cmlastBckp1 <= DateTime.Today.AddDays(-18250))
+                    if (backupDate <= DateTime.Today.AddDays(-18250))
                     {
                         backupInfo.rnrLastBackup = string.Empty;
                     }
                     else
                     {
 
-                        backupInfo.rnrLastBackup = Util.GetFormattedDate(cmlastBckp1).Replace(".", "/");
+                        backupInfo.rnrLastBackup = Util.GetFormattedDate(backupDate).Replace(".", "/");
                     }
                 }
             }
