@@ -57,13 +57,13 @@ namespace Business.DataAccess
         public FingerPrintSensorEnum GetSensor()
         {
             FingerPrintSensorEnum type = FingerPrintSensorEnum.No_Sensor;
-            string[] array = this.GetSubKeyNames();
+            string[] subKeyNames = this.GetSubKeyNames();
             // Validity is checked first, so Validity wins if both sensor kinds are present.
-            if (VALIDITY_SENSOR_PID_ARRAY.Intersect(array.ToList(), StringComparer.OrdinalIgnoreCase).Any())
+            if (VALIDITY_SENSOR_PID_ARRAY.Intersect(subKeyNames.ToList(), StringComparer.OrdinalIgnoreCase).Any())
             {
                 type = FingerPrintSensorEnum.Validity;
             }
-            else if (AUTHENTEC_SENSORS_PID_ARRAY.Intersect(array.ToList(), StringComparer.OrdinalIgnoreCase).Any())
+            else if (AUTHENTEC_SENSORS_PID_ARRAY.Intersect(subKeyNames.ToList(), StringComparer.OrdinalIgnoreCase).Any())
             {
                 type = FingerPrintSensorEnum.Authentec;
             }
