@@ -76,8 +76,8 @@ namespace Business.DataAccess
                 networkAdapterConfigurations = QueryNetworkAdapterConfiguration();
                 // Configurations are matched to the adapter by MAC address; the first IP-enabled
                 // match wins and ends the loop, so later matches are ignored.
-                foreach(var adapter in networkAdapterConfigurations){
-                     mo = (ManagementObject)adapter;
+                foreach(var configuration in networkAdapterConfigurations){
+                     mo = (ManagementObject)configuration;
                     try
                     {
                         ipEnabled = (bool)mo["ipEnabled"];
