@@ -211,7 +211,7 @@ namespace Business.DataAccess
         private List<BatteryInfo> LoadBatteryFromWMI(BatteryInfomation BInformation, BatteryInfo battery)
         {
             List<BatteryInfo> batteries = new List<BatteryInfo>();
-            BatteryInfo obj;
+            BatteryInfo batteryInfo;
 
             ManagementObjectSearcher battery_base = new ManagementObjectSearcher(@"root\CIMV2", "SELECT DeviceID, Name, EstimatedChargeRemaining FROM Win32_Battery");
 
@@ -219,66 +219,66 @@ namespace Business.DataAccess
 
             foreach (ManagementObject bat in battery_base.Get())
             {
-                obj = new BatteryInfo();
+                batteryInfo = new BatteryInfo();
                 index++;
-                obj.ID = Util.GetValue(bat["DeviceID"]);
+                batteryInfo.ID = Util.GetValue(bat["DeviceID"]);
 
-                obj.BarCodingNumber = "";
+                batteryInfo.BarCodingNumber = "";
                 // The main battery is judged from MAIN_BAT_BAD, the second from SECOND_BAT_BAD.
                 if (index == 1)
                 {
                     if (BInformation.BAT_FAILURE)
                     {
-                        obj.Condition = global::Entity.BatteryStatusEnum.RecommendedToReplace;
+                        batteryInfo.Condition = global::Entity.BatteryStatusEnum.RecommendedToReplace;
                     }
                     else if (BInformation.MAIN_BAT_BAD)
                     {
-                        obj.Condition = global::Entity.BatteryStatusEnum.Red;
+                        batteryInfo.Condition = global::Entity.BatteryStatusEnum.Red;
                     }
                     else
                     {
-                        obj.Condition = global::Entity.BatteryStatusEnum.Green;
+                        batteryInfo.Condition = global::Entity.BatteryStatusEnum.Green;
                     }
 
-                    obj.BatteryNo = "main";
+                    batteryInfo.BatteryNo = "main";
                 }
                 else
                 {
                     if (BInformation.BAT_FAILURE)
                     {
-                        obj.Condition = global::Entity.BatteryStatusEnum.RecommendedToReplace;
+                        batteryInfo.Condition = global::Entity.BatteryStatusEnum.RecommendedToReplace;
                     }
                     else if (BInformation.SECOND_BAT_BAD)
                     {
-                        obj.Condition = global::Entity.BatteryStatusEnum.Red;
+                        batteryInfo.Condition = global::Entity.BatteryStatusEnum.Red;
                     }
                     else
                     {
-                        obj.Condition = global::Entity.BatteryStatusEnum.Green;
+                        batteryInfo.Condition = global::Entity.BatteryStatusEnum.Green;
                     }
 
-                    obj.BatteryNo = "second";
+                    batteryInfo.BatteryNo = "second";
                 }
 
-                obj.DeviceName = Util.GetValue(bat["Name"]);
-                obj.AtualCharge = Util.GetValue(bat["EstimatedChargeRemaining"]) + " %";
-                obj.Capacity = "";
+                batteryInfo.DeviceName = Util.GetValue(bat["Name"]);
+                batteryInfo.AtualCharge = Util.GetValue(bat["EstimatedChargeRemaining"]) + " %";
+                batteryInfo.Capacity = "";
 
-                obj.SoftwarePath = battery.SoftwarePath;
-                obj.BatterySoftwareInstaled = battery.BatterySoftwareInstaled;
-                obj.ValidWarranty = "false";
-                obj.OriginalBattery = "false";
-                obj.IsEvritraBattery = (!BInformation.ILLEGAL_BAT).ToString().ToLower();
-                PopulateBatteryWarrantyFromCache(obj);
+                batteryInfo.SoftwarePath = battery.SoftwarePath;
+                batteryInfo.BatterySoftwareInstaled = battery.BatterySoftwareInstaled;
+                batteryInfo.ValidWarranty = "false";
+                batteryInfo.OriginalBattery = "false";
+                batteryInfo.IsEvritraBattery = (!BInformation.ILLEGAL_BAT).ToString().ToLower();
+                PopulateBatteryWarrantyFromCache(batteryInfo);
 
                 // This overrides the health condition set above, after the warranty fields are
                 // filled.
-                if (obj.IsEvritraBattery.Equals("false") &&
-                    obj.BatterySoftwareInstaled.ToLower().Equals("true"))
-                    obj.Condition = BatteryStatusEnum.NotEvritraEquipment;
+                if (batteryInfo.IsEvritraBattery.Equals("false") &&
+                    batteryInfo.BatterySoftwareInstaled.ToLower().Equals("true"))
+                    batteryInfo.Condition = BatteryStatusEnum.NotEvritraEquipment;
 
-                obj.RC = "0";
-                batteries.Add(obj);
+                batteryInfo.RC = "0";
+                batteries.Add(batteryInfo);
             }
 
             // If None Battery installed add a battery with this Status (ConnectedACAdapterEnum.None)
@@ -287,13 +287,13 @@ namespace Business.DataAccess
                 // check if BInfo registers belongs to any Battery Information
                 if (IsEmptyBatteryInformation(BInformation))
                 {
-                    obj = new BatteryInfo();
-                    obj.Condition = BatteryStatusEnum.ConnectedACAdapter;
+                    batteryInfo = new BatteryInfo();
+                    batteryInfo.Condition = BatteryStatusEnum.ConnectedACAdapter;
 
-                    obj.SoftwarePath = battery.SoftwarePath;
-                    obj.BatterySoftwareInstaled = battery.BatterySoftwareInstaled;
+                    batteryInfo.SoftwarePath = battery.SoftwarePath;
+                    batteryInfo.BatterySoftwareInstaled = battery.BatterySoftwareInstaled;
 
-                    batteries.Add(obj);
+                    batteries.Add(batteryInfo);
                 }
             }
 
