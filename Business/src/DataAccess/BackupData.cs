@@ -37,21 +37,21 @@ namespace Business.DataAccess
             var newCultureInfo = new CultureInfo("en-US") ;
             var taskInformation = Task.GetTaskInformation(@"\Microsoft\Windows\WindowsBackup", "AutomaticBackup");
             // The first task entry is the enabled state, compared as lowercase "true".
-            var taskStateanbled = (taskInformation.ElementAt(0).Value).ToString();
-            string firstBackup = IsFirstWindowsBackup();
+            var taskStateanbled = taskInformation.ElementAt(0).Value;
+            string lastSuccess = GetLastSuccessfulWindowsBackup();
 
             if (taskStateanbled.ToLower() == true.ToString().ToLower()) windowsInfo.winStatus = true.ToString().ToLower();
 
             // The last backup is only set when the registry holds a LastSuccess value; then the
             // later of the task's last run and that registry time is shown.
-            if (!string.IsNullOrEmpty(firstBackup))
+            if (!string.IsNullOrEmpty(lastSuccess))
             {
                 // Task times are parsed as "MM/dd/yyyy HH:mm:ss" in en-US; a different format
                 // throws FormatException.
                 DateTime taskLastBackup = DateTime.ParseExact(taskInformation.ElementAt(1).Value, "MM/dd/yyyy HH:mm:ss", newCultureInfo.DateTimeFormat);
                 // The registry value comes back already formatted by Util.GetFormattedDate in local
                 // time, as the task time is.
-                DateTime registryLastBackup = DateTime.ParseExact(firstBackup, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
+                DateTime registryLastBackup = DateTime.ParseExact(lastSuccess, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal);
 
                 if (taskLastBackup > registryLastBackup)
                 {
@@ -67,7 +67,7 @@ namespace Business.DataAccess
             // The task is read a second time; the third entry is its next run time.
             taskInformation = Task.GetTaskInformation(@"\Microsoft\Windows\WindowsBackup", "AutomaticBackup");
             if (windowsInfo.winStatus == true.ToString().ToLower())
-                windowsInfo.winNextBackup = ((taskInformation.ElementAt(2).Value).ToString()).Replace("-", "/");
+                windowsInfo.winNextBackup = taskInformation.ElementAt(2).Value.Replace("-", "/");
 
             return windowsInfo;
         }
@@ -81,7 +81,7 @@ namespace Business.DataAccess
             var listTablesIni = new List<Dictionary<string, string>>();
             int i = 0;
             var newCultureInfo = new CultureInfo("en-US"); //Create a CultureInfo class for using correct date format
-            EvritraBackupInfo windowsInfo = new EvritraBackupInfo();
+            EvritraBackupInfo backupInfo = new EvritraBackupInfo();
             Dictionary<string, string> TaskInformation;
 
             #region Get Rescue and Recovery Informations and put in a EvritraBackupInfo object
@@ -106,27 +106,27 @@ namespace Business.DataAccess
                     pathInstall = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
                 }
 
-                windowsInfo.oneKeyPath = pathInstall;
+                backupInfo.oneKeyPath = pathInstall;
                 // No OneKey path means neither tool is present, so all fields are set empty.
-                if (windowsInfo.oneKeyPath.Length == 0)
+                if (backupInfo.oneKeyPath.Length == 0)
                 {
-                    this.SetEmptyLenovoBackupInfo(windowsInfo);
+                    this.SetEmptyLenovoBackupInfo(backupInfo);
                 }
                 else
                 {
-                    this.SetLenovoBackupInfoFromRegistry(newCultureInfo, windowsInfo);
+                    this.SetLenovoBackupInfoFromRegistry(newCultureInfo, backupInfo);
                 }
 
-                return windowsInfo;
+                return backupInfo;
             }
             else
             {
                 //If we get here it's because Rescue and Recovery is instaled
-                windowsInfo.rnrInstaled = true.ToString().ToLower();
+                backupInfo.rnrInstaled = true.ToString().ToLower();
             }
 
             //Save Onekey information
-            windowsInfo.oneKeyPath = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
+            backupInfo.oneKeyPath = GetPathOneKey(@"SOFTWARE\Evritra\OneKey App\OneKey Recovery");
 
             // Get some values from registry keys
             string instalPath = string.Empty;
@@ -148,12 +148,12 @@ namespace Business.DataAccess
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
             {
                 //Registry Key regRegValues may not exist, because its not commonly created in the registry.
-                windowsInfo.rnrCanceled = string.Empty;
+                backupInfo.rnrCanceled = string.Empty;
             }
             else
             {
                 RegistryKey regRegValues = RegistryClass.GetRegistry(regKeyBackup);
-                windowsInfo.rnrCanceled = regRegValues.GetValue("BackupsCanceled") == null ? "0" : regRegValues.GetValue("BackupsCanceled").ToString();
+                backupInfo.rnrCanceled = regRegValues.GetValue("BackupsCanceled") == null ? "0" : regRegValues.GetValue("BackupsCanceled").ToString();
             }
 
             // Get backup location in Windows Registry and send what we find to the function SetRnRBackupLocation
@@ -164,11 +164,11 @@ namespace Business.DataAccess
             }
             if (RegistryClass.GetRegistry(regKeyBackup) == null)
             {
-                windowsInfo.rnrBackupLocation = string.Empty;
+                backupInfo.rnrBackupLocation = string.Empty;
             }
             else
             {
-                this.SetRnRBackupLocation(windowsInfo, regKeyBackup);
+                this.SetRnRBackupLocation(backupInfo, regKeyBackup);
             }
 
             string lastRunning = "";
@@ -186,22 +186,22 @@ namespace Business.DataAccess
             // field, including oneKeyPath, and returns at once.
             if (dirInfo == null || dirInfo.Exists == false)
             {
-                windowsInfo = new EvritraBackupInfo();
-                this.SetEmptyLenovoBackupInfo(windowsInfo);
+                backupInfo = new EvritraBackupInfo();
+                this.SetEmptyLenovoBackupInfo(backupInfo);
 
-                return windowsInfo;
+                return backupInfo;
             }
 
-            windowsInfo.rnrApp = instalPath;
+            backupInfo.rnrApp = instalPath;
             if (File.Exists(@"C:\swshare\rr.log"))
             {
                 ReadLogFileAndSetStrings(ref lastBackup, ref lastUpdate, ref lastRunning, ref lastApp, ref bkpCancelled, ref oldLastBackup, ref strPosition, ref lastBackupLocation);
 
 
-                if (windowsInfo.rnrCanceled == string.Empty)
+                if (backupInfo.rnrCanceled == string.Empty)
                 {
                     // i is never changed here, so this always yields "0".
-                    windowsInfo.rnrCanceled = ((int)i / 2).ToString();
+                    backupInfo.rnrCanceled = (i / 2).ToString();
                 }
 
                 if (instalPath == string.Empty)
@@ -212,29 +212,29 @@ namespace Business.DataAccess
                     // is taken from lastApp, not lastRunning.
                     instalPath = lastApp.Substring(pos + 25, strPosition - (pos + 25));
                 }
-                windowsInfo.rnrStatus = ((lastRunning.IndexOf("disable") < 0)).ToString().ToLower();
+                backupInfo.rnrStatus = ((lastRunning.IndexOf("disable") < 0)).ToString().ToLower();
 
-                int pos1 = lastUpdate.IndexOf("time=");
+                int posTime = lastUpdate.IndexOf("time=");
                 DateTime cmTime = DateTime.Now;
                 // Reads the 19 characters after "time=", an "MM/dd/yyyy HH:mm:ss"-length stamp; if
                 // the marker is absent or at position 0 the current time is kept.
-                if (pos1 > 0)
+                if (posTime > 0)
                 {
-                    cmTime = Convert.ToDateTime(lastUpdate.Substring(pos1 + 5, 19).ToString(), newCultureInfo);
+                    cmTime = Convert.ToDateTime(lastUpdate.Substring(posTime + 5, 19), newCultureInfo);
                 }
 
                 //Verifying if the RnR has daily, weekly or monthly backup scheduled
-                DateTime cm1 = DateTime.Now;
+                DateTime nextRun = DateTime.Now;
                 // Moves today's date to the time of day taken from the task update line, keeping
                 // today's date as the starting point for the search below.
-                cm1 = cm1.AddHours(cmTime.Hour - cm1.Hour).AddMinutes(cmTime.Minute - cm1.Minute).AddSeconds(cmTime.Second - cm1.Second);
+                nextRun = nextRun.AddHours(cmTime.Hour - nextRun.Hour).AddMinutes(cmTime.Minute - nextRun.Minute).AddSeconds(cmTime.Second - nextRun.Second);
                 if (lastUpdate.IndexOf("triggertype=daily") > 0)
                 {
                     // Steps one day at a time until the scheduled time is in the future, giving
                     // the next daily run.
-                    while (cm1 < DateTime.Now)
+                    while (nextRun < DateTime.Now)
                     {
-                        cm1 = cm1.AddDays(1.0);
+                        nextRun = nextRun.AddDays(1.0);
                     }
                 }
                 if (lastUpdate.IndexOf("triggertype=weekly") > 0)
@@ -242,9 +242,9 @@ namespace Business.DataAccess
                     // Takes a single character after "day=" as the weekday number, matched against
                     // DayOfWeek where Sunday is 0.
                     string dayWeek = lastUpdate.Substring(lastUpdate.IndexOf("day=") + 4, 1);
-                    while (cm1 < DateTime.Now || (int)cm1.DayOfWeek != Convert.ToInt16(dayWeek.ToString()))
+                    while (nextRun < DateTime.Now || (int)nextRun.DayOfWeek != Convert.ToInt16(dayWeek))
                     {
-                        cm1 = cm1.AddDays(1.0);
+                        nextRun = nextRun.AddDays(1.0);
                     }
                 }
                 if (lastUpdate.IndexOf("triggertype=monthly") > 0)
@@ -263,9 +263,9 @@ namespace Business.DataAccess
 
                     // Walks forward day by day until both in the future and on the wanted day of
                     // month.
-                    while (cm1 < DateTime.Now || cm1.Day != Convert.ToInt16(monthDay.ToString()))
+                    while (nextRun < DateTime.Now || nextRun.Day != Convert.ToInt16(monthDay))
                     {
-                        cm1 = cm1.AddDays(1.0);
+                        nextRun = nextRun.AddDays(1.0);
                     }
                 }
 
@@ -276,16 +276,16 @@ namespace Business.DataAccess
                 // backup. The value is converted before this null check.
                 if (TaskInformation.ElementAt(2).Value != null && nfTime.Year > 1950)
                 {
-                    windowsInfo.rnrNextBackup = (TaskInformation.ElementAt(2).Value).ToString().Replace("-", "/");
+                    backupInfo.rnrNextBackup = TaskInformation.ElementAt(2).Value.Replace("-", "/");
                 }
                 else
                 {
-                    windowsInfo.rnrNextBackup = string.Empty;
+                    backupInfo.rnrNextBackup = string.Empty;
                 }
 
                 //Verifying last backup
                 DateTime cmlastBckp = DateTime.MinValue;
-                DateTime cmlastBckp1 = DateTime.MinValue;
+                DateTime backupDate = DateTime.MinValue;
 
                 // Get backups list in Windows Registry
 
@@ -296,7 +296,7 @@ namespace Business.DataAccess
                 }
                 if (RegistryClass.GetRegistry(regKeyBackup) == null)
                 {
-                    windowsInfo.rnrLastBackup = string.Empty;
+                    backupInfo.rnrLastBackup = string.Empty;
                 }
                 else
                 {
@@ -320,22 +320,22 @@ namespace Business.DataAccess
                                         {
                                             // DisplayDate is read as day/month order; an
                                             // unparseable value counts as no backup.
-                                            cmlastBckp1 = Convert.ToDateTime(regValues.GetValue("DisplayDate"), new CultureInfo("en-GB"));
+                                            backupDate = Convert.ToDateTime(regValues.GetValue("DisplayDate"), new CultureInfo("en-GB"));
                                         }
                                         catch
                                         {
-                                            cmlastBckp1 = DateTime.MinValue;
+                                            backupDate = DateTime.MinValue;
                                         }
 
                                         // Keeps the latest date across Local, Optical, USB and
                                         // Network in both variables.
-                                        if (cmlastBckp > cmlastBckp1)
+                                        if (cmlastBckp > backupDate)
                                         {
-                                            cmlastBckp1 = cmlastBckp;
+                                            backupDate = cmlastBckp;
                                         }
                                         else
                                         {
-                                            cmlastBckp = cmlastBckp1;
+                                            cmlastBckp = backupDate;
                                         }
                                     }
                                 }
@@ -346,26 +346,26 @@ namespace Business.DataAccess
 
                     // 18250 days is about 50 years; a date that old, including MinValue when
                     // nothing was found, gives an empty last backup.
-                    if (cmlastBckp1 <= DateTime.Today.AddDays(-18250))
+                    if (backupDate <= DateTime.Today.AddDays(-18250))
                     {
-                        windowsInfo.rnrLastBackup = string.Empty;
+                        backupInfo.rnrLastBackup = string.Empty;
                     }
                     else
                     {
 
-                        windowsInfo.rnrLastBackup = Util.GetFormattedDate(cmlastBckp1).Replace(".", "/");
+                        backupInfo.rnrLastBackup = Util.GetFormattedDate(backupDate).Replace(".", "/");
                     }
                 }
             }
             else
             {
-                windowsInfo.rnrStatus = false.ToString().ToLower();
-                windowsInfo.rnrBackupLocation = string.Empty;
-                windowsInfo.rnrNextBackup = string.Empty;
+                backupInfo.rnrStatus = false.ToString().ToLower();
+                backupInfo.rnrBackupLocation = string.Empty;
+                backupInfo.rnrNextBackup = string.Empty;
             }
 
 
-            return windowsInfo;
+            return backupInfo;
 
             #endregion
         }
@@ -632,7 +632,7 @@ namespace Business.DataAccess
             else return false;
         }
 
-        private string IsFirstWindowsBackup()
+        private string GetLastSuccessfulWindowsBackup()
         {
             try
             {
