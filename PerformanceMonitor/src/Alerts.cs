@@ -87,7 +87,7 @@ namespace PerformanceMonitor {
             Item.Add("ERRO", ex.Message);
             retorno.Add(Item);
             return retorno;
-         } finally { }
+         }
       }
 
       /// <summary>
@@ -120,7 +120,7 @@ namespace PerformanceMonitor {
             Item.Add("ERRO", ex.Message);
             retorno.Add(Item);
             return retorno;
-         } finally { }
+         }
       }
 
       /// <summary>
@@ -148,7 +148,7 @@ namespace PerformanceMonitor {
             return true;
          } catch (Exception) {
             return false;
-         } finally { }
+         }
       }
 
       /// <summary>
