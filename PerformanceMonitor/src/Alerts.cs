@@ -58,7 +58,7 @@ namespace PerformanceMonitor {
             // or "}" throws a FormatException that ends up under "ERRO".
             performanceAlert.AlertThresholds = new string[] { string.Format(ItemCondicao) };
             // The alert names its own set as the one to trigger when the threshold is crossed.
-            performanceAlert.TriggerDataCollectorSet = performanceAlert.name.ToString();
+            performanceAlert.TriggerDataCollectorSet = performanceAlert.name;
             performanceAlert.SampleInterval          = SampleInterval;
 
             dcs.SubdirectoryFormatPattern = @"yyyyMMdd\-NNNNNN";

@@ -78,7 +78,7 @@ namespace PerformanceMonitor
 
                // Every property is added, as Properties[0] to Properties[Count - 1].
                for (int i = 1; i <= eventInstance.Properties.Count; i++)
-                  Item.Add("Properties[" + (i-1).ToString()+"]", eventInstance.Properties[i-1].Value.ToString().ToString());
+                  Item.Add("Properties[" + (i-1).ToString()+"]", eventInstance.Properties[i-1].Value.ToString());
 
                Item.Add("Publisher", eventInstance.ProviderName.ToString());
                Item.Add("Decription", (eventInstance.FormatDescription()).ToString());
