@@ -51,7 +51,6 @@ namespace PerformanceMonitor {
 
             dcs.DisplayName = performanceAlert.name;
             dcs.Description = performanceAlert.name;
-            performanceAlert.name = performanceAlert.name;
             dcs.DataCollectors.Add(performanceAlert);
 
             // string.Format with no arguments still parses braces, so a condition containing "{"
