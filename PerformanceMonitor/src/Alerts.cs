@@ -131,7 +131,7 @@ namespace PerformanceMonitor {
             Dictionary<string, string> eventoString = new Dictionary<string, string>();
             eventoString.Add("Properties[0]: {0}", NameAlert);
 
-            var Item = EventAlert.GetEventAlert(@"Microsoft-Windows-Diagnosis-Pla/Operational", @"*[System/EventID=1003 and UserData/DataCollectorSetStart/Name='"+NameAlert+"']");
+            var Item = EventAlert.GetEventAlert(EventAlert.EventViewerPath, @"*[System/EventID=1003 and UserData/DataCollectorSetStart/Name='"+NameAlert+"']");
 
             // The newest event's "Process ID"; an empty result or an ERRO row throws and returns
             // false.
