@@ -131,11 +131,11 @@ namespace PerformanceMonitor {
             Dictionary<string, string> eventoString = new Dictionary<string, string>();
             eventoString.Add("Properties[0]: {0}", NameAlert);
 
-            var Item = EventAlert.GetEventAlert(EventAlert.EventViewerPath, @"*[System/EventID=1003 and UserData/DataCollectorSetStart/Name='"+NameAlert+"']");
+            var startEvents = EventAlert.GetEventAlert(EventAlert.EventViewerPath, @"*[System/EventID=1003 and UserData/DataCollectorSetStart/Name='"+NameAlert+"']");
 
             // The newest event's "Process ID"; an empty result or an ERRO row throws and returns
             // false.
-            _processId = Item.Last<Dictionary<string, string>>()["Process ID"]; 
+            _processId = startEvents.Last<Dictionary<string, string>>()["Process ID"]; 
             eventoString.Add("Properties[1]: {0}", _processId);
 
             // Description lines are key=value pairs closed by a "DIV" marker line.
