@@ -178,11 +178,11 @@ namespace TaskSchdlr
 
             try
             {
-                ManagementObjectSearcher searcher1 = new ManagementObjectSearcher(@"root\CIMV2", "SELECT Name FROM Win32_Group WHERE LocalAccount = True AND SID = '" + USERS_GROUP_SID + "'");
+                ManagementObjectSearcher groupSearcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT Name FROM Win32_Group WHERE LocalAccount = True AND SID = '" + USERS_GROUP_SID + "'");
 
-                foreach (ManagementObject service in searcher1.Get()) // should be firts item found, to be sure get only one
+                foreach (ManagementObject group in groupSearcher.Get()) // should be firts item found, to be sure get only one
                 {
-                    usersGroup = Util.GetValue(service["Name"]);
+                    usersGroup = Util.GetValue(group["Name"]);
                     break;
                 }
             }
