@@ -32,11 +32,11 @@ namespace TaskSchdlr
             {
                 TaskSchedulerClass scheduler = new TaskSchedulerClass();
                 ITaskDefinition taskDefinition = NewTaskDefinition(scheduler, TaskName);
-                IWeeklyTrigger logonWeekTrigger = taskDefinition.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_WEEKLY) as IWeeklyTrigger;
-                logonWeekTrigger.WeeksInterval = 2;
-                logonWeekTrigger.DaysOfWeek = 3;
-                logonWeekTrigger.Id = "LorriliaTrigger";
-                logonWeekTrigger.StartBoundary = DateTime.Now.AddSeconds(10).ToString("yyyy-MM-ddTHH:mm:ss", new CultureInfo("en-US"));
+                IWeeklyTrigger weeklyTrigger = taskDefinition.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_WEEKLY) as IWeeklyTrigger;
+                weeklyTrigger.WeeksInterval = 2;
+                weeklyTrigger.DaysOfWeek = 3;
+                weeklyTrigger.Id = "LorriliaTrigger";
+                weeklyTrigger.StartBoundary = DateTime.Now.AddSeconds(10).ToString("yyyy-MM-ddTHH:mm:ss", new CultureInfo("en-US"));
                 IExecAction execAction = taskDefinition.Actions.Create(_TASK_ACTION_TYPE.TASK_ACTION_EXEC) as IExecAction;
                 execAction.Id = "LorriliaAction";
                 execAction.Path = Executable;
