@@ -526,10 +526,10 @@ namespace TaskSchdlr
 
                 // obtener el path de lorrilia.exe
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(registeredTask.Xml.ToString());
+                xmlDoc.LoadXml(registeredTask.Xml);
                 // The Command of the first Exec action is read from the task XML and handed to the
                 // process check.
-                string exec = xmlDoc["Task"]["Actions"]["Exec"]["Command"].InnerText.ToString();
+                string exec = xmlDoc["Task"]["Actions"]["Exec"]["Command"].InnerText;
 
                 // Revisar si Scheduler esta corriendo..
                 return WindowWrapperClass.NativeMethods.WaitProcessExe(exec);
