@@ -687,77 +687,70 @@ namespace TaskSchdlr
         // Reschedule programa el nuevo escaneo
         public static void  HWScanReschedule(DateTime currentDate, int frequency)
         {
-            try
+            XmlDocument xmldoc = new XmlDocument();
+            xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
+            
+            if (frequency == (int)ScheduleFrequency.BIWEEKLY)
             {
-                XmlDocument xmldoc = new XmlDocument();
-                xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
+                currentDate = currentDate.AddDays(14);
+            }
+            else if (frequency == (int)ScheduleFrequency.DAILY)
+            {
+                currentDate = currentDate.AddDays(1);
+            }
+            else if (frequency == (int)ScheduleFrequency.MONTHLY)
+            {
+                // The stored index is zero-based; adding one turns it back into a day of the
+                // month.
+                string dayIndex = xmldoc["config"]["HardwareCheckScheduleDayIndex"].InnerText;
+                dayIndex = (Convert.ToInt32(dayIndex) + 1).ToString();
                 
-                if (frequency == (int)ScheduleFrequency.BIWEEKLY)
-                {
-                    currentDate = currentDate.AddDays(14);
-                }
-                else if (frequency == (int)ScheduleFrequency.DAILY)
-                {
-                    currentDate = currentDate.AddDays(1);
-                }
-                else if (frequency == (int)ScheduleFrequency.MONTHLY)
-                {
-                    // The stored index is zero-based; adding one turns it back into a day of the
-                    // month.
-                    string dayIndex = xmldoc["config"]["HardwareCheckScheduleDayIndex"].InnerText;
-                    dayIndex = (Convert.ToInt32(dayIndex) + 1).ToString();
-                    
-                    // calcular un día válido para crear el próximo scan
-                    DateTime nextRun = currentDate.AddMonths(1);
-                    // The first of the next month, moved ahead one month and back one day, gives
-                    // the last day of nextRun's month; for February 2024 that is the 29th.
-                    DateTime dateAux = new DateTime(nextRun.Year, nextRun.Month, 1);
-                    dateAux = dateAux.AddMonths(1);
-                    dateAux = dateAux.AddDays(-1);
-                    int lastDayOfMonth = dateAux.Day;
+                // calcular un día válido para crear el próximo scan
+                DateTime nextRun = currentDate.AddMonths(1);
+                // The first of the next month, moved ahead one month and back one day, gives
+                // the last day of nextRun's month; for February 2024 that is the 29th.
+                DateTime dateAux = new DateTime(nextRun.Year, nextRun.Month, 1);
+                dateAux = dateAux.AddMonths(1);
+                dateAux = dateAux.AddDays(-1);
+                int lastDayOfMonth = dateAux.Day;
 
-                    // Clamps to the month's last day so a scan set for the 31st still runs in
-                    // shorter months.
-                    if (Convert.ToInt32(dayIndex) >= lastDayOfMonth) 
-                    { 
-                        // si es mayor que el día de corte, volver a calcular la fecha
-                        // con el número mayor de días posible
-                        nextRun = new DateTime(nextRun.Year, nextRun.Month, lastDayOfMonth, nextRun.Hour, nextRun.Minute, nextRun.Second);
-                        currentDate = nextRun;
-                    }
-                    else
-                    {
-                        // crear la tarea con el día del mes
-                        currentDate = nextRun;
-                    }
+                // Clamps to the month's last day so a scan set for the 31st still runs in
+                // shorter months.
+                if (Convert.ToInt32(dayIndex) >= lastDayOfMonth) 
+                { 
+                    // si es mayor que el día de corte, volver a calcular la fecha
+                    // con el número mayor de días posible
+                    nextRun = new DateTime(nextRun.Year, nextRun.Month, lastDayOfMonth, nextRun.Hour, nextRun.Minute, nextRun.Second);
+                    currentDate = nextRun;
                 }
-                else if (frequency == (int)ScheduleFrequency.ONE_TIME)
+                else
                 {
-                    // ONE_TIME moves to the last day of the current month at midnight.
-                    DateTime nextRun = new DateTime(currentDate.Year, currentDate.Month, 1);
-                    nextRun = nextRun.AddMonths(1);
-                    currentDate = nextRun.AddDays(-1);
+                    // crear la tarea con el día del mes
+                    currentDate = nextRun;
                 }
-                else if (frequency == (int)ScheduleFrequency.WEEKLY)
-                {
-                    currentDate = currentDate.AddDays(7);
-                }
-
-                // The old task is removed before the new one is created so only one hardware scan
-                // schedule is active.
-                Task.RemoveTask("LORRILIAHardwareScan", PathEvritraFolder);
-                CreateHWSchedule((ScheduleFrequency)frequency, currentDate.ToString(CultureInfo.InvariantCulture));
-                xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
-                xmldoc["config"]["HardwareCheckScheduleNextRun"].InnerText = Convert.ToString(currentDate, CultureInfo.InvariantCulture);
-                xmldoc["config"]["HardwareCheckScheduleFrequencyIndex"].InnerText = Convert.ToString(frequency);
-                xmldoc["config"]["HardwareCheckScheduleEnabled"].InnerText = "1";
-
-                xmldoc.Save(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
             }
-            catch (Exception ex)
+            else if (frequency == (int)ScheduleFrequency.ONE_TIME)
             {
-                throw ex;
+                // ONE_TIME moves to the last day of the current month at midnight.
+                DateTime nextRun = new DateTime(currentDate.Year, currentDate.Month, 1);
+                nextRun = nextRun.AddMonths(1);
+                currentDate = nextRun.AddDays(-1);
             }
+            else if (frequency == (int)ScheduleFrequency.WEEKLY)
+            {
+                currentDate = currentDate.AddDays(7);
+            }
+
+            // The old task is removed before the new one is created so only one hardware scan
+            // schedule is active.
+            Task.RemoveTask("LORRILIAHardwareScan", PathEvritraFolder);
+            CreateHWSchedule((ScheduleFrequency)frequency, currentDate.ToString(CultureInfo.InvariantCulture));
+            xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
+            xmldoc["config"]["HardwareCheckScheduleNextRun"].InnerText = Convert.ToString(currentDate, CultureInfo.InvariantCulture);
+            xmldoc["config"]["HardwareCheckScheduleFrequencyIndex"].InnerText = Convert.ToString(frequency);
+            xmldoc["config"]["HardwareCheckScheduleEnabled"].InnerText = "1";
+
+            xmldoc.Save(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
         }
 
         public static string GetDayIndex(DateTime Date)
