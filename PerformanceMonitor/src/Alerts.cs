@@ -51,14 +51,13 @@ namespace PerformanceMonitor {
 
             dcs.DisplayName = performanceAlert.name;
             dcs.Description = performanceAlert.name;
-            performanceAlert.name = performanceAlert.name;
             dcs.DataCollectors.Add(performanceAlert);
 
             // string.Format with no arguments still parses braces, so a condition containing "{"
             // or "}" throws a FormatException that ends up under "ERRO".
             performanceAlert.AlertThresholds = new string[] { string.Format(ItemCondicao) };
             // The alert names its own set as the one to trigger when the threshold is crossed.
-            performanceAlert.TriggerDataCollectorSet = performanceAlert.name.ToString();
+            performanceAlert.TriggerDataCollectorSet = performanceAlert.name;
             performanceAlert.SampleInterval          = SampleInterval;
 
             dcs.SubdirectoryFormatPattern = @"yyyyMMdd\-NNNNNN";
@@ -87,7 +86,7 @@ namespace PerformanceMonitor {
             Item.Add("ERRO", ex.Message);
             retorno.Add(Item);
             return retorno;
-         } finally { }
+         }
       }
 
       /// <summary>
@@ -120,7 +119,7 @@ namespace PerformanceMonitor {
             Item.Add("ERRO", ex.Message);
             retorno.Add(Item);
             return retorno;
-         } finally { }
+         }
       }
 
       /// <summary>
@@ -132,11 +131,11 @@ namespace PerformanceMonitor {
             Dictionary<string, string> eventoString = new Dictionary<string, string>();
             eventoString.Add("Properties[0]: {0}", NameAlert);
 
-            var Item = EventAlert.GetEventAlert(@"Microsoft-Windows-Diagnosis-Pla/Operational", @"*[System/EventID=1003 and UserData/DataCollectorSetStart/Name='"+NameAlert+"']");
+            var startEvents = EventAlert.GetEventAlert(EventAlert.EventViewerPath, @"*[System/EventID=1003 and UserData/DataCollectorSetStart/Name='"+NameAlert+"']");
 
             // The newest event's "Process ID"; an empty result or an ERRO row throws and returns
             // false.
-            _processId = Item.Last<Dictionary<string, string>>()["Process ID"]; 
+            _processId = startEvents.Last<Dictionary<string, string>>()["Process ID"]; 
             eventoString.Add("Properties[1]: {0}", _processId);
 
             // Description lines are key=value pairs closed by a "DIV" marker line.
@@ -148,7 +147,7 @@ namespace PerformanceMonitor {
             return true;
          } catch (Exception) {
             return false;
-         } finally { }
+         }
       }
 
       /// <summary>

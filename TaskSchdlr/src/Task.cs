@@ -32,11 +32,11 @@ namespace TaskSchdlr
             {
                 TaskSchedulerClass scheduler = new TaskSchedulerClass();
                 ITaskDefinition taskDefinition = NewTaskDefinition(scheduler, TaskName);
-                IWeeklyTrigger logonWeekTrigger = taskDefinition.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_WEEKLY) as IWeeklyTrigger;
-                logonWeekTrigger.WeeksInterval = 2;
-                logonWeekTrigger.DaysOfWeek = 3;
-                logonWeekTrigger.Id = "LorriliaTrigger";
-                logonWeekTrigger.StartBoundary = DateTime.Now.AddSeconds(10).ToString("yyyy-MM-ddTHH:mm:ss", new CultureInfo("en-US"));
+                IWeeklyTrigger weeklyTrigger = taskDefinition.Triggers.Create(_TASK_TRIGGER_TYPE2.TASK_TRIGGER_WEEKLY) as IWeeklyTrigger;
+                weeklyTrigger.WeeksInterval = 2;
+                weeklyTrigger.DaysOfWeek = 3;
+                weeklyTrigger.Id = "LorriliaTrigger";
+                weeklyTrigger.StartBoundary = DateTime.Now.AddSeconds(10).ToString("yyyy-MM-ddTHH:mm:ss", new CultureInfo("en-US"));
                 IExecAction execAction = taskDefinition.Actions.Create(_TASK_ACTION_TYPE.TASK_ACTION_EXEC) as IExecAction;
                 execAction.Id = "LorriliaAction";
                 execAction.Path = Executable;
@@ -178,11 +178,11 @@ namespace TaskSchdlr
 
             try
             {
-                ManagementObjectSearcher searcher1 = new ManagementObjectSearcher(@"root\CIMV2", "SELECT Name FROM Win32_Group WHERE LocalAccount = True AND SID = '" + USERS_GROUP_SID + "'");
+                ManagementObjectSearcher groupSearcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT Name FROM Win32_Group WHERE LocalAccount = True AND SID = '" + USERS_GROUP_SID + "'");
 
-                foreach (ManagementObject service in searcher1.Get()) // should be firts item found, to be sure get only one
+                foreach (ManagementObject group in groupSearcher.Get()) // should be firts item found, to be sure get only one
                 {
-                    usersGroup = Util.GetValue(service["Name"]);
+                    usersGroup = Util.GetValue(group["Name"]);
                     break;
                 }
             }
@@ -526,10 +526,10 @@ namespace TaskSchdlr
 
                 // obtener el path de lorrilia.exe
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(registeredTask.Xml.ToString());
+                xmlDoc.LoadXml(registeredTask.Xml);
                 // The Command of the first Exec action is read from the task XML and handed to the
                 // process check.
-                string exec = xmlDoc["Task"]["Actions"]["Exec"]["Command"].InnerText.ToString();
+                string exec = xmlDoc["Task"]["Actions"]["Exec"]["Command"].InnerText;
 
                 // Revisar si Scheduler esta corriendo..
                 return WindowWrapperClass.NativeMethods.WaitProcessExe(exec);
@@ -687,77 +687,70 @@ namespace TaskSchdlr
         // Reschedule programa el nuevo escaneo
         public static void  HWScanReschedule(DateTime currentDate, int frequency)
         {
-            try
+            XmlDocument xmldoc = new XmlDocument();
+            xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
+            
+            if (frequency == (int)ScheduleFrequency.BIWEEKLY)
             {
-                XmlDocument xmldoc = new XmlDocument();
-                xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
+                currentDate = currentDate.AddDays(14);
+            }
+            else if (frequency == (int)ScheduleFrequency.DAILY)
+            {
+                currentDate = currentDate.AddDays(1);
+            }
+            else if (frequency == (int)ScheduleFrequency.MONTHLY)
+            {
+                // The stored index is zero-based; adding one turns it back into a day of the
+                // month.
+                string dayIndex = xmldoc["config"]["HardwareCheckScheduleDayIndex"].InnerText;
+                dayIndex = (Convert.ToInt32(dayIndex) + 1).ToString();
                 
-                if (frequency == (int)ScheduleFrequency.BIWEEKLY)
-                {
-                    currentDate = currentDate.AddDays(14);
-                }
-                else if (frequency == (int)ScheduleFrequency.DAILY)
-                {
-                    currentDate = currentDate.AddDays(1);
-                }
-                else if (frequency == (int)ScheduleFrequency.MONTHLY)
-                {
-                    // The stored index is zero-based; adding one turns it back into a day of the
-                    // month.
-                    string dayIndex = xmldoc["config"]["HardwareCheckScheduleDayIndex"].InnerText;
-                    dayIndex = (Convert.ToInt32(dayIndex) + 1).ToString();
-                    
-                    // calcular un día válido para crear el próximo scan
-                    DateTime nextRun = currentDate.AddMonths(1);
-                    // The first of the next month, moved ahead one month and back one day, gives
-                    // the last day of nextRun's month; for February 2024 that is the 29th.
-                    DateTime dateAux = new DateTime(nextRun.Year, nextRun.Month, 1);
-                    dateAux = dateAux.AddMonths(1);
-                    dateAux = dateAux.AddDays(-1);
-                    int lastDayOfMonth = dateAux.Day;
+                // calcular un día válido para crear el próximo scan
+                DateTime nextRun = currentDate.AddMonths(1);
+                // The first of the next month, moved ahead one month and back one day, gives
+                // the last day of nextRun's month; for February 2024 that is the 29th.
+                DateTime dateAux = new DateTime(nextRun.Year, nextRun.Month, 1);
+                dateAux = dateAux.AddMonths(1);
+                dateAux = dateAux.AddDays(-1);
+                int lastDayOfMonth = dateAux.Day;
 
-                    // Clamps to the month's last day so a scan set for the 31st still runs in
-                    // shorter months.
-                    if (Convert.ToInt32(dayIndex) >= lastDayOfMonth) 
-                    { 
-                        // si es mayor que el día de corte, volver a calcular la fecha
-                        // con el número mayor de días posible
-                        nextRun = new DateTime(nextRun.Year, nextRun.Month, lastDayOfMonth, nextRun.Hour, nextRun.Minute, nextRun.Second);
-                        currentDate = nextRun;
-                    }
-                    else
-                    {
-                        // crear la tarea con el día del mes
-                        currentDate = nextRun;
-                    }
+                // Clamps to the month's last day so a scan set for the 31st still runs in
+                // shorter months.
+                if (Convert.ToInt32(dayIndex) >= lastDayOfMonth) 
+                { 
+                    // si es mayor que el día de corte, volver a calcular la fecha
+                    // con el número mayor de días posible
+                    nextRun = new DateTime(nextRun.Year, nextRun.Month, lastDayOfMonth, nextRun.Hour, nextRun.Minute, nextRun.Second);
+                    currentDate = nextRun;
                 }
-                else if (frequency == (int)ScheduleFrequency.ONE_TIME)
+                else
                 {
-                    // ONE_TIME moves to the last day of the current month at midnight.
-                    DateTime nextRun = new DateTime(currentDate.Year, currentDate.Month, 1);
-                    nextRun = nextRun.AddMonths(1);
-                    currentDate = nextRun.AddDays(-1);
+                    // crear la tarea con el día del mes
+                    currentDate = nextRun;
                 }
-                else if (frequency == (int)ScheduleFrequency.WEEKLY)
-                {
-                    currentDate = currentDate.AddDays(7);
-                }
-
-                // The old task is removed before the new one is created so only one hardware scan
-                // schedule is active.
-                Task.RemoveTask("LORRILIAHardwareScan", PathEvritraFolder);
-                CreateHWSchedule((ScheduleFrequency)frequency, currentDate.ToString(CultureInfo.InvariantCulture));
-                xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
-                xmldoc["config"]["HardwareCheckScheduleNextRun"].InnerText = Convert.ToString(currentDate, CultureInfo.InvariantCulture);
-                xmldoc["config"]["HardwareCheckScheduleFrequencyIndex"].InnerText = Convert.ToString(frequency);
-                xmldoc["config"]["HardwareCheckScheduleEnabled"].InnerText = "1";
-
-                xmldoc.Save(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
             }
-            catch (Exception ex)
+            else if (frequency == (int)ScheduleFrequency.ONE_TIME)
             {
-                throw ex;
+                // ONE_TIME moves to the last day of the current month at midnight.
+                DateTime nextRun = new DateTime(currentDate.Year, currentDate.Month, 1);
+                nextRun = nextRun.AddMonths(1);
+                currentDate = nextRun.AddDays(-1);
             }
+            else if (frequency == (int)ScheduleFrequency.WEEKLY)
+            {
+                currentDate = currentDate.AddDays(7);
+            }
+
+            // The old task is removed before the new one is created so only one hardware scan
+            // schedule is active.
+            Task.RemoveTask("LORRILIAHardwareScan", PathEvritraFolder);
+            CreateHWSchedule((ScheduleFrequency)frequency, currentDate.ToString(CultureInfo.InvariantCulture));
+            xmldoc.Load(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
+            xmldoc["config"]["HardwareCheckScheduleNextRun"].InnerText = Convert.ToString(currentDate, CultureInfo.InvariantCulture);
+            xmldoc["config"]["HardwareCheckScheduleFrequencyIndex"].InnerText = Convert.ToString(frequency);
+            xmldoc["config"]["HardwareCheckScheduleEnabled"].InnerText = "1";
+
+            xmldoc.Save(Util.GetAppDataFolder() + "\\LORRILIA\\Local Store\\settings.xml");
         }
 
         public static string GetDayIndex(DateTime Date)
