@@ -133,16 +133,16 @@ namespace Business
                 // KeyNotFoundException it raises ends up in the catch below.
                 foreach (Dictionary<string, string> dicLogic in GetLogicalDisks())
                 {
-                    if (dicLogic["DriveType"].ToString() != (2).ToString())
+                    if (dicLogic["DriveType"] != (2).ToString())
                     {
-                        bytes = Convert.ToInt64(dicLogic["FreeSpace"].ToString());
+                        bytes = Convert.ToInt64(dicLogic["FreeSpace"]);
                         // The comparison is strict, so on a tie the first disk seen is kept.
                         if (bytesaux < bytes)
                         {
                             bytesaux = bytes;
                             max = dicLogic;
                         }
-                        bytes = Convert.ToInt64(dicLogic["FreeSpace"].ToString());
+                        bytes = Convert.ToInt64(dicLogic["FreeSpace"]);
                     }
                 }
                 list.Add(max);
@@ -368,12 +368,12 @@ namespace Business
                 foreach (Dictionary<string, string> dicLogic in GetLogicalDisks())
                 {
                     // Disks with any interface other than "IDE" are left out of the total.
-                    if (dicLogic["DriveType"].ToString() != (2).ToString() && dicLogic["Dsk_InterfaceType"].ToString() == "IDE")
+                    if (dicLogic["DriveType"] != (2).ToString() && dicLogic["Dsk_InterfaceType"] == "IDE")
                     {
                         // A missing or empty FreeSpace value throws during conversion and turns
                         // the whole result into one "ERRO" row.
-                        bytesFree += Convert.ToInt64(dicLogic["FreeSpace"].ToString());
-                        bytesSize += Convert.ToInt64(dicLogic["Size"].ToString());
+                        bytesFree += Convert.ToInt64(dicLogic["FreeSpace"]);
+                        bytesSize += Convert.ToInt64(dicLogic["Size"]);
                     }
                 }
                 bytesUsed = bytesSize - bytesFree;
@@ -449,8 +449,8 @@ namespace Business
                 diskVolumes = diskVolume;
                 // An "ERRO" row from either list has no "Caption" key, so this indexer throws
                 // KeyNotFoundException, which GetSystemVolumes turns into its error row.
-                alternativeCaption_caption = diskVolumes["Caption"].ToString();
-                alternativeCaption_deviceId = diskVolumes["DeviceID"].ToString();
+                alternativeCaption_caption = diskVolumes["Caption"];
+                alternativeCaption_deviceId = diskVolumes["DeviceID"];
                 if (alternativeCaption_caption != caption &&
                     IsSameDevice(alternativeCaption_deviceId, deviceId))
                 {
@@ -466,9 +466,9 @@ namespace Business
 
                 // When no alternative was found, alternativeCaption is empty and Contains is false
                 // for any non-empty caption, so the result stays empty.
-                if (alternativeCaption.Contains(logicalDisk["Caption"].ToString()))
+                if (alternativeCaption.Contains(logicalDisk["Caption"]))
                 {
-                    alternativeDeviceId = logicalDisk["Dsk_DeviceID"].ToString();
+                    alternativeDeviceId = logicalDisk["Dsk_DeviceID"];
                     break;
                 }
             }

@@ -32,7 +32,7 @@ namespace Business.Alert
 
                 // The fourth entry of each event dictionary is read as its timestamp. This depends
                 // on the order of the dictionary's entries.
-                _ts = Convert.ToDateTime(_event.ElementAt<KeyValuePair<string, string>>(3).Value.ToString()) - _cDate;
+                _ts = Convert.ToDateTime(_event.ElementAt<KeyValuePair<string, string>>(3).Value) - _cDate;
 
                 // Events within 15 seconds of the expected time extend the current run; a later
                 // event starts a new run. The longest run, the last one included, is recorded.
@@ -50,7 +50,7 @@ namespace Business.Alert
                 }
 
 
-                _cDate = Convert.ToDateTime(_event.ElementAt<KeyValuePair<string, string>>(3).Value.ToString());
+                _cDate = Convert.ToDateTime(_event.ElementAt<KeyValuePair<string, string>>(3).Value);
             }
 
             // The alert fires on 5 or more events, or on a recorded run of 12 or more. An empty
