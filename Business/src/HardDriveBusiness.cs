@@ -48,15 +48,15 @@ namespace Business
 
                     // The DeviceID is spliced into the WMI path as it stands, inside single
                     // quotes, with no escaping.
-                    ObjectQuery ComputerSystemProductQuery = new ObjectQuery("ASSOCIATORS OF {Win32_DiskDrive.DeviceID='" + DiskDrive["DeviceID"] + "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition");
+                    ObjectQuery associatorsQuery = new ObjectQuery("ASSOCIATORS OF {Win32_DiskDrive.DeviceID='" + DiskDrive["DeviceID"] + "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition");
                     // Reassigning the outer searcher does not disturb the outer foreach, because
                     // the collection from Get() was already taken when the loop began.
-                    diskDrive = new ManagementObjectSearcher(ComputerSystemProductQuery);
+                    diskDrive = new ManagementObjectSearcher(associatorsQuery);
 
                     foreach (ManagementObject partition in diskDrive.Get())
                     {
-                        ComputerSystemProductQuery = new ObjectQuery("ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + partition["DeviceID"] + "'} WHERE AssocClass = Win32_LogicalDiskToPartition");
-                        diskDrive = new ManagementObjectSearcher(ComputerSystemProductQuery);
+                        associatorsQuery = new ObjectQuery("ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + partition["DeviceID"] + "'} WHERE AssocClass = Win32_LogicalDiskToPartition");
+                        diskDrive = new ManagementObjectSearcher(associatorsQuery);
                         foreach (ManagementObject logicalDriver in diskDrive.Get())
                         {
                             dic.Add("Caption", Util.Util.GetValue(logicalDriver["Caption"]));
@@ -302,14 +302,14 @@ namespace Business
                         dsk_index = dsk_index_SATA;
                     findIndex = "0";
                     findUID = "";
-                    foreach (DiskDiag Interface in lstIndexTestable)
+                    foreach (DiskDiag testable in lstIndexTestable)
                     {
                         // Compares the strings as they are; every match overwrites the last, so
                         // among duplicate indexes the last entry wins.
-                        if (Interface.Index == Util.Util.GetValue(DiskDrive["Index"]))
+                        if (testable.Index == Util.Util.GetValue(DiskDrive["Index"]))
                         {
                             findIndex = "1";
-                            findUID = Interface.Uid;
+                            findUID = testable.Uid;
                         }
                     }
                     dic.Add("Caption", Util.Util.GetValue(DiskDrive["Caption"]));
