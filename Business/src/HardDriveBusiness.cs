@@ -443,14 +443,12 @@ namespace Business
             String alternativeCaption_caption = String.Empty;
             String alternativeCaption_deviceId = String.Empty;
             String alternativeDeviceId = String.Empty;
-            Dictionary<string, string> diskVolumes;
             foreach (Dictionary<string, string> diskVolume in listAllPartitionsFromVolume)
             {
-                diskVolumes = diskVolume;
                 // An "ERRO" row from either list has no "Caption" key, so this indexer throws
                 // KeyNotFoundException, which GetSystemVolumes turns into its error row.
-                alternativeCaption_caption = diskVolumes["Caption"];
-                alternativeCaption_deviceId = diskVolumes["DeviceID"];
+                alternativeCaption_caption = diskVolume["Caption"];
+                alternativeCaption_deviceId = diskVolume["DeviceID"];
                 if (alternativeCaption_caption != caption &&
                     IsSameDevice(alternativeCaption_deviceId, deviceId))
                 {
@@ -458,12 +456,9 @@ namespace Business
                     break;
                 }
             }
-            Dictionary<string,string> logicalDisk;
 
-            foreach (Dictionary<string, string> dictionary in logicalDisks)
+            foreach (Dictionary<string, string> logicalDisk in logicalDisks)
             {
-                logicalDisk = dictionary;
-
                 // When no alternative was found, alternativeCaption is empty and Contains is false
                 // for any non-empty caption, so the result stays empty.
                 if (alternativeCaption.Contains(logicalDisk["Caption"]))
