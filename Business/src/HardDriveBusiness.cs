@@ -142,7 +142,6 @@ namespace Business
                             bytesaux = bytes;
                             max = dicLogic;
                         }
-                        bytes = Convert.ToInt64(dicLogic["FreeSpace"]);
                     }
                 }
                 list.Add(max);
