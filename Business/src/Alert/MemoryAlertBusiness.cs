@@ -28,7 +28,7 @@ namespace Business.Alert
             foreach (Dictionary<string, string> _event in _listEventMemoryAlerts)
             {
                 // The next event is expected 15 seconds after the previous one.
-                _cDate = _cDate.AddSeconds(15);
+                _cDate = _cDate.AddSeconds(MemoryPerformanceBusiness.SampleIntervalAlert);
 
                 // The fourth entry of each event dictionary is read as its timestamp. This depends
                 // on the order of the dictionary's entries.
@@ -36,7 +36,7 @@ namespace Business.Alert
 
                 // Events within 15 seconds of the expected time extend the current run; a later
                 // event starts a new run. The longest run, the last one included, is recorded.
-                if (_ts.TotalSeconds <= 15)
+                if (_ts.TotalSeconds <= MemoryPerformanceBusiness.SampleIntervalAlert)
                 {
                     _countSeq++;
                 }
