@@ -34,45 +34,27 @@ namespace Business
 
         public static List<Dictionary<string, string>> GetCriticalEventsDataByDay(string day, string month, string year, int paging)
         {
-            List<Dictionary<string, string>> ConfHistoryCriticalGeneralInfolist = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dic = new Dictionary<string, string>();
-
             DateTime dtI = new DateTime(int.Parse(year), int.Parse(month), int.Parse(day));
             DateTime dtF = dtI.AddDays(1);
 
-            ConfHistoryCriticalGeneralInfolist = GetCriticalEventsData(dtI, dtF, paging);
-
-            return ConfHistoryCriticalGeneralInfolist;
+            return GetCriticalEventsData(dtI, dtF, paging);
         }
 
         public static List<Dictionary<string, string>> GetCriticalEventsDataByMonth(string month, string year)
         {
-            List<Dictionary<string, string>> ConfHistoryCriticalGeneralInfolist = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dic = new Dictionary<string, string>();
-
             DateTime dtI = new DateTime(int.Parse(year), int.Parse(month), 1);
             DateTime dtF = dtI.AddMonths(1);
 
-            ConfHistoryCriticalGeneralInfolist = GetCriticalEventsData(dtI, dtF);
-
-            return ConfHistoryCriticalGeneralInfolist;
+            return GetCriticalEventsData(dtI, dtF);
         }
 
         public static List<Dictionary<string, string>> GetCriticalEventsData()
         {
-            List<Dictionary<string, string>> ConfHistoryCriticalGeneralInfolist = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dic = new Dictionary<string, string>();
-
-            ConfHistoryCriticalGeneralInfolist = GetCriticalEventsData(DateTime.MinValue, DateTime.MinValue);
-
-            return ConfHistoryCriticalGeneralInfolist;
+            return GetCriticalEventsData(DateTime.MinValue, DateTime.MinValue);
         }
 
         public static List<Dictionary<string, string>> GetCriticalEventsData(DateTime dataParamI, DateTime dataParamF)
         {
-            List<Dictionary<string, string>> ConfHistoryCriticalGeneralInfolist = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dic = new Dictionary<string, string>();
-
             string Query = "SELECT * FROM Win32_NTLogEvent Where Logfile = 'Application' and (SourceName='Application Error' or SourceName='Windows Error Reporting') ";
 
             ManagementObjectSearcher ManagementObjectSearcher = new ManagementObjectSearcher(@"root\CIMV2", Query);
@@ -81,9 +63,7 @@ namespace Business
             // saved snapshot; any real date range skips both and only filters the saved history.
             bool forcedData = (dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue);
 
-            ConfHistoryCriticalGeneralInfolist = CompareListCriticalEvents(ManagementObjectSearcher.Get(), dataParamI, dataParamF, forcedData);
-
-            return ConfHistoryCriticalGeneralInfolist;
+            return CompareListCriticalEvents(ManagementObjectSearcher.Get(), dataParamI, dataParamF, forcedData);
         }
 
         public static List<Dictionary<string, string>> GetCriticalEventsData(DateTime dataParamI, DateTime dataParamF, int paging)
@@ -148,9 +128,7 @@ namespace Business
                 }
             }
 
-            List<CriticalEventsLOG> listlogOrdered = listlog.OrderByDescending(l => l.DateEvent).ToList();
-
-            return listlogOrdered;
+            return listlog.OrderByDescending(l => l.DateEvent).ToList();
         }
 
         private static void SaveNewList(List<CriticalEvents> lstCurrentCriticalEvents, List<CriticalEvents> lstLastCriticalEvents, List<CriticalEvents> listDiff)
