@@ -135,10 +135,6 @@ namespace Business
         {
             if (listDiff.Count > 0)
             {
-                // Except compares by reference, so it removes nothing unless the same instances
-                // appear in both lists; NewList is not used after this.
-                List<CriticalEvents> NewList = lstCurrentCriticalEvents.Except(lstLastCriticalEvents).ToList();
-
                 XmlSerializer serializer = new XmlSerializer(lstCurrentCriticalEvents.GetType());
                 StringBuilder sb = new StringBuilder();
                 StringWriter writer = new StringWriter(sb);
