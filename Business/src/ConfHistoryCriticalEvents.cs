@@ -57,13 +57,13 @@ namespace Business
         {
             string Query = "SELECT * FROM Win32_NTLogEvent Where Logfile = 'Application' and (SourceName='Application Error' or SourceName='Windows Error Reporting') ";
 
-            ManagementObjectSearcher ManagementObjectSearcher = new ManagementObjectSearcher(@"root\CIMV2", Query);
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", Query);
 
             // Passing DateTime.MinValue for both bounds is the only path that reads WMI and the
             // saved snapshot; any real date range skips both and only filters the saved history.
             bool forcedData = (dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue);
 
-            return CompareListCriticalEvents(ManagementObjectSearcher.Get(), dataParamI, dataParamF, forcedData);
+            return CompareListCriticalEvents(searcher.Get(), dataParamI, dataParamF, forcedData);
         }
 
         public static List<Dictionary<string, string>> GetCriticalEventsData(DateTime dataParamI, DateTime dataParamF, int paging)
@@ -80,7 +80,7 @@ namespace Business
             List<CriticalEvents> lstCurrentCriticalEvents = new List<CriticalEvents>();
             List<CriticalEvents> lstLastCriticalEvents = new List<CriticalEvents>();
 
-            // When forcedData is false both lists stay empty, so lstCash is empty, no snapshot is
+            // When forcedData is false both lists stay empty, so lstDifferences is empty, no snapshot is
             // written, and the history grows by nothing.
             if (forcedData)
             {
@@ -88,20 +88,20 @@ namespace Business
                 lstLastCriticalEvents = GetListStartLast().OrderBy(o => o.Description).ToList();
             }
 
-            List<CriticalEvents> lstCash = new List<CriticalEvents>();
+            List<CriticalEvents> lstDifferences = new List<CriticalEvents>();
 
             // Events are matched by Description only, so two events with the same message text
             // count as one, whatever their dates.
-            lstCash = lstCurrentCriticalEvents.Where(x => !lstLastCriticalEvents.Any(x1 => x1.Description == x.Description)).Union(lstLastCriticalEvents.Where(x => !lstCurrentCriticalEvents.Any(x1 => x1.Description == x.Description))).ToList();
+            lstDifferences = lstCurrentCriticalEvents.Where(x => !lstLastCriticalEvents.Any(x1 => x1.Description == x.Description)).Union(lstLastCriticalEvents.Where(x => !lstCurrentCriticalEvents.Any(x1 => x1.Description == x.Description))).ToList();
 
             if (forcedData)
             {
-                SaveNewList(lstCurrentCriticalEvents, lstLastCriticalEvents, lstCash);
+                SaveNewList(lstCurrentCriticalEvents, lstLastCriticalEvents, lstDifferences);
             }
 
             // Only the new events are appended to the saved history; events that are only in the
             // old snapshot have left the event log and were logged when they first appeared.
-            List<CriticalEventsLOG> listlog = GetProgramCriticalEvents(lstCurrentCriticalEvents, lstLastCriticalEvents, lstCash.Except(lstLastCriticalEvents).ToList());
+            List<CriticalEventsLOG> listlog = GetProgramCriticalEvents(lstCurrentCriticalEvents, lstLastCriticalEvents, lstDifferences.Except(lstLastCriticalEvents).ToList());
 
             SaveListLog(listlog);
 
@@ -276,7 +276,7 @@ namespace Business
                     // WMI gives TimeGenerated as a CIM datetime; this pattern only accepts an
                     // offset written as "-000", so entries with any other offset throw and are
                     // skipped by the catch below.
-                    string teg = DateTime.ParseExact(Util.GetValue(current["TimeGenerated"]),
+                    string timeGenerated = DateTime.ParseExact(Util.GetValue(current["TimeGenerated"]),
                                                                                     "yyyyMMddHHmmss.ffffff-000",
                                                                                     culture
                                                                                     ).ToString();
@@ -289,7 +289,7 @@ namespace Business
                     DateTime timeG;
                     // If this parse fails, DateEvent keeps its default value and the event is
                     // still added.
-                    if (DateTime.TryParse(teg, out timeG))
+                    if (DateTime.TryParse(timeGenerated, out timeG))
                         cri.DateEvent = Convert.ToDateTime(timeG,
                                                                 culture);
 
