@@ -71,9 +71,7 @@ namespace Business
         {
             // Every device entry gets the same alert content; identity comes from the fixed Id
             // "DeviceManager", which is the value GetMainAlert matches against.
-            Entity.Alert alert = new Entity.Alert();
-
-            alert = new Entity.Alert()
+            Entity.Alert alert = new Entity.Alert()
             {
                 Id = "DeviceManager",
                 Title = "DeviceManagerAlert",
