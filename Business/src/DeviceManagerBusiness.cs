@@ -57,7 +57,7 @@ namespace Business
 
             foreach (DeviceManagerInfo deviceManager in deviceManagers)
             {
-                GetAlert(deviceManager);
+                SetAlert(deviceManager);
             }
 
             return deviceManagers;
@@ -67,7 +67,7 @@ namespace Business
         /// Set the alert object of a DeviceManagerInfo object
         /// </summary>
         /// <param name="deviceManager">DeviceManagerInfo object to create an alert</param>
-        private void GetAlert(DeviceManagerInfo deviceManager)
+        private void SetAlert(DeviceManagerInfo deviceManager)
         {
             // Every device entry gets the same alert content; identity comes from the fixed Id
             // "DeviceManager", which is the value GetMainAlert matches against.
