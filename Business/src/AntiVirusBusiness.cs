@@ -100,8 +100,6 @@ namespace Business {
         /// </summary>
         /// <param name="antivirus"></param>
         private void CreateAlert(AntiVirus antivirus) {
-            AntiVirusBusiness antiVirusBusiness = new AntiVirusBusiness();
-
             Entity.Alert antivirusAlert = new Entity.Alert();
             antivirusAlert.Id = "VirusProtectionPerformance";
             antivirusAlert.Title = "VirusProtectionAlertTitle";
