@@ -16,9 +16,7 @@ namespace Business
         /// <returns>Microsoft fix it path</returns>
         public static string GetMicrosoftFixIt()
         {
-            string path = Util.GetLORRILIAPath() + MICROSOFT_FIX_IT_PATH;
-
-            return path;
+            return Util.GetLORRILIAPath() + MICROSOFT_FIX_IT_PATH;
         }
 
         #region Constants
