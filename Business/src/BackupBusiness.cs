@@ -29,7 +29,7 @@ namespace Business
 
         public override CustomFlagsEnum GetFlag()
         {
-            return CustomFlagsEnum.System_ShowBackupAlert_SA; ;
+            return CustomFlagsEnum.System_ShowBackupAlert_SA;
         }
 
         /// <summary>
