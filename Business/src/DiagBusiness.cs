@@ -366,27 +366,27 @@ namespace Business
         {
             string cliPath = string.Empty;
             // The tool ships in x64 and x86 folders under App\ldiag, picked by OS bitness.
-            bool platformType = InitialValuesBusiness.Is64BitOperatingSystem;
+            bool is64Bit = InitialValuesBusiness.Is64BitOperatingSystem;
 
             cliPath = GetLORRILIAPath();
             cliPath = Path.Combine(cliPath, "App\\ldiag\\"
-                       + (platformType ? "x64" : "x86") + "\\cli.exe");
+                       + (is64Bit ? "x64" : "x86") + "\\cli.exe");
 
             return cliPath;
         }
 
         private string GetLORRILIAPath()
         {
-            string cliPath = string.Empty;
+            string lorriliaPath = string.Empty;
             var registryKeyPath = LORRILIA_REG_KEY_PATH;
             // The 64-bit registry view is checked first, then the 32-bit view. The result may
             // still be null or empty when the program is not installed.
-            cliPath = RegistryClass64.GetRegKey64(RegistryClass64.HKEY_LOCAL_MACHINE, registryKeyPath, "Path");
-            if (cliPath == "" || cliPath == null)
+            lorriliaPath = RegistryClass64.GetRegKey64(RegistryClass64.HKEY_LOCAL_MACHINE, registryKeyPath, "Path");
+            if (lorriliaPath == "" || lorriliaPath == null)
             {
-                cliPath = RegistryClass64.GetRegKey32(RegistryClass64.HKEY_LOCAL_MACHINE, registryKeyPath, "Path");
+                lorriliaPath = RegistryClass64.GetRegKey32(RegistryClass64.HKEY_LOCAL_MACHINE, registryKeyPath, "Path");
             }
-            return cliPath;
+            return lorriliaPath;
         }
 
         private static string parameters = null;
