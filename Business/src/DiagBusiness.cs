@@ -378,13 +378,12 @@ namespace Business
         private string GetLORRILIAPath()
         {
             string lorriliaPath = string.Empty;
-            var registryKeyPath = LORRILIA_REG_KEY_PATH;
             // The 64-bit registry view is checked first, then the 32-bit view. The result may
             // still be null or empty when the program is not installed.
-            lorriliaPath = RegistryClass64.GetRegKey64(RegistryClass64.HKEY_LOCAL_MACHINE, registryKeyPath, "Path");
+            lorriliaPath = RegistryClass64.GetRegKey64(RegistryClass64.HKEY_LOCAL_MACHINE, LORRILIA_REG_KEY_PATH, "Path");
             if (lorriliaPath == "" || lorriliaPath == null)
             {
-                lorriliaPath = RegistryClass64.GetRegKey32(RegistryClass64.HKEY_LOCAL_MACHINE, registryKeyPath, "Path");
+                lorriliaPath = RegistryClass64.GetRegKey32(RegistryClass64.HKEY_LOCAL_MACHINE, LORRILIA_REG_KEY_PATH, "Path");
             }
             return lorriliaPath;
         }
