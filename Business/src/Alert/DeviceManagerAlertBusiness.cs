@@ -13,9 +13,9 @@ namespace Business.Alert
         protected override List<Entity.Alert> Create()
         {
             Entity.Alert alert;
-            var deviceM = ManagerDeviceBusiness.GetDeviceManager();
+            var problemDevices = ManagerDeviceBusiness.GetDeviceManager();
             
-            if (deviceM.Count > 0)
+            if (problemDevices.Count > 0)
             {
                 alert = new Entity.Alert
                 {
