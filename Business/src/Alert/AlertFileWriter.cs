@@ -22,7 +22,7 @@ namespace Business.Alert
         private static string ROOT_NODE = "lstAlerts";
         private static string CHILD_NODE = "alert";
         private static XmlDocument xmlDocument;
-        private static XmlElement itemElement;        
+        private static XmlElement rootElement;        
         #endregion
 
         #region GenerateFile
@@ -56,13 +56,13 @@ namespace Business.Alert
             // the first node.
             XmlElement root = xmlDocument.DocumentElement;
             xmlDocument.InsertBefore(xmldecl, root);
-            itemElement = xmlDocument.CreateElement(ROOT_NODE);
+            rootElement = xmlDocument.CreateElement(ROOT_NODE);
                         
             foreach (XmlElement element in notificationsNodes)
             {
-                itemElement.AppendChild(element);
+                rootElement.AppendChild(element);
             }
-            xmlDocument.AppendChild(itemElement);
+            xmlDocument.AppendChild(rootElement);
 
             // The folder is created if absent so that Save does not fail on a first run.
             DirectoryInfo dir = new DirectoryInfo(Util.GetAppDataFolder() + APP_DATA_LORRILIA);
