@@ -124,7 +124,7 @@ namespace Business
         {
             List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
             long bytes = 0;
-            long bytesaux = 0;
+            long maxFreeBytes = 0;
             Dictionary<string, string> max = null;
             Dictionary<string, string> dic = new Dictionary<string, string>();
             try
@@ -137,9 +137,9 @@ namespace Business
                     {
                         bytes = Convert.ToInt64(dicLogic["FreeSpace"]);
                         // The comparison is strict, so on a tie the first disk seen is kept.
-                        if (bytesaux < bytes)
+                        if (maxFreeBytes < bytes)
                         {
-                            bytesaux = bytes;
+                            maxFreeBytes = bytes;
                             max = dicLogic;
                         }
                     }
