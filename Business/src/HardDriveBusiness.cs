@@ -48,15 +48,15 @@ namespace Business
 
                     // The DeviceID is spliced into the WMI path as it stands, inside single
                     // quotes, with no escaping.
-                    ObjectQuery ComputerSystemProductQuery = new ObjectQuery("ASSOCIATORS OF {Win32_DiskDrive.DeviceID='" + DiskDrive["DeviceID"] + "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition");
+                    ObjectQuery associatorsQuery = new ObjectQuery("ASSOCIATORS OF {Win32_DiskDrive.DeviceID='" + DiskDrive["DeviceID"] + "'} WHERE AssocClass = Win32_DiskDriveToDiskPartition");
                     // Reassigning the outer searcher does not disturb the outer foreach, because
                     // the collection from Get() was already taken when the loop began.
-                    diskDrive = new ManagementObjectSearcher(ComputerSystemProductQuery);
+                    diskDrive = new ManagementObjectSearcher(associatorsQuery);
 
                     foreach (ManagementObject partition in diskDrive.Get())
                     {
-                        ComputerSystemProductQuery = new ObjectQuery("ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + partition["DeviceID"] + "'} WHERE AssocClass = Win32_LogicalDiskToPartition");
-                        diskDrive = new ManagementObjectSearcher(ComputerSystemProductQuery);
+                        associatorsQuery = new ObjectQuery("ASSOCIATORS OF {Win32_DiskPartition.DeviceID='" + partition["DeviceID"] + "'} WHERE AssocClass = Win32_LogicalDiskToPartition");
+                        diskDrive = new ManagementObjectSearcher(associatorsQuery);
                         foreach (ManagementObject logicalDriver in diskDrive.Get())
                         {
                             dic.Add("Caption", Util.Util.GetValue(logicalDriver["Caption"]));
@@ -124,7 +124,7 @@ namespace Business
         {
             List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
             long bytes = 0;
-            long bytesaux = 0;
+            long maxFreeBytes = 0;
             Dictionary<string, string> max = null;
             Dictionary<string, string> dic = new Dictionary<string, string>();
             try
@@ -133,16 +133,15 @@ namespace Business
                 // KeyNotFoundException it raises ends up in the catch below.
                 foreach (Dictionary<string, string> dicLogic in GetLogicalDisks())
                 {
-                    if (dicLogic["DriveType"].ToString() != (2).ToString())
+                    if (dicLogic["DriveType"] != (2).ToString())
                     {
-                        bytes = Convert.ToInt64(dicLogic["FreeSpace"].ToString());
+                        bytes = Convert.ToInt64(dicLogic["FreeSpace"]);
                         // The comparison is strict, so on a tie the first disk seen is kept.
-                        if (bytesaux < bytes)
+                        if (maxFreeBytes < bytes)
                         {
-                            bytesaux = bytes;
+                            maxFreeBytes = bytes;
                             max = dicLogic;
                         }
-                        bytes = Convert.ToInt64(dicLogic["FreeSpace"].ToString());
                     }
                 }
                 list.Add(max);
@@ -302,14 +301,14 @@ namespace Business
                         dsk_index = dsk_index_SATA;
                     findIndex = "0";
                     findUID = "";
-                    foreach (DiskDiag Interface in lstIndexTestable)
+                    foreach (DiskDiag testable in lstIndexTestable)
                     {
                         // Compares the strings as they are; every match overwrites the last, so
                         // among duplicate indexes the last entry wins.
-                        if (Interface.Index == Util.Util.GetValue(DiskDrive["Index"]))
+                        if (testable.Index == Util.Util.GetValue(DiskDrive["Index"]))
                         {
                             findIndex = "1";
-                            findUID = Interface.Uid;
+                            findUID = testable.Uid;
                         }
                     }
                     dic.Add("Caption", Util.Util.GetValue(DiskDrive["Caption"]));
@@ -368,12 +367,12 @@ namespace Business
                 foreach (Dictionary<string, string> dicLogic in GetLogicalDisks())
                 {
                     // Disks with any interface other than "IDE" are left out of the total.
-                    if (dicLogic["DriveType"].ToString() != (2).ToString() && dicLogic["Dsk_InterfaceType"].ToString() == "IDE")
+                    if (dicLogic["DriveType"] != (2).ToString() && dicLogic["Dsk_InterfaceType"] == "IDE")
                     {
                         // A missing or empty FreeSpace value throws during conversion and turns
                         // the whole result into one "ERRO" row.
-                        bytesFree += Convert.ToInt64(dicLogic["FreeSpace"].ToString());
-                        bytesSize += Convert.ToInt64(dicLogic["Size"].ToString());
+                        bytesFree += Convert.ToInt64(dicLogic["FreeSpace"]);
+                        bytesSize += Convert.ToInt64(dicLogic["Size"]);
                     }
                 }
                 bytesUsed = bytesSize - bytesFree;
@@ -443,14 +442,12 @@ namespace Business
             String alternativeCaption_caption = String.Empty;
             String alternativeCaption_deviceId = String.Empty;
             String alternativeDeviceId = String.Empty;
-            Dictionary<string, string> diskVolumes;
             foreach (Dictionary<string, string> diskVolume in listAllPartitionsFromVolume)
             {
-                diskVolumes = diskVolume;
                 // An "ERRO" row from either list has no "Caption" key, so this indexer throws
                 // KeyNotFoundException, which GetSystemVolumes turns into its error row.
-                alternativeCaption_caption = diskVolumes["Caption"].ToString();
-                alternativeCaption_deviceId = diskVolumes["DeviceID"].ToString();
+                alternativeCaption_caption = diskVolume["Caption"];
+                alternativeCaption_deviceId = diskVolume["DeviceID"];
                 if (alternativeCaption_caption != caption &&
                     IsSameDevice(alternativeCaption_deviceId, deviceId))
                 {
@@ -458,17 +455,14 @@ namespace Business
                     break;
                 }
             }
-            Dictionary<string,string> logicalDisk;
 
-            foreach (Dictionary<string, string> dictionary in logicalDisks)
+            foreach (Dictionary<string, string> logicalDisk in logicalDisks)
             {
-                logicalDisk = dictionary;
-
                 // When no alternative was found, alternativeCaption is empty and Contains is false
                 // for any non-empty caption, so the result stays empty.
-                if (alternativeCaption.Contains(logicalDisk["Caption"].ToString()))
+                if (alternativeCaption.Contains(logicalDisk["Caption"]))
                 {
-                    alternativeDeviceId = logicalDisk["Dsk_DeviceID"].ToString();
+                    alternativeDeviceId = logicalDisk["Dsk_DeviceID"];
                     break;
                 }
             }
