@@ -183,7 +183,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> InitValues()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -192,8 +192,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -602,7 +602,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoAntivirus()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -611,8 +611,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -623,7 +623,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoFirewall()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -632,8 +632,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -644,7 +644,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoCdRomDrive()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -654,8 +654,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -666,7 +666,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoMonitor()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -675,8 +675,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -687,7 +687,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoHardDrive()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -696,8 +696,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -708,7 +708,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoInstalledPrograms()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -717,8 +717,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -729,7 +729,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoKeyboard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -738,8 +738,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -751,7 +751,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoInputDevices()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -760,8 +760,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -769,7 +769,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoInputDevices32()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -778,8 +778,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -791,7 +791,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoMemory()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -800,8 +800,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -812,7 +812,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoMotherboard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -821,8 +821,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -833,7 +833,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoMouse()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -842,8 +842,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -854,7 +854,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoNetworkCard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -863,8 +863,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -875,7 +875,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoProcessors()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -884,8 +884,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -897,7 +897,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoSoundCard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -906,8 +906,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -918,7 +918,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoStartupPrograms()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -927,8 +927,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -939,7 +939,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoVideoCard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -948,8 +948,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -960,7 +960,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoWebBrowsers()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -969,8 +969,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -981,7 +981,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoPrinters()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -990,8 +990,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1002,7 +1002,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoFingerPrint()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1011,8 +1011,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1023,7 +1023,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoBattery()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1032,8 +1032,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1044,7 +1044,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoOperatingSystem()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1053,8 +1053,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
