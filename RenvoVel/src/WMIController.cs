@@ -1258,7 +1258,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetPrintersShared()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1267,8 +1267,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1279,7 +1279,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetFoldersShared()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1288,8 +1288,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1300,7 +1300,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RemoveShared(String ShareName)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1309,8 +1309,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1321,7 +1321,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> PropertiesPrint(String ShareName)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1331,8 +1331,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1344,7 +1344,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RunDeviceManeger()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1353,8 +1353,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1363,7 +1363,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetDeviceManager()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1372,8 +1372,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1384,7 +1384,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> ShowProperties(String PathShare)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1393,8 +1393,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1405,7 +1405,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> ShowTM()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1414,8 +1414,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1426,7 +1426,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RunDiag(String param)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1435,8 +1435,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1448,7 +1448,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetConfHistoryData(String Mes, String Ano)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1457,8 +1457,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1475,7 +1475,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramHardwareChangeDataByDay(string Day, String Mes, String Ano)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1484,8 +1484,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1536,7 +1536,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramHardwareChangeDataByMonth(String Mes, String Ano)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1545,8 +1545,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1558,7 +1558,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> IsConnectedToInternet()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
             InternetConnectionBusiness internetConnectionBusiness = new InternetConnectionBusiness();
             
             try
@@ -1568,8 +1568,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1580,7 +1580,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramInitServiceDataByDay(string day, String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1589,8 +1589,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1602,7 +1602,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramInitServiceDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1611,8 +1611,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1624,7 +1624,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramStartupDataByDay(string day, String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1633,8 +1633,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1646,7 +1646,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramStartupDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1655,8 +1655,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1668,7 +1668,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSoftwareChangesData()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1677,8 +1677,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1690,7 +1690,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramSoftwareChangeDataByDay(string day, String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1699,8 +1699,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1712,7 +1712,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramSoftwareChangeDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1721,8 +1721,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1734,7 +1734,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetRestorePointDataByDay(string day, String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
             
             try
             {
@@ -1743,8 +1743,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1756,7 +1756,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetRestorePointDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1765,8 +1765,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1778,7 +1778,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetCriticalEventsDataByDay(string day, String month, String year, String paging)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
             
             try
             {
@@ -1787,8 +1787,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1800,7 +1800,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetCriticalEventsDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1809,8 +1809,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1830,7 +1830,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetDiskDrives_Diag()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1839,8 +1839,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1851,7 +1851,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> SaveClickData(String strEvent, String eVar4, String eVar5)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1860,8 +1860,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1872,7 +1872,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetRecoveryMediaPath()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1881,8 +1881,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
