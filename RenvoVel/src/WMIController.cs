@@ -183,7 +183,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> InitValues()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -192,8 +192,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -602,7 +602,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoAntivirus()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -611,8 +611,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -623,7 +623,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoFirewall()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -632,8 +632,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -644,7 +644,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoCdRomDrive()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -654,8 +654,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -666,7 +666,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoMonitor()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -675,8 +675,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -687,7 +687,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoHardDrive()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -696,8 +696,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -708,7 +708,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoInstalledPrograms()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -717,8 +717,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -729,7 +729,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoKeyboard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -738,8 +738,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -751,7 +751,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoInputDevices()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -760,8 +760,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -769,7 +769,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoInputDevices32()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -778,8 +778,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -791,7 +791,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoMemory()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -800,8 +800,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -812,7 +812,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoMotherboard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -821,8 +821,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -833,7 +833,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoMouse()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -842,8 +842,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -854,7 +854,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoNetworkCard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -863,8 +863,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -875,7 +875,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoProcessors()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -884,8 +884,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -897,7 +897,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoSoundCard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -906,8 +906,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -918,7 +918,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoStartupPrograms()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -927,8 +927,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -939,7 +939,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoVideoCard()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -948,8 +948,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -960,7 +960,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoWebBrowsers()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -969,8 +969,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -981,7 +981,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoPrinters()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -990,8 +990,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1002,7 +1002,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoFingerPrint()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1011,8 +1011,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1023,7 +1023,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoBattery()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1032,8 +1032,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1044,7 +1044,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSystemInfoOperatingSystem()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1053,8 +1053,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiBIOSTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                errorTable.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1258,7 +1258,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetPrintersShared()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1267,8 +1267,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1279,7 +1279,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetFoldersShared()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1288,8 +1288,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1300,7 +1300,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RemoveShared(String ShareName)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1309,8 +1309,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1321,7 +1321,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> PropertiesPrint(String ShareName)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1331,8 +1331,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1344,7 +1344,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RunDeviceManeger()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1353,8 +1353,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1363,7 +1363,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetDeviceManager()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1372,8 +1372,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1384,7 +1384,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> ShowProperties(String PathShare)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1393,8 +1393,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1405,7 +1405,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> ShowTM()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1414,8 +1414,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1426,7 +1426,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> RunDiag(String param)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1435,8 +1435,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1448,7 +1448,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetConfHistoryData(String Mes, String Ano)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1457,8 +1457,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1475,7 +1475,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramHardwareChangeDataByDay(string Day, String Mes, String Ano)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1484,8 +1484,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1536,7 +1536,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramHardwareChangeDataByMonth(String Mes, String Ano)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1545,8 +1545,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1558,7 +1558,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> IsConnectedToInternet()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
             InternetConnectionBusiness internetConnectionBusiness = new InternetConnectionBusiness();
             
             try
@@ -1568,8 +1568,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1580,7 +1580,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramInitServiceDataByDay(string day, String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1589,8 +1589,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1602,7 +1602,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramInitServiceDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1611,8 +1611,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1624,7 +1624,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramStartupDataByDay(string day, String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1633,8 +1633,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1646,7 +1646,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramStartupDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1655,8 +1655,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1668,7 +1668,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetSoftwareChangesData()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1677,8 +1677,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1690,7 +1690,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramSoftwareChangeDataByDay(string day, String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1699,8 +1699,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1712,7 +1712,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetProgramSoftwareChangeDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1721,8 +1721,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1734,7 +1734,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetRestorePointDataByDay(string day, String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
             
             try
             {
@@ -1743,8 +1743,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1756,7 +1756,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetRestorePointDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1765,8 +1765,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1778,7 +1778,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetCriticalEventsDataByDay(string day, String month, String year, String paging)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
             
             try
             {
@@ -1787,8 +1787,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1800,7 +1800,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetCriticalEventsDataByMonth(String month, String year)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1809,8 +1809,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1830,7 +1830,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetDiskDrives_Diag()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1839,8 +1839,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1851,7 +1851,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> SaveClickData(String strEvent, String eVar4, String eVar5)
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1860,8 +1860,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
@@ -1872,7 +1872,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetRecoveryMediaPath()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiPrinterShared = new Dictionary<string, string>();
+            Dictionary<string, string> errorTable = new Dictionary<string, string>();
 
             try
             {
@@ -1881,8 +1881,8 @@ namespace RenvoVel
             }
             catch (Exception ex)
             {
-                antiPrinterShared.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiPrinterShared);
+                errorTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(errorTable);
 
                 return dataTable;
             }
