@@ -72,7 +72,7 @@ namespace RenvoVel
                 return dataTable;
             }
         }
-        #endregion TestStatus
+        #endregion Win32_BIOS
        
         public static void TestStatus()
         {
@@ -660,7 +660,7 @@ namespace RenvoVel
                 return dataTable;
             }
         }
-        #endregion Get Antivirus
+        #endregion Get CdRomDrive
 
         #region Get Monitor
         public static List<Dictionary<string, string>> GetSystemInfoMonitor()
@@ -681,7 +681,7 @@ namespace RenvoVel
                 return dataTable;
             }
         }
-        #endregion Get Antivirus
+        #endregion Get Monitor
 
         #region Get HardDrive
         public static List<Dictionary<string, string>> GetSystemInfoHardDrive()
@@ -702,7 +702,7 @@ namespace RenvoVel
                 return dataTable;
             }
         }
-        #endregion Get Antivirus
+        #endregion Get HardDrive
 
         #region Get InstalledPrograms
         public static List<Dictionary<string, string>> GetSystemInfoInstalledPrograms()
@@ -723,7 +723,7 @@ namespace RenvoVel
                 return dataTable;
             }
         }
-        #endregion Get Antivirus
+        #endregion Get InstalledPrograms
 
         #region Get Keyboard
         public static List<Dictionary<string, string>> GetSystemInfoKeyboard()
@@ -744,7 +744,7 @@ namespace RenvoVel
                 return dataTable;
             }
         }
-        #endregion Get Antivirus
+        #endregion Get Keyboard
 
         #region Get InputDevices
         [Entity.Attribute.Requires32BitModeAttribute]
@@ -806,7 +806,7 @@ namespace RenvoVel
                 return dataTable;
             }
         }
-        #endregion Get Antivirus
+        #endregion Get Memory
 
         #region Get Motherboard
         public static List<Dictionary<string, string>> GetSystemInfoMotherboard()
@@ -1017,7 +1017,7 @@ namespace RenvoVel
                 return dataTable;
             }
         }
-        #endregion Get Printers
+        #endregion Get FingerPrint
 
         #region Get Battery
         public static List<Dictionary<string, string>> GetSystemInfoBattery()
