@@ -47,7 +47,7 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> Win32_BIOS()
         {
             List<Dictionary<string, string>> dataTable = new List<Dictionary<string, string>>();
-            Dictionary<string, string> antiBIOSTable = new Dictionary<string, string>();
+            Dictionary<string, string> biosTable = new Dictionary<string, string>();
 
             try
             {
@@ -55,19 +55,19 @@ namespace RenvoVel
 
                 foreach (ManagementObject mngtObj in searcher.Get())
                 {
-                    antiBIOSTable.Add(SERIAL_NUMBER, Util.GetValue(mngtObj[SERIAL_NUMBER]));
-                    antiBIOSTable.Add(SMBIOS_BIOS_VERSION, Util.GetValue(mngtObj[SMBIOS_BIOS_VERSION]));
+                    biosTable.Add(SERIAL_NUMBER, Util.GetValue(mngtObj[SERIAL_NUMBER]));
+                    biosTable.Add(SMBIOS_BIOS_VERSION, Util.GetValue(mngtObj[SMBIOS_BIOS_VERSION]));
                 }
 
-                dataTable.Add(antiBIOSTable);
-                antiBIOSTable = new Dictionary<string, string>();
+                dataTable.Add(biosTable);
+                biosTable = new Dictionary<string, string>();
 
                 return dataTable;
             }
             catch (ManagementException ex)
             {
-                antiBIOSTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
-                dataTable.Add(antiBIOSTable);
+                biosTable.Add(ERRO, ex.Message + " - " + ex.StackTrace);
+                dataTable.Add(biosTable);
 
                 return dataTable;
             }
